@@ -1,0 +1,152 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class AsyncSocket
+{
+    const int HEAD_LENGTH = 4;
+
+    Socket socket;
+    IPAddress ip;
+    int port;
+
+    public enum NetStatus
+    {
+        Beginning,
+        ConnectOK,
+        ConnectError
+    }
+
+    DataBuffer _writeBuffer = new DataBuffer(new byte[40960]);
+    DataBuffer _readBuffer = new DataBuffer(new byte[40960]);
+
+    public AsyncSocket(IPAddress ip, int port)
+    {
+        this.ip = ip;
+        this.port = port;
+        socket = new Socket(ip.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
+    }
+
+    void Receive()
+    {
+        try
+        {
+            if (!socket.Connected)
+            {
+                return;
+            }
+            socket.BeginReceive(_readBuffer.GetBuffer(), 0, HEAD_LENGTH, SocketFlags.None, (ar) =>
+            {
+                _readBuffer.Seek(0);
+                int length = _readBuffer.ReadInt();
+                length -= HEAD_LENGTH;
+                if (length > _readBuffer.GetBuffer().Length - HEAD_LENGTH)
+                {
+                    Debug.LogError("message length out of range: " + length);
+                    Status = NetStatus.ConnectError;
+                }
+                else if (length >= 0)
+                {
+                    Receive(length);
+                }
+                else
+                {
+                    Receive();
+                }
+            }, socket);
+        }
+        catch (Exception e)
+        {
+            Debug.LogException(e);
+            Status = NetStatus.ConnectError;
+        }
+    }
+
+    void Receive(int length)
+    {
+        try
+        {
+            if (!socket.Connected)
+            {
+                return;
+            }
+            socket.Receive(_readBuffer.GetBuffer(), HEAD_LENGTH, length, SocketFlags.None);
+            _readBuffer.Seek(0);
+            IMessage msg = MessageFactory.ParseMessage(_readBuffer);
+            if (msg != null)
+            {
+                Debug.Log("msg, head_id=" + msg._header._id);
+                msgQueue.Enqueue(msg);
+            }
+            Receive();
+        }
+        catch (Exception e)
+        {
+            Debug.LogException(e);
+            Status = NetStatus.ConnectError;
+        }
+    }
+
+    public bool IsConnect
+    {
+        get
+        {
+            return socket.Connected;
+        }
+    }
+
+    public void BeginConnect(Action connectCallback = null)
+    {
+        socket.BeginConnect(ip, port, (ar) =>
+        {
+            try
+            {
+                socket.EndConnect(ar);
+                Receive();
+                Status = NetStatus.ConnectOK;
+                if (connectCallback != null)
+                {
+                    connectCallback();
+                }
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+                Status = NetStatus.ConnectError;
+            }
+        }, socket);
+    }
+
+    public NetStatus Status { get; private set; }
+
+    Queue<IMessage> msgQueue = new Queue<IMessage>();
+
+    public IMessage ReceiveMessage()
+    {
+        return msgQueue.Count > 0 ? msgQueue.Dequeue() : null;
+    }
+
+    public void Send(IMessage msg)
+    {
+        try
+        {
+            _writeBuffer.Seek(0);
+            msg.WriteToBuffer(_writeBuffer);
+            socket.Send(_writeBuffer.GetBuffer(), _writeBuffer.Tell(), SocketFlags.None);
+            Debug.Log("send");
+        }
+        catch (Exception e)
+        {
+            Debug.LogException(e);
+            Status = NetStatus.ConnectError;
+        }
+    }
+
+    public void Close()
+    {
+        Debug.Log("close");
+        socket.Close();
+    }
+}

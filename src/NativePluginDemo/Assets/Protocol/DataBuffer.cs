@@ -1,0 +1,5 @@
+public interface ISerializable
+{
+    void WriteToBuffer(DataBuffer buffer);
+    void ReadFromBuffer(DataBuffer buffer);
+}

@@ -1,0 +1,9 @@
+namespace Game.Client
+{
+    enum SceneType
+    {
+        Welcome,
+        Hall,
+        Game
+    }
+}
