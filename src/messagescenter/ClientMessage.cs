@@ -129,7 +129,7 @@ public class TablesDataUpdateMessage : IMessage
     
     public override void ReadBody(DataBuffer buffer)
     {
-        
+        _userCount = buffer.ReadDictionary_IntByInt();
     }
 }
 

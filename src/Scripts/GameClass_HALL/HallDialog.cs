@@ -483,7 +483,7 @@ namespace Game.Client.Mono.Hall
 
         private void OnMessage(IMessage message)
         {
-            if (message._header._id == (ushort)MessageID.FeedbackResponse)
+            if (message._header._id == (ushort)MessageID.Feedback)
             {
                 SetContent();
             }

@@ -255,7 +255,7 @@ namespace Game.Client.Mono.Game
 			GameActionHandle.Add(GameAction.Suicide, ActionSuicide);
 			GameActionHandle.Add(GameAction.Offline, GameOffline);
 			GameActionHandle.Add(GameAction.Escape, GameEscape);
-			GameActionHandle.Add(GameAction.StageChange, GameStageChanged);
+			GameActionHandle.Add(GameAction.StageChanged, GameStageChanged);
 
 			GameStageHandle.Add(Stage.Seedtime, StageSeedtime);
 			GameStageHandle.Add(Stage.Deal, StageSDeal);
@@ -774,7 +774,7 @@ namespace Game.Client.Mono.Game
 			Dictionary<Role, SourceType> dic = new Dictionary<Role, SourceType> () {
 				{ Role.Villager, SourceType.GoodManWin },
 				{ Role.Werewolf, SourceType.WerewolfWin },
-				{ Role.Graveyard, SourceType.ThirdPartyWin }
+				{ Role.Cupido, SourceType.ThirdPartyWin }
 			};
 			RoomManager.AddMessageToChatBox (AppConfig.JudgeAudioArray [SourceType.EndGame] + "," + AppConfig.JudgeAudioArray [dic [msg._winners]]);
 			TempAudioList.Add (SourceType.EndGame);
@@ -782,7 +782,7 @@ namespace Game.Client.Mono.Game
 			RoomManager.PlayGameVoice (TempAudioList);
 			MusicManager.ToggleBackgroundMusic (MusicType.None);
 			ShowGameEndBox (msg);
-			AudioManager.PlayOneShot (msg.IsWinner ? SourceType.Win : SourceType.Lose);
+			AudioManager.PlayOneShot (msg.IsWinner ? SourceType.Victory : SourceType.Failure);
 			foreach (HeadBoxCtrl child in GetComponentsInChildren<HeadBoxCtrl> ()) {
 				if (GameData.Data._status [child.SeatID].Offline) {
 					child.SetPlayerStandUp (child.GetUserID ());

@@ -1,5 +1,4 @@
 using Game.Client.Mono.Hall;
-using Game.Client.Mono.User;
 using UnityEngine;
 using UnityEngine.UI;
 using Game.Client.Mono.Public;

@@ -2,7 +2,6 @@ using System.Text;
 using System.Linq;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
-using Game.Model.Enum;
 using UnityEngine;
 
 namespace Game.Client.Mono.Public

@@ -34,7 +34,7 @@ namespace Game.Client.Mono.Public
 		
 		BeginDay = 17,
 		
-		Player1 = 18,
+		Player1 = 18, GoodMan1 = Player1,
 		Player2 = 19,
 		Player3 = 20,
 		Player4 = 21,

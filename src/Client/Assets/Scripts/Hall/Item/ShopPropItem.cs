@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using Game.Client.Mono.Public;
-using Game.Client.Mono.User;
 
 namespace Game.Client.Mono.Hall
 {
