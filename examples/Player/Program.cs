@@ -27,21 +27,21 @@ new Thread(() =>
     lines.CompleteAdding();
 }) { IsBackground = true }.Start();
 
+Assembly.Load("Werewolf"); // the project's scripts, loaded as the Unity player loads them
 UnityEngine.Player.Start("Welcome");
 var clock = Stopwatch.StartNew();
 double next = 0, resume = 0;
 while (!UnityEngine.Player.QuitRequested)
 {
     UnityEngine.Player.Frame();
-    while (!UnityEngine.Player.QuitRequested && clock.Elapsed.TotalSeconds >= resume && lines.TryTake(out string line))
+    if (clock.Elapsed.TotalSeconds >= resume && lines.TryTake(out string line))
     {
         string[] words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
-        if (words.Length == 0) continue;
-        if (words[0] == "quit") return;
-        try { Command(words); }
+        if (words.Length > 0 && words[0] == "quit") return;
+        try { if (words.Length > 0) Command(words); }
         catch (Exception e) { Console.WriteLine("error: " + e.Message); }
     }
-    if (lines.IsCompleted && clock.Elapsed.TotalSeconds >= resume) return;
+    else if (lines.IsCompleted && clock.Elapsed.TotalSeconds >= resume) return;
     next += 1.0 / 30;
     double rest = next - clock.Elapsed.TotalSeconds;
     if (rest > 0) Thread.Sleep(TimeSpan.FromSeconds(rest));
@@ -64,7 +64,7 @@ void Command(string[] words)
             Call(Path(words[1]), call[0], call.Length > 1 ? call[1] : null);
             break;
         case "type":
-            Path(words[1]).GetComponent<InputField>().text = arg ?? "";
+            Path(words[1]).GetComponents<InputField>().First().text = arg ?? "";
             break;
         case "wait":
             resume = clock.Elapsed.TotalSeconds + double.Parse(words[1]);

@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace UnityEngine.Analytics
 {
-    public enum Gender { Male, Female, Unknown }
+    public enum Gender { Male, Female }
 
     public static class Analytics
     {

@@ -36,15 +36,11 @@ namespace UnityEngine
             go.kept = true;
         }
 
-        public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, null);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent, null);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-            => (T)Clone(original, parent, (position, rotation));
-        public static Object Instantiate(Object original) => Clone(original, null, null);
-        public static Object Instantiate(Object original, Transform parent) => Clone(original, parent, null);
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent);
+        public static Object Instantiate(Object original, Transform parent) => Clone(original, parent);
 
         // Copies the whole hierarchy: new components, serialized fields copied, references into the copy pointed at the copies.
-        static Object Clone(Object original, Transform parent, (Vector3, Quaternion)? place)
+        static Object Clone(Object original, Transform parent)
         {
             GameObject src = original as GameObject ?? (original as Component)?.gameObject;
             if (!src) throw new ArgumentException("The Object you want to instantiate is null.");
@@ -53,7 +49,6 @@ namespace UnityEngine
             GameObject copy = CloneTree(src, map, pairs);
             copy.name = src.name + "(Clone)";
             foreach (var (from, to) in pairs) CopyFields(from, to, map);
-            if (place != null) { copy.transform.localPosition = place.Value.Item1; copy.transform.localRotation = place.Value.Item2; }
             copy.Attach(parent);
             return map[original];
         }
@@ -81,12 +76,12 @@ namespace UnityEngine
             {
                 bool engine = t.Assembly == typeof(Object).Assembly;
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (!f.IsInitOnly && (engine || Serialized(f)) && Copyable(f.FieldType))
+                    if ((engine || Serialized(f)) && Copyable(f.FieldType))
                         f.SetValue(to, Remap(f.GetValue(from), map));
             }
         }
 
-        internal static bool Serialized(FieldInfo f) => !f.IsStatic && !f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField)));
+        internal static bool Serialized(FieldInfo f) => !f.IsStatic && !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute)) && (f.IsPublic || f.IsDefined(typeof(SerializeField)));
 
         static bool Copyable(Type t)
         {

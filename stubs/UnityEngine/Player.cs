@@ -114,14 +114,14 @@ namespace UnityEngine
                     foreach (Component c in x.components.ToArray()) Finish(c);
                     x.destroyed = true;
                 }
-                if (g.transform.parent != null) g.transform.parent.children.Remove(g.transform);
-                roots.Remove(g);
+                if (g.transform.parent != null) Drop(g.transform.parent.children, g.transform);
+                Drop(roots, g);
             }
             else if (o is Component c && !(c is Transform))
             {
                 if (c is MonoBehaviour mb && mb.live) { mb.live = false; Call(mb, "OnDisable"); }
                 Finish(c);
-                c.gameObject.components.Remove(c);
+                Drop(c.gameObject.components, c);
             }
             else o.destroyed = true;
         }
@@ -132,11 +132,14 @@ namespace UnityEngine
             c.destroyed = true;
             if (c is MonoBehaviour m)
             {
-                scripts.Remove(m);
+                Drop(scripts, m);
                 m.StopAllCoroutines();
                 invokes.RemoveAll(i => i.target == m);
             }
         }
+
+        // By reference: a destroyed object equals null, and so every other destroyed one.
+        internal static void Drop<T>(List<T> list, T item) where T : Object => list.RemoveAll(x => ReferenceEquals(x, item));
 
         static void Subtree(GameObject g, List<GameObject> all)
         {

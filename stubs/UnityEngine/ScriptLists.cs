@@ -107,9 +107,8 @@ namespace UnityEngine
             for (int pass = 0; t == null && pass < 2; pass++)
             {
                 if (pass == 1)
-                    foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
-                        foreach (AssemblyName r in a.GetReferencedAssemblies())
-                            try { Assembly.Load(r); } catch (Exception) { }
+                    foreach (string dll in Directory.GetFiles(AppContext.BaseDirectory, "*.dll"))
+                        try { Assembly.Load(AssemblyName.GetAssemblyName(dll)); } catch (Exception) { }
                 t = AppDomain.CurrentDomain.GetAssemblies().SelectMany(Types)
                     .FirstOrDefault(x => x.Name == name && typeof(Component).IsAssignableFrom(x) && !x.IsAbstract);
             }

@@ -10,7 +10,7 @@ namespace UnityEngine
     public class Texture2D : Texture
     {
         byte[] image = new byte[0];
-        public Texture2D() { }
+        internal Texture2D() { }
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
 
         // Takes the size from a PNG or JPEG header; the bytes are kept as the encoded image.
@@ -48,8 +48,7 @@ namespace UnityEngine
     public class Sprite : Object
     {
         public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture };
     }
 
     public class Shader : Object

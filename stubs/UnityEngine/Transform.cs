@@ -22,8 +22,8 @@ namespace UnityEngine
         internal void SetParent(Transform parent, bool worldPositionStays, bool refresh)
         {
             if (_parent == parent) return;
-            if (_parent != null) _parent.children.Remove(this);
-            else Player.roots.Remove(gameObject);
+            if (_parent != null) Player.Drop(_parent.children, this);
+            else Player.Drop(Player.roots, gameObject);
             _parent = parent;
             if (parent != null) parent.children.Add(this);
             else Player.roots.Add(gameObject);
@@ -75,7 +75,7 @@ namespace UnityEngine
 
     public class RectTransform : Transform
     {
-        public Vector2 anchoredPosition { get => localPosition; set => localPosition = new Vector3(value.x, value.y, localPosition.z); }
+        public Vector2 anchoredPosition { get => new Vector2(localPosition.x, localPosition.y); set => localPosition = new Vector3(value.x, value.y, localPosition.z); }
         public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
         public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);

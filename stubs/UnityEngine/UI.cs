@@ -88,15 +88,23 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable
     {
+        Graphic m_Placeholder;
         public string text = "";
         public int characterLimit;
-        public Graphic placeholder;
+        public Graphic placeholder { get => m_Placeholder ? m_Placeholder : (m_Placeholder = transform.Find("Placeholder").GetComponent<Text>()); set => m_Placeholder = value; }
     }
 
     public class ScrollRect : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
-        public RectTransform content, viewport;
+        RectTransform m_Content, m_Viewport;
         public float verticalNormalizedPosition;
+        // Unset, they are the child "Content" (else "Viewport/Content") and "Viewport", as a scroll view is usually laid out.
+        public RectTransform content
+        {
+            get => m_Content ? m_Content : (m_Content = (RectTransform)(transform.children.Find(c => c.name == "Content") ?? transform.Find("Viewport/Content")));
+            set => m_Content = value;
+        }
+        public RectTransform viewport { get => m_Viewport ? m_Viewport : (m_Viewport = (RectTransform)transform.Find("Viewport")); set => m_Viewport = value; }
         public void OnBeginDrag(PointerEventData eventData) { }
         public void OnDrag(PointerEventData eventData) { if (enabled) content.anchoredPosition += eventData.delta; }
         public void OnEndDrag(PointerEventData eventData) { }

@@ -803,8 +803,8 @@ namespace Game.Client.Mono.Game
 				return;
 			}
 			GameActionMessage msg = (GameActionMessage)message;
-			if (GameActionHandle.ContainsKey (msg._action)) {
-				GameActionHandle [msg._action] (msg);
+			if (GameActionHandle.ContainsKey ((GameAction)msg._action)) {
+				GameActionHandle [(GameAction)msg._action] (msg);
 			}
 		}
 

@@ -117,6 +117,7 @@ public class UserFansInfoMessage : IMessage
 
 public class UserFavoriteMessage : IMessage
 {
+    public enum ACTION : byte { ADD = 1, REMOVE = 2 }
     public byte _action = 1;
     public int _fromUserId;
     public int _toUserId;

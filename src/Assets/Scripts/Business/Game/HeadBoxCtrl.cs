@@ -5,6 +5,7 @@ using Game.Client.Mono.Widget;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using Werewolf;
 
 namespace Game.Client.Mono.Game
 {
