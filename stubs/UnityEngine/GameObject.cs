@@ -26,7 +26,7 @@ namespace UnityEngine
             components.Add(transform);
         }
 
-        public bool activeInHierarchy => activeSelf && (transform.parent != null ? transform.parent.gameObject.activeInHierarchy : !detached && !destroyed);
+        public bool activeInHierarchy => !destroyed && activeSelf && (transform.parent != null ? transform.parent.gameObject.activeInHierarchy : !detached);
         public GameObject gameObject => this;
 
         public void SetActive(bool value)
@@ -37,7 +37,7 @@ namespace UnityEngine
         }
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
-        public Component AddComponent(Type type) => Attach(type, true);
+        internal Component AddComponent(Type type) => Attach(type, true);
 
         // Creates a component here; honours RequireComponent; fills its blank fields and wakes it unless cloning.
         internal Component Attach(Type type, bool fresh)

@@ -39,13 +39,13 @@ namespace UnityEngine
 
         public void StopAllCoroutines()
         {
-            foreach (Coroutine c in Player.coroutines) if (c.owner == this) c.done = true;
+            foreach (Coroutine c in Player.coroutines) if (ReferenceEquals(c.owner, this)) c.done = true;
         }
 
         public void Invoke(string methodName, float time) => Player.invokes.Add(new Player.Invocation(this, methodName, Time.time + time, 0));
         public void InvokeRepeating(string methodName, float time, float repeatRate)
             => Player.invokes.Add(new Player.Invocation(this, methodName, Time.time + time, repeatRate));
-        public void CancelInvoke(string methodName) => Player.invokes.RemoveAll(i => i.target == this && i.method == methodName);
+        public void CancelInvoke(string methodName) => Player.invokes.RemoveAll(i => ReferenceEquals(i.target, this) && i.method == methodName);
 
         public static void print(object message) => Debug.Log(message);
     }

@@ -21,7 +21,7 @@ namespace UnityEngine
         internal static readonly List<Invocation> invokes = new List<Invocation>();
         internal static readonly List<Object> destroyQueue = new List<Object>();
         internal static readonly List<(Object, float)> timedDestroys = new List<(Object, float)>();
-        internal static string pendingScene, activeScene;
+        internal static string pendingScene;
         static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
 
         internal class Invocation
@@ -60,8 +60,8 @@ namespace UnityEngine
             foreach (Coroutine c in coroutines.ToArray())
                 if (!c.done && c.AtEndOfFrame) c.Step();
             coroutines.RemoveAll(c => c.done);
-            foreach (var d in timedDestroys.ToArray())
-                if (d.Item2 <= Time.time + 1e-4f) { timedDestroys.Remove(d); destroyQueue.Add(d.Item1); }
+            destroyQueue.AddRange(timedDestroys.Where(d => d.Item2 <= Time.time + 1e-4f).Select(d => d.Item1));
+            timedDestroys.RemoveAll(d => d.Item2 <= Time.time + 1e-4f);
             while (destroyQueue.Count > 0)
             {
                 Object o = destroyQueue[0];
@@ -76,7 +76,7 @@ namespace UnityEngine
         {
             foreach (GameObject r in roots.ToArray()) DestroyNow(r);
             roots.Clear(); scripts.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear(); timedDestroys.Clear();
-            pendingScene = activeScene = null;
+            pendingScene = null;
             QuitRequested = false;
             Time.time = 0; Time.frameCount = 0;
             ScriptLists.Clear();
@@ -88,7 +88,6 @@ namespace UnityEngine
         {
             pendingScene = null;
             foreach (GameObject r in roots.ToArray()) if (!r.kept) DestroyNow(r);
-            activeScene = name;
             ScriptLists.BuildScene(name);
         }
 
@@ -117,8 +116,9 @@ namespace UnityEngine
                 if (g.transform.parent != null) Drop(g.transform.parent.children, g.transform);
                 Drop(roots, g);
             }
-            else if (o is Component c && !(c is Transform))
+            else if (o is Component c)
             {
+                if (c is Transform) return;
                 if (c is MonoBehaviour mb && mb.live) { mb.live = false; Call(mb, "OnDisable"); }
                 Finish(c);
                 Drop(c.gameObject.components, c);
@@ -134,7 +134,7 @@ namespace UnityEngine
             {
                 Drop(scripts, m);
                 m.StopAllCoroutines();
-                invokes.RemoveAll(i => i.target == m);
+                invokes.RemoveAll(i => ReferenceEquals(i.target, m));
             }
         }
 

@@ -21,7 +21,7 @@ namespace UnityEngine
 
         internal void SetParent(Transform parent, bool worldPositionStays, bool refresh)
         {
-            if (_parent == parent) return;
+            if (ReferenceEquals(_parent, parent)) return;
             if (_parent != null) Player.Drop(_parent.children, this);
             else Player.Drop(Player.roots, gameObject);
             _parent = parent;
