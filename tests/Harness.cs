@@ -1,0 +1,112 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using Game.Client;
+using Game.Client.Mono.Public;
+using Game.Client.Mono.Welcome;
+using UnityEngine;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+// One player (the engine running the project's scenes, as examples/Player does) against the server stand-in,
+// both in the test process, on a free port pair, with its own PlayerPrefs file.
+public sealed class Session : IDisposable
+{
+    public readonly GameServer Server;
+    public readonly int Port;
+    public readonly string Prefs;
+
+    public Session(bool server = true, string prefs = null)
+    {
+        Port = FreePort();
+        Prefs = prefs ?? Path.GetTempFileName();
+        PlayerPrefs.FilePath = Prefs;
+        Player.Reset();
+        ResetClient();
+        LocalStorage.ServerIP = "127.0.0.1";
+        LocalStorage.ServerPort = Port;
+        if (server)
+        {
+            Server = new GameServer(Port);
+            Server.Start();
+        }
+        Player.Start("Welcome");
+    }
+
+    // The project's static state that a new player process would start with.
+    static void ResetClient()
+    {
+        DataRuntime._socket?.Close();
+        DataRuntime._socket = null;
+        DataRuntime._status = DataRuntime.NetStatus.Beginning;
+        DataRuntime._readHeader = true;
+        DataRuntime.CanLogin = DataRuntime.hasLogin = false;
+        DataRuntime.UserData = new UserData();
+        DataRuntime.tableMap.Clear();
+        DataRuntime.RoomMap.Clear();
+        DataRuntime.VoiceServerMap.Clear();
+        DataRuntime.ContinuePlayMessageCache = null;
+        DataRuntime.InviteInfo = null;
+        CanvasWelcome.isLoginEver = false;
+        LocalStorage.LastLoginType = -1;
+        typeof(SceneController).GetProperty("CurrentScene").SetValue(null, SceneType.Welcome);
+    }
+
+    static int FreePort()
+    {
+        while (true)
+        {
+            var a = new TcpListener(IPAddress.Loopback, 0);
+            a.Start();
+            int port = ((IPEndPoint)a.LocalEndpoint).Port;
+            a.Stop();
+            try { var b = new TcpListener(IPAddress.Loopback, port + 1); b.Start(); b.Stop(); return port; }
+            catch (SocketException) { }
+        }
+    }
+
+    // Runs frames (about 30 a second of real time, so the network can answer) until the condition holds.
+    public bool Until(Func<bool> condition, float seconds = 10)
+    {
+        var end = DateTime.Now.AddSeconds(seconds);
+        while (!condition())
+        {
+            if (DateTime.Now > end) return false;
+            Frames(1);
+        }
+        return true;
+    }
+
+    public void Frames(int count)
+    {
+        for (int i = 0; i < count; i++) { Player.Frame(); Thread.Sleep(2); }
+    }
+
+    public void Wait(float seconds) => Until(() => false, seconds);
+
+    // The player's commands, as typed into examples/Player.
+    public string Do(string command) => Commands.Run(command.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries));
+    public string Show() => Do("show");
+    public bool Shows(string text) => Show().Contains(text);
+    public bool UntilShows(string text, float seconds = 10) => Until(() => Shows(text), seconds);
+    public GameObject Find(string path) => Commands.Path(path);
+
+    // Visitor login from the Welcome scene, until the hall shows.
+    public void Login()
+    {
+        Until(() => DataRuntime.CanLogin);
+        Do("call CanvasWelcome HandleVisitLogin");
+        if (!Until(() => SceneController.CurrentScene == SceneType.Hall && Player.Roots.Any(r => r.name == "CanvasHall"), 15))
+            throw new TimeoutException("no hall:\n" + Show());
+    }
+
+    public void Dispose()
+    {
+        Server?.Stop();
+        DataRuntime._socket?.Close();
+        Player.Reset();
+    }
+}
