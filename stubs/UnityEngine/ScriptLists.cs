@@ -89,11 +89,13 @@ namespace UnityEngine
                     if (root == null) sceneRoots.Add(root = new GameObject(segs[0], true));
                     t = segs.Length > 1 ? root.transform.Find(segs[1]) : root.transform;
                 }
-                foreach (string n in names)
+                foreach (string name in names)
                 {
-                    Type type = Resolve(n);
-                    if (type == null) Debug.LogError("Script '" + n + "' on " + path + " is not a known component");
-                    else t.gameObject.AddComponent(type);
+                    // Animator(State=Method,…): the events its clips raise (the animations themselves are art, not written).
+                    string[] n = name.TrimEnd(')').Split('(', ',');
+                    Type type = Resolve(n[0]);
+                    if (type == null) Debug.LogError("Script '" + n[0] + "' on " + path + " is not a known component");
+                    else if (t.gameObject.AddComponent(type) is Animator animator) animator.events = n.Skip(1).ToArray();
                 }
             }
             List<Component> made = pending;

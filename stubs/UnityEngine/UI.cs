@@ -76,6 +76,9 @@ namespace UnityEngine.UI
         }
 
         public void OnPointerClick(PointerEventData eventData) { if (interactable) isOn = !isOn; }
+
+        // The scene would have set its group: the one it was given, else the group on its parent.
+        void Awake() { group = m_Group ? m_Group : transform.parent?.gameObject.GetComponents<ToggleGroup>().FirstOrDefault(); }
     }
 
     public class ToggleGroup : MonoBehaviour
