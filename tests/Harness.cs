@@ -40,7 +40,6 @@ public sealed class Session : IDisposable
     static void ResetClient()
     {
         DataRuntime._socket?.Close();
-        DataRuntime._socket = null;
         DataRuntime._status = DataRuntime.NetStatus.Beginning;
         DataRuntime._readHeader = true;
         DataRuntime.CanLogin = DataRuntime.hasLogin = false;
@@ -105,8 +104,47 @@ public sealed class Session : IDisposable
 
     public void Dispose()
     {
+        // A connect still under way would call back into the next session's socket.
+        SpinWait.SpinUntil(() => DataRuntime._socket == null || DataRuntime._status != DataRuntime.NetStatus.Beginning, 5000);
         Server?.Stop();
         DataRuntime._socket?.Close();
         Player.Reset();
     }
+}
+
+// Another player at a table: a bare protocol client (the project's AsyncSocket and message classes), logged in as a visitor.
+public sealed class Bot : IDisposable
+{
+    readonly Session s;
+    readonly AsyncSocket socket;
+    public readonly System.Collections.Generic.List<IMessage> Got = new System.Collections.Generic.List<IMessage>();
+    public readonly UserData User;
+
+    public Bot(Session session)
+    {
+        s = session;
+        socket = new AsyncSocket(IPAddress.Loopback, s.Port);
+        socket.BeginConnect();
+        s.Until(() => socket.IsConnect);
+        Send(new BaseInfoMessage(string.Empty));
+        Send(new LoginMessage());
+        User = Wait<LoginInfoMessage>()._userData;
+    }
+
+    public void Send(IMessage m) => socket.Send(m);
+
+    // The first message of that type (and condition) received, running the player's frames meanwhile.
+    public T Wait<T>(Func<T, bool> condition = null) where T : IMessage
+    {
+        T found = default;
+        s.Until(() =>
+        {
+            for (IMessage m; (m = socket.ReceiveMessage()) != null;) Got.Add(m);
+            found = Got.OfType<T>().FirstOrDefault(m => condition == null || condition(m));
+            return found != null;
+        });
+        return found ?? throw new TimeoutException("no " + typeof(T).Name);
+    }
+
+    public void Dispose() => socket.Close();
 }

@@ -19,6 +19,7 @@ if (options.TryGetValue("--server", out string server))
     PlayerPrefs.SetString("ServerIP", server.Split(':')[0]);
     PlayerPrefs.SetInt("ServerPort", int.Parse(server.Split(':')[1]));
 }
+if (options.TryGetValue("--uri", out string uri)) DataRuntime.OpenUri = uri; // the link the app was opened with, as the platform hands it
 
 var lines = new BlockingCollection<string>();
 new Thread(() =>

@@ -193,7 +193,7 @@ public class GameServer
                 Login(c, NewUser());
                 return;
             case ThirdPartyLoginMessage m:
-                if (string.IsNullOrEmpty(m._code))
+                if (string.IsNullOrWhiteSpace(m._code))
                 {
                     Send(c, new ThirdPartyLoginMessage { _type = m._type, _result = 1 });
                     return;
@@ -245,7 +245,7 @@ public class GameServer
                 if (t != null)
                 {
                     Track(t, m);
-                    ToTable(t, m);
+                    Relay(t, u, m);
                 }
                 break;
             case InteractionMessage m: Interaction(u, m); break;
@@ -539,7 +539,7 @@ public class GameServer
         ToTable(t, new JoinGameMessage { _userId = u.Id, _tableId = t.Id, _chairId = (short)chair });
         for (short i = 0; i < t.seats.Length; i++)
         {
-            if (t.seats[i] == 0 || i == chair) continue;
+            if (t.seats[i] == 0) continue;
             Send(u, new SitMessage(t.seats[i], t.Id, i));
             if (t.ready[i]) Send(u, new ReadyMessage { _userId = t.seats[i], _tableId = t.Id, _chairId = i });
         }
@@ -643,6 +643,31 @@ public class GameServer
         SitCounts(t);
     }
 
+    // A night's own choice goes back to the one who made it (the witch's save names the one the Witch stage named),
+    // a werewolf's pick to the werewolves, a hunter's shot at nobody to no one, the rest to the table.
+    void Relay(Table t, User u, GameActionMessage m)
+    {
+        switch (t.playing ? (GameAction)m._action : GameAction.StageChanged)
+        {
+            case GameAction.Save:
+                m._to0 = (byte)t.game._currentChairId;
+                Send(u, m);
+                break;
+            case GameAction.Select: case GameAction.Loves: case GameAction.Recognize: case GameAction.Guard: case GameAction.See: case GameAction.Poison:
+                Send(u, m);
+                break;
+            case GameAction.Kill:
+                foreach (User o in t.members.ToList())
+                    if (o == u || t.ChairOf(o) >= 0 && t.game._status[t.ChairOf(o)].BeWerewolf) Send(o, m);
+                break;
+            case GameAction.Fire when m._to0 == byte.MaxValue:
+                break;
+            default:
+                ToTable(t, m);
+                break;
+        }
+    }
+
     // keeps what a rejoining player and the game end need from the actions passing through
     void Track(Table t, GameActionMessage m)
     {
@@ -656,6 +681,12 @@ public class GameServer
                 break;
             case GameAction.Dead:
                 if (m._from < st.Count) st[m._from].Dead = true;
+                break;
+            case GameAction.Deal: // a pushed deal changes a role
+                if (m._to0 >= st.Count || m._to1 >= (byte)Role.End) break;
+                t.roles[m._to0] = (Role)m._to1;
+                st[m._to0].BeWerewolf = m._to1 == (byte)Role.Werewolf;
+                if (m._to1 == (byte)Role.Thief) t.thief = m._to0;
                 break;
             case GameAction.Loves:
                 if (m._to0 < st.Count && m._to1 < st.Count) t.game.OnMessage(m);
@@ -803,6 +834,7 @@ public class GameServer
         List<User> targets = to == null ? users.Values.Where(x => x.conn != null).ToList()
             : new List<User> { users[int.Parse(to.Substring(1))] };
         foreach (User u in targets) Send(u, m);
+        if (to == null) foreach (Conn c in conns.Where(x => !x.voice && x.user == null).ToList()) Send(c, m);
         if (m is GameActionMessage g)
             foreach (Table t in targets.Where(x => x.table != null).Select(x => x.table).Distinct().ToList())
                 Track(t, g);
@@ -812,7 +844,7 @@ public class GameServer
     {
         if (type == typeof(string)) return value;
         if (type.IsEnum) return Enum.Parse(type, value, true);
-        if (type == typeof(bool)) return value == "1" || bool.Parse(value);
+        if (type == typeof(bool)) return value == "1" || value != "0" && bool.Parse(value);
         if (type == typeof(DateTime)) return DateTime.Parse(value, CultureInfo.InvariantCulture);
         if (type == typeof(List<int>)) return value.Split(',', StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToList();
         return System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);

@@ -1,7 +1,8 @@
 // Stands in for the NSpeex codec library (not served here): the members that
 // src/Assets/VoiceChat/Scripts/SpeexCodec.cs calls. It hands the real encoding and
 // decoding on to Concentus (Opus): narrowband, 8 kHz mono, fixed 160-sample frames
-// (20 ms, Speex's narrowband frame), constant bitrate so every frame has the same size.
+// (20 ms, Speex's narrowband frame), constant bitrate so every frame has the same size,
+// lowest complexity so that it keeps up with real time.
 using Concentus;
 using Concentus.Enums;
 
@@ -25,6 +26,7 @@ namespace NSpeex
             opus = OpusCodecFactory.CreateEncoder(Narrowband.SampleRate, 1, OpusApplication.OPUS_APPLICATION_VOIP);
             opus.Bitrate = Narrowband.FrameBytes * 8 * Narrowband.SampleRate / Narrowband.FrameSize;
             opus.UseVBR = false;
+            opus.Complexity = 0;
         }
 
         /// <summary>Encodes inCount samples (whole frames) into outData; returns the bytes written.</summary>

@@ -7,9 +7,10 @@ namespace UnityEngine
     public class AudioClip : Object
     {
         float[] data = new float[0];
-        public int samples { get; private set; }
-        public int channels { get; private set; }
-        public int frequency { get; private set; }
+        // A clip that Resources gives (a placeholder for the audio of the assets) is a second of silence.
+        public int samples { get; private set; } = 44100;
+        public int channels { get; private set; } = 1;
+        public int frequency { get; private set; } = 44100;
         public float length => frequency == 0 ? 0 : (float)samples / frequency;
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>

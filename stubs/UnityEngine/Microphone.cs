@@ -1,7 +1,7 @@
 // Part of the stand-in for the Unity engine: Microphone. It records the WAV file named by Microphone.WavFile
-// (16-bit PCM, first channel, resampled by nearest sample) into a looping clip at the pace of the clock, else silence.
+// (16-bit PCM, first channel, resampled by nearest sample) into a looping clip at the pace of the game clock
+// (Time.time: real time at the player's 30 frames a second), else silence.
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Text;
 
@@ -13,7 +13,8 @@ namespace UnityEngine
         public static string WavFile;
         internal static AudioClip clip;
         static float[] sound = new float[0];
-        static readonly Stopwatch clock = new Stopwatch();
+        static float startTime;
+        static bool recording;
         static long written;
 
         public static string[] devices => new[] { "Microphone" };
@@ -25,17 +26,18 @@ namespace UnityEngine
             sound = WavFile != null && File.Exists(WavFile) ? ReadWav(File.ReadAllBytes(WavFile), frequency) : new float[0];
             clip = AudioClip.Create("Microphone", lengthSec * frequency, 1, frequency, false);
             written = 0;
-            clock.Restart();
+            startTime = Time.time;
+            recording = true;
             return clip;
         }
 
-        public static void End(string deviceName) { Fill(); clock.Reset(); }
+        public static void End(string deviceName) { Fill(); recording = false; }
 
-        public static bool IsRecording(string deviceName) => clock.IsRunning;
+        public static bool IsRecording(string deviceName) => recording;
 
         public static int GetPosition(string deviceName)
         {
-            if (!clock.IsRunning) return 0;
+            if (!recording) return 0;
             Fill();
             return (int)(written % clip.samples);
         }
@@ -43,8 +45,8 @@ namespace UnityEngine
         // Writes into the clip the samples heard since the last call.
         internal static void Fill()
         {
-            if (!clock.IsRunning) return;
-            long now = (long)(clock.Elapsed.TotalSeconds * clip.frequency);
+            if (!recording) return;
+            long now = (long)((Time.time - startTime) * clip.frequency);
             var part = new float[Math.Min(now - written, clip.samples)];
             for (int i = 0; i < part.Length; i++)
             {

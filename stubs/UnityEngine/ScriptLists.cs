@@ -19,9 +19,10 @@ namespace UnityEngine
         static readonly Dictionary<string, GameObject> fieldPrefabs = new Dictionary<string, GameObject>();
         static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
         static readonly HashSet<Type> filling = new HashSet<Type>();
+        static readonly List<Transform> listed = new List<Transform>();
         static List<Component> pending;
 
-        internal static void Clear() { scenes = null; fieldPrefabs.Clear(); }
+        internal static void Clear() { scenes = null; fieldPrefabs.Clear(); listed.Clear(); }
 
         static void Load()
         {
@@ -89,6 +90,7 @@ namespace UnityEngine
                     if (root == null) sceneRoots.Add(root = new GameObject(segs[0], true));
                     t = segs.Length > 1 ? root.transform.Find(segs[1]) : root.transform;
                 }
+                listed.Add(t);
                 foreach (string name in names)
                 {
                     // Animator(State=Method,…): the events its clips raise (the animations themselves are art, not written).
@@ -175,8 +177,17 @@ namespace UnityEngine
                 return Of(prefab, ft);
             }
             if (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft))
-                return Of((owner.transform.children.Find(x => x.name == field) ?? owner.transform.NewChild(field)).gameObject, ft);
+                return Of((owner.transform.children.Find(x => x.name == field) ?? Listed(owner.transform, field) ?? owner.transform.NewChild(field)).gameObject, ft);
             return Resources.Placeholder(ft, field);
+        }
+
+        // An object that the lists name after the field deeper under its owner (inside a panel).
+        static Transform Listed(Transform owner, string field)
+        {
+            foreach (Transform t in listed)
+                for (Transform p = t; t && t.name == field && p; p = p.parent)
+                    if (p.parent == owner) return t;
+            return null;
         }
 
         static Object Of(GameObject g, Type ft)

@@ -75,6 +75,15 @@ namespace Game.Client.Mono.Public
 		}
 
 		/// <summary>
+		/// 解密链接里的字符串（EncryptWithURL的逆运算）
+		/// </summary>
+		public static string DecryptWithURL(string str)
+		{
+			str = str.Replace('-', '+').Replace('_', '/');
+			return Encoding.UTF8.GetString(Convert.FromBase64String(str.PadRight(str.Length + (4 - str.Length % 4) % 4, '=')));
+		}
+
+		/// <summary>
 		/// 在parent下创建预设体的实例
 		/// </summary>
 		public static GameObject CreateInstantiate(GameObject prefab, Transform parent)

@@ -303,7 +303,7 @@ namespace Game.Client.Mono.Widget
                     }
                 }
                 //总时间用完且所有帧已播放，动画结束
-                if (mTime <= 0 && FrameIndex >= mImage.Count)
+                if (mTime <= 0 && (IsLoop || FrameIndex >= mImage.Count))
                 {
                     IsEnd = true;
                     return;

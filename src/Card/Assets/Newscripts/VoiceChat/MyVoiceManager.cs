@@ -138,7 +138,7 @@ namespace VoiceChat
                     voiceReadBuffer.Seek(0);
                     voiceHeadLength = voiceReadBuffer.ReadInt();
                 }
-                else if (voiceSocket.Available >= voiceHeadLength)
+                else if (voiceSocket.Available >= voiceHeadLength - 4)
                 {
                     voiceReadHeader = true;
                     if (voiceHeadLength > 0)

@@ -4,6 +4,7 @@ using Game.Client.Mono.Widget;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
@@ -110,6 +111,23 @@ namespace Game.Client.Mono.Hall
             }
 
             InvokeRepeating("RefreshTableDataInterval", TABLE_DATA_REFRESH_INTERVAL, TABLE_DATA_REFRESH_INTERVAL);
+        }
+
+        // 打开游戏的分享链接: t=加密的桌子ID 进入桌子, iu=邀请人ID 打开邀请有礼
+        void Update()
+        {
+            string uri = DataRuntime.OpenUri;
+            Match table = Regex.Match(uri, "[?&]" + AppConfig.URI_TABLEID_KEY + "=([^&#]+)");
+            Match inviter = Regex.Match(uri, "[?&]" + AppConfig.URI_INVITE_USER_ID_KEY + "=([0-9]+)");
+            if (table.Success)
+            {
+                DataRuntime.SendMessage(new JoinGameByShareMessage { _tableId = int.Parse(Utilities.DecryptWithURL(table.Groups[1].Value)), _userId = DataRuntime.UserData._id });
+                MessageBoxManager.ShowLoading("加载中");
+            }
+            else if (inviter.Success)
+            {
+                ShowInviteGift(int.Parse(inviter.Groups[1].Value));
+            }
         }
 
         void OnMessage(IMessage msg)
@@ -338,7 +356,7 @@ namespace Game.Client.Mono.Hall
         void BottomRefresh()
         {
             print("bottom");
-            GetTableList(LocalStorage.LastRoomID, roomPageMap[LocalStorage.LastRoomID]);
+            GetTableList(LocalStorage.LastRoomID, (short)(roomPageMap[LocalStorage.LastRoomID] + 1));
         }
 
         void AddTables(List<TableData> tableList)
