@@ -1,54 +1,302 @@
+using System;
+using System.IO;
 using System.Linq;
 using Game.Client;
 using Game.Client.Mono.Game;
 using Game.Client.Mono.Public;
+using Game.Client.Mono.Welcome;
 using UnityEngine;
+using UnityEngine.UI;
 using Werewolf;
 using Xunit;
-using Xunit.Abstractions;
 
+// Issue "Game table: seats, start, deal, end, chat, menus": the engine player and bare protocol clients (bots) at a
+// table of the server stand-in; seats 1-4 of a 4-seat table.
 public class GameTableTests
 {
-    readonly ITestOutputHelper o;
-    public GameTableTests(ITestOutputHelper o) { this.o = o; }
-
-    static Bot[] Table(Session s, CreateTableMessage create, int bots)
+    // The engine creates a table and enters it (seat 1), the bots join it (seats 2...).
+    static Bot[] Table(Session s, int bots, TableData userDefined = null)
     {
-        DataRuntime.SendMessage(create);
+        s.Login();
+        DataRuntime.SendMessage(userDefined == null ? new CreateTableMessage { _roomId = 1, _roomTypeId = 1 }
+            : new CreateTableMessage { _roomId = 3, _tableData = userDefined });
         Assert.True(s.Until(() => RoomManager.RootCanvas), s.Show());
         var all = Enumerable.Range(0, bots).Select(i => new Bot(s)).ToArray();
-        foreach (var b in all) { b.Send(new JoinGameMessage { _tableId = RoomManager.TableID }); b.Wait<JoinGameMessage>(m => m._userId == b.User._id); }
+        foreach (var b in all) Join(b);
         return all;
     }
 
-    // Everyone ready until the player is dealt the role (a game dealt otherwise is ended).
-    static void DealUntil(Session s, Bot[] bots, Role role)
+    static void Join(Bot b)
     {
-        for (int i = 0; GameData.Data._role != role; i++)
+        b.Send(new JoinGameMessage { _tableId = RoomManager.TableID });
+        b.Wait<JoinGameMessage>(m => m._userId == b.User._id);
+    }
+
+    // Everyone ready until the engine is dealt the role (Unknown: any), a game dealt otherwise ended by the console.
+    static void DealUntil(Session s, Bot[] bots, Role role = Role.Unknown)
+    {
+        for (int i = 0; i == 0 || role != Role.Unknown && GameData.Data._role != role && i < 200; i++)
         {
             if (i > 0) s.Server.Console("end " + RoomManager.TableID + " Villager");
             Assert.True(s.Until(() => RoomManager.GameCurrentStatus == GameStatus.Sit));
             s.Do("call CanvasGame EnterButton2CB");
             foreach (var b in bots) b.Send(new ReadyMessage());
-            Assert.True(s.Until(() => GameData.Data._role != Role.Unknown));
+            Assert.True(s.Until(() => GameData.Data._role != Role.Unknown), s.Show());
         }
+        Assert.True(role == Role.Unknown || GameData.Data._role == role);
+    }
+
+    static bool Chat(Session s, string line) => s.UntilShows("ChatBoxItemPre(Clone)/Text [Text] \"" + line + "\"");
+    static string Text(Session s, string path) => s.Find(path).GetComponent<Text>().text;
+    static Vector3 At(Session s, string path) => s.Find(path).transform.localPosition;
+
+    static string Printed(Action action)
+    {
+        var console = Console.Out;
+        var printed = new StringWriter();
+        Console.SetOut(printed);
+        try { action(); } finally { Console.SetOut(console); }
+        return printed.ToString();
     }
 
     [Fact]
-    public void Scratch()
+    public void EnteringATableShowsItsSeatsNumberAndPlayers()
     {
         using var s = new Session();
         s.Login();
-        var bots = Table(s, new CreateTableMessage { _roomId = 3, _tableData = new TableData { _name = "盗贼桌", _config = WerewolfConfig.GetTheConfig(1, 1, Role.Thief, Role.Seer) } }, 3);
+        var a = new Bot(s);
+        a.Send(new CreateTableMessage { _roomId = 1, _roomTypeId = 1 });
+        int table = a.Wait<CreateTableMessage>()._tableData._id;
+        var b = new Bot(s);
+        b.Send(new JoinGameMessage { _tableId = table });
+        DataRuntime.SendMessage(new JoinGameMessage { _tableId = table });
+        Assert.True(s.Until(() => RoomManager.RootCanvas && s.Shows("Player2/HeadBox/NameBox/Nickname [Text] \"" + b.User._nickname)), s.Show());
+        Assert.Equal(4, s.Find("CanvasGame").GetComponentsInChildren<HeadBoxCtrl>().Length);
+        Assert.Equal(table.ToString(), Text(s, "CanvasGame/RoomNumberBox/RoomID"));
+        Assert.Equal(a.User._nickname, Text(s, "CanvasGame/Player1/HeadBox/NameBox/Nickname"));
+        Assert.Equal(new Vector3(0, -460, 0), At(s, "CanvasGame/Player3"));   // one's own seat at the bottom
+        var c = new Bot(s);
+        c.Send(new JoinGameMessage { _tableId = table });
+        Assert.True(Chat(s, c.User._nickname + "进入房间"), s.Show());
+        Assert.Equal(c.User._nickname, Text(s, "CanvasGame/Player4/HeadBox/NameBox/Nickname"));
+    }
+
+    [Fact]
+    public void SitStandAndReadyShowOnTheHeads()
+    {
+        using var s = new Session();
+        var bots = Table(s, 2);
+        s.Do("click CanvasGame/Player4");
+        Assert.True(s.Until(() => At(s, "CanvasGame/Player4") == new Vector3(0, -460, 0)), s.Show());
+        Assert.True(Chat(s, DataRuntime.UserData._nickname + "在4号位置坐下"));
+        Assert.Throws<ArgumentException>(() => s.Find("CanvasGame/Player1/HeadBox/NameBox"));
+        bots[0].Send(new StandMessage());
+        Assert.True(s.Until(() => !s.Shows("CanvasGame/Player2/HeadBox/NameBox")), s.Show());
+        var nickname = s.Find("CanvasGame/Player3/HeadBox/NameBox/Nickname").GetComponent<Text>();
+        Assert.Equal(0.5f, nickname.color.a);
+        bots[1].Send(new ReadyMessage());
+        Assert.True(s.Until(() => nickname.color.a == 1));
+        s.Do("call CanvasGame EnterButton2CB");
+        Assert.True(s.Until(() => Text(s, "CanvasGame/Player4/HeadBox/NameBox/Nickname") != "" &&
+            s.Find("CanvasGame/Player4/HeadBox/NameBox/Nickname").GetComponent<Text>().color.a == 1));
+        Assert.False(s.Shows("ButtonEnter2"));
+    }
+
+    [Fact]
+    public void StartDealAndTheThiefsChoice()
+    {
+        using var s = new Session();
+        var bots = Table(s, 3, new TableData { _name = "盗贼局", _config = WerewolfConfig.GetTheConfig(1, 1, Role.Thief, Role.Seer) });
+        Assert.Equal("盗贼局", Text(s, "CanvasGame/RoomNumberBox/RoomID"));
         DealUntil(s, bots, Role.Thief);
+        Assert.True(s.UntilShows("CanvasGame/Background/ID [Text] \"" + RoomManager.TableID + "-"), s.Show());
+        Assert.True(Chat(s, "您的职业是 盗贼"), s.Show());
+        Assert.True(s.Shows("CanvasGame/Player1/RoleCard"));
         s.Server.Console("push GameActionMessage _action=255 _stage=10 _to0=1 _to1=2");
-        s.Frames(30);
-        o.WriteLine("---- thief\n" + s.Show());
+        Assert.True(s.UntilShows("ThiefSelectDialog(Clone)/Dialog/Role2"), s.Show());
         s.Do("call CanvasDialog/ThiefSelectDialog(Clone) OnRole2");
-        try { var sel = bots[0].Wait<GameActionMessage>(m => m._action == (byte)GameAction.Select);
-        o.WriteLine($"sel from {sel._from} to0 {sel._to0} seat {RoomManager.SeatID}"); }
-        catch (System.Exception) { foreach (var b in bots) o.WriteLine($"bot {b.User._id} got {b.Got.Count} last {b.Got.Last().GetType().Name} status {typeof(AsyncSocket).GetProperty("Status").GetValue(typeof(Bot).GetField("socket", System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Instance).GetValue(b))}"); throw; }
-        s.Frames(30);
-        o.WriteLine("---- thief chosen\n" + s.Show());
+        Assert.True(Chat(s, "<color=#00FFFF>你的职业发生变更</color>"), s.Show());
+        s.Server.Console("end " + RoomManager.TableID + " Werewolf");   // the thief now counts as a werewolf
+        Assert.True(s.UntilShows("Info/Werewolf/RoleBox/Wolf2/Icon/Thief"), s.Show());
+        Assert.True(s.Shows("Dialog/TitleWin"));
+    }
+
+    [Fact]
+    public void GameEndShowsCampsAndGoldThenContinues()
+    {
+        using var s = new Session();
+        var bots = Table(s, 3);
+        DealUntil(s, bots);
+        bool wolf = GameData.Data._role == Role.Werewolf;
+        int gold = DataRuntime.UserData._money;
+        s.Server.Console("end " + RoomManager.TableID + (wolf ? " Villager" : " Werewolf"));
+        Assert.True(s.UntilShows("GameEndDialog(Clone)/Dialog/TitleLose"), s.Show());
+        Assert.False(s.Shows("TitleWin"));
+        string camp = wolf ? "Werewolf/RoleBox/Wolf1" : "Villager/RoleBox/";
+        Assert.Contains("Info/" + camp, s.Show().Split('\n').First(l => l.Contains("#1ee832") || l.Contains("1号")));
+        Assert.Equal("+20", Text(s, "CanvasDialog/GameEndDialog(Clone)/Dialog/Info/" + (wolf ? "Werewolf" : "Villager") + "/Number"));
+        Assert.Equal(gold + 20, DataRuntime.UserData._money);
+        Assert.True(Chat(s, "本局游戏结束," + (wolf ? "好人" : "狼人") + "阵营胜利"));
+        s.Do("call CanvasDialog/GameEndDialog(Clone) OnClose");   // continue
+        Assert.True(s.Until(() => !s.Shows("GameEndDialog")));
+        Assert.Equal("准备", Text(s, "CanvasGame/ButtonEnter2/Text"));
+    }
+
+    [Fact]
+    public void ChatGoesToEveryPlayerWithItsSeat()
+    {
+        using var s = new Session();
+        var bots = Table(s, 2);
+        s.Do("type CanvasGame/Send_Text 大家好");
+        s.Do("call CanvasGame SendMessageButtonCB");
+        Assert.True(Chat(s, "<color=#7BF67B>1号</color>:大家好"));
+        Assert.Equal("", s.Find("CanvasGame/Send_Text").GetComponent<InputField>().text);
+        Assert.Equal(0, bots[1].Wait<ChatMessage>()._chairId);
+        bots[0].Send(new ChatMessage { _chairId = 1, _content = "你好" });
+        Assert.True(Chat(s, "2号:你好"), s.Show());
+    }
+
+    [Fact]
+    public void MenusRulesTermsHelpSettingsShareAndLeave()
+    {
+        using var s = new Session();
+        var bots = Table(s, 1);
+        foreach (var (button, dialog) in new[] { ("ButtonCB1", "GameRule"), ("ButtonCB3", "GameTerm"), ("ButtonCB2", "HelpPre"), ("ButtonCB4", "SettingPre") })
+        {
+            s.Do("call CanvasGame MenuBoxButtonCB");
+            s.Frames(1);
+            s.Do("call CanvasDialog/MenuBoxPre(Clone) " + button);
+            Assert.True(s.Until(() => s.Shows("CanvasDialog/" + dialog + "(Clone)") && !s.Shows("MenuBoxPre")), s.Show());
+        }
+        foreach (var dialog in new[] { "GameRule", "GameTerm" })
+        {
+            s.Do($"click CanvasDialog/{dialog}(Clone)/Dialog/TabList/Tab2");
+            s.Do($"call CanvasDialog/{dialog}(Clone) TabChangeCB");
+        }
+        Assert.StartsWith("狼人阵营：", Text(s, "CanvasDialog/GameRule(Clone)/Dialog/ScrollView/Viewport/Content/Text"));
+        Assert.StartsWith("<color=#532B05>撕警徽：", Text(s, "CanvasDialog/GameTerm(Clone)/Dialog/ScrollView/Viewport/Content/Text"));
+        s.Do("call CanvasDialog/HelpPre(Clone) ShowRoleInfoDialog 9");
+        Assert.StartsWith("阵营：开局后根据发牌选择", Text(s, "CanvasDialog/InfoPre(Clone)/Dialog/ScrollView/Viewport/Content/Text2"));
+        Assert.True(s.Shows("SettingPre(Clone)/Music [Toggle] on"));
+        string shared = Printed(() => s.Do("call CanvasGame ShareButtonCB"));
+        Assert.Contains(DataRuntime.UserData._nickname + "邀请你加入" + RoomManager.TableID + "号房间", shared);
+        Assert.Contains("https://werewolf.example/table?t=" + Utilities.EncryptWithURL(RoomManager.TableID.ToString()), shared);
+        s.Do("call CanvasGame BackButtonCB");
+        s.Frames(1);
+        s.Do("call CanvasDialog/SendActionDialog(Clone) OnButtonCB1");
+        Assert.True(s.Until(() => SceneController.CurrentScene == SceneType.Hall && s.Shows("CanvasHall")), s.Show());
+        Assert.True(bots[0].Wait<JoinGameMessage>(m => m._userId == DataRuntime.UserData._id)._tableId < 0);
+    }
+
+    [Fact]
+    public void PropsAndBadgesFlyFromHeadToHead()
+    {
+        using var s = new Session();
+        var bots = Table(s, 3);
+        int gold = DataRuntime.UserData._money;
+        s.Do("click CanvasGame/Player2");
+        Assert.True(s.UntilShows("UserInfoDialog(Clone)/GiftList/GiftItemTemplate(Clone)"), s.Show());
+        s.Do("click CanvasDialog/UserInfoDialog(Clone)/GiftList/GiftItemTemplate(Clone)");   // the first: flower
+        s.Frames(1);
+        s.Do("call CanvasDialog/MessageDialog(Clone) HandleConfirm");
+        Assert.True(Chat(s, $"{DataRuntime.UserData._nickname}给{bots[0].User._nickname}送了鲜花"), s.Show());
+        Assert.True(Flies(s, At(s, "CanvasGame/Player2") + new Vector3(40, -40, 0)));
+        Assert.Equal(gold - 10, DataRuntime.UserData._money);
+        foreach (var (prop, offset) in new[] { (302, Vector3.zero), (303, Vector3.zero), (304, new Vector3(-10, -10, 0)) })
+        {
+            bots[1].Send(new InteractionMessage { _to = bots[2].User._id, _propId = prop, _count = 1 });
+            Assert.True(Flies(s, At(s, "CanvasGame/Player4") + offset), prop.ToString());
+        }
+        DealUntil(s, bots);
+        s.Server.Console("push GameActionMessage _action=8 _from=1 _to0=2");   // the sheriff at seat 2 passes the badge to seat 3
+        Assert.True(s.UntilShows("CanvasGame/Player3/SheriffCard"), s.Show());
+        s.Server.Console("push GameActionMessage _action=8 _from=2 _to0=255");   // and seat 3 tears it up
+        Assert.True(s.Until(() => !s.Shows("SheriffCard") && !s.Shows("PrankAnimation")), s.Show());
+    }
+
+    // A prop's animation runs, reaches the target and goes.
+    static bool Flies(Session s, Vector3 target)
+    {
+        GameObject prank = null;
+        return s.Until(() => prank = s.Find("CanvasGame").GetComponentsInChildren<Image>().FirstOrDefault(i => i.name == "PrankAnimation")?.gameObject)
+            && s.Until(() => !prank || Vector3.Distance(prank.transform.localPosition, target) < 1) && prank && s.Until(() => !prank);
+    }
+
+    [Fact]
+    public void MuteAndTitleCompleted()
+    {
+        using var s = new Session();
+        Table(s, 0);
+        s.Do("click CanvasGame/Mute");
+        s.Do("call CanvasGame/Mute HandleValueChange");
+        Assert.True(s.Find("MusicManager").GetComponent<AudioSource>().mute);
+        Assert.All(s.Find("AudioManager").GetComponents<AudioSource>(), a => Assert.True(a.mute));
+        s.Do("click CanvasGame/Mute");
+        s.Do("call CanvasGame/Mute HandleValueChange");
+        Assert.False(s.Find("MusicManager").GetComponent<AudioSource>().mute);
+        s.Server.Console($"push TitleCompleteNotifyMessage _userId={DataRuntime.UserData._id} _achieveId=100 _level=2");
+        Assert.True(s.UntilShows("CanvasDialog/TitleCompleteNotify(Clone)/Title"), s.Show());
+        Assert.Equal(2, DataRuntime.MyTitles[100]);
+        Assert.True(s.Until(() => !s.Shows("TitleCompleteNotify"), 5));
+    }
+
+    [Fact]
+    public void LoggingInAgainRejoinsTheRunningGame()
+    {
+        using var s = new Session();
+        s.Until(() => DataRuntime.CanLogin);
+        s.Do("call CanvasWelcome HandleWeChatLogin");
+        var bots = Table(s, 3);
+        DealUntil(s, bots);
+        s.Server.Console("push GameActionMessage _action=255 _stage=60 _from=1");
+        Assert.True(s.Until(() => GameData.Data._stage == 60));
+        var (role, seat, inning) = (GameData.Data._role, GameData.Data._chairId, GameData.Data._inningId);
+        using var again = new Session(false, s.Prefs);   // the player starts again: the last login (WeChat) by itself
+        LocalStorage.ServerPort = s.Port;
+        LocalStorage.LastLoginType = (int)LoginType.Wechat;
+        Assert.True(s.Until(() => RoomManager.RootCanvas && SceneController.CurrentScene == SceneType.Game, 15), s.Show());
+        Assert.Equal((role, seat, inning, (short)60), (GameData.Data._role, GameData.Data._chairId, GameData.Data._inningId, GameData.Data._stage));
+        Assert.Equal(GameStatus.Playing, RoomManager.GameCurrentStatus);
+        Assert.True(s.UntilShows("CanvasGame/Background/ID [Text] \"" + inning + "\""), s.Show());
+        Assert.True(s.Shows($"CanvasGame/Player{seat + 1}/RoleCard"));
+        Assert.Equal(bots[2].User._nickname, Text(s, "CanvasGame/Player4/HeadBox/NameBox/Nickname"));
+        Assert.Equal(role == Role.Werewolf ? 1 : 0, Enumerable.Range(1, 4).Count(i => i != seat + 1 && s.Shows($"CanvasGame/Player{i}/RoleCard")));
+    }
+
+    [Fact]
+    public void NoEmptyChatNorChatInPlayAndNoEnterLinesWhenSwitchedOff()
+    {
+        using var s = new Session();
+        var bots = Table(s, 2);
+        LocalStorage.ShowEnterMessage = false;
+        try
+        {
+            var late = new Bot(s);
+            Join(late);
+            s.Frames(10);
+            Assert.False(s.Shows("进入房间"));
+        }
+        finally { LocalStorage.ShowEnterMessage = true; }
+        s.Do("call CanvasGame SendMessageButtonCB");
+        DealUntil(s, bots.Append(new Bot(s)).ToArray());
+        s.Do("type CanvasGame/Send_Text 在吗");
+        s.Do("call CanvasGame SendMessageButtonCB");
+        s.Frames(20);
+        Assert.Empty(bots[0].Got.OfType<ChatMessage>());
+        Assert.False(s.Shows("在吗\""));
+    }
+
+    [Fact]
+    public void HeadsOpenTheInfoDialogAndNoSeatChangesInPlay()
+    {
+        using var s = new Session();
+        var bots = Table(s, 3);
+        bots[2].Send(new StandMessage());
+        Assert.True(s.Until(() => !s.Shows("Player4/HeadBox/NameBox")));
+        bots[2].Send(new SitMessage(bots[2].User._id, RoomManager.TableID, 3));
+        DealUntil(s, bots);
+        s.Do("click CanvasGame/Player2");
+        Assert.True(s.UntilShows("UserInfoDialog(Clone)/ID [Text] \"ID:" + bots[0].User._id + "\""), s.Show());
+        Assert.True(s.Shows("Player2/HeadBox/NameBox"));
     }
 }

@@ -22,6 +22,9 @@ public class HallDialogsTests
     static GameObject Item(Session s, string list, string name) =>
         s.Find(list).GetComponentsInChildren<Text>().First(t => t.text == name).transform.parent.gameObject;
 
+    // The loading box a request opens (it shows itself only after a delay).
+    static bool Loading(Session s) => s.Find("CanvasDialog").transform.Cast<Transform>().Any(t => t.name == "Loading(Clone)");
+
     static string Sprite(Session s, string path) => s.Find(path).GetComponent<Image>().sprite?.texture.name;
 
     [Fact]
@@ -59,6 +62,9 @@ public class HallDialogsTests
         s.Do("call " + Info + " HandleAttention");
         Assert.True(s.UntilShows(Info + "/OtherFansCount [Text] \"0\""), s.Show());
         Assert.False(s.Shows("AttentionItemTemplate(Clone)"));
+        s.Do("call " + Info + " HandleFollow");
+        Assert.True(Loading(s));
+        Assert.True(s.Until(() => !Loading(s)));
 
         s.Do("call " + Info + " Close");
         Assert.True(s.Until(() => !s.Shows(Info)));
@@ -128,11 +134,12 @@ public class HallDialogsTests
         Assert.True(s.Until(() => Sprite(s, Info + "/Skin") == "skin152"), s.Show());
 
         s.Do("call " + Info + " HandleShowTitleDialog");
-        Assert.True(s.UntilShows(D + "TitleDialogPrefab(Clone)/Content/ListTemplate(Clone)/202"));
-        s.Do("click " + D + "TitleDialogPrefab(Clone)/Content/ListTemplate(Clone)/202");
-        Assert.DoesNotContain("更换中", s.Show());
+        Assert.True(s.UntilShows(D + "TitleDialogPrefab(Clone)/Content/ListTemplate(Clone)/102"));
+        s.Do("click " + D + "TitleDialogPrefab(Clone)/Content/ListTemplate(Clone)/102");
+        Assert.False(Loading(s));
         s.Do("click " + D + "TitleDialogPrefab(Clone)/Content/ListTemplate(Clone)/101");
-        Assert.True(s.Until(() => Sprite(s, Info + "/Achievement") == "t101"), s.Show());
+        Assert.True(s.UntilShows(Info + "/Achievement"), s.Show());
+        Assert.Equal("t101", Sprite(s, Info + "/Achievement"));
         Assert.Equal(101, DataRuntime.UserData._titleIndex);
     }
 
@@ -170,9 +177,8 @@ public class HallDialogsTests
         Assert.True(s.UntilShows(items + "/PropItemTemplate(Clone)/PriceText [Text] \"128元\""), s.Show());
         Item(s, items, "1280钻石").SendMessage("HandleBuy");
         Assert.True(s.UntilShows(D + "MessageDialog(Clone)/Content [Text] \"购买1280钻石失败，未支付\""), s.Show());
-        s.Wait(1);
         Assert.Equal(20, DataRuntime.UserData._diamond);
-        Assert.DoesNotContain("支付中", s.Show());
+        Assert.True(s.Until(() => !Loading(s)));
     }
 
     [Fact]
@@ -204,9 +210,9 @@ public class HallDialogsTests
         Assert.Contains(dialog + "/DayItem2/GiftName [Text] \"1经验卡\"", s.Show());
         Assert.Contains(dialog + "/DayItem0/Today", s.Show());
         Assert.DoesNotContain(dialog + "/DayItem1/Today", s.Show());
+        Assert.False(Loading(s));
         s.Do("call " + dialog + " HandleCheckIn 2");
-        s.Frames(3);
-        Assert.DoesNotContain("签到中", s.Show());
+        Assert.False(Loading(s));
         s.Do("call " + dialog + " HandleCheckIn 1");
         Assert.True(s.UntilShows(D + "MessageDialog(Clone)/Content [Text] \"签到成功\""), s.Show());
         Assert.True(s.UntilShows("CanvasHall/GoldNum [Text] \"2,100\""), s.Show());
@@ -215,8 +221,7 @@ public class HallDialogsTests
         s.Do("call CanvasHall HandleShowCheckInDialog");
         Assert.True(s.UntilShows(dialog + "/DayItem0/HasCheck"), s.Show());
         s.Do("call " + dialog + " HandleCheckIn 1");
-        s.Frames(3);
-        Assert.DoesNotContain("签到中", s.Show());
+        Assert.False(Loading(s));
     }
 
     [Fact]
@@ -256,7 +261,8 @@ public class HallDialogsTests
         foreach (bool on in new[] { false, true })
         {
             s.Do("call CanvasHall HandleShowSettingDialog");
-            Assert.True(s.UntilShows(dialog + "/Music [Toggle] " + (on ? "off" : "on")), s.Show());
+            s.Frames(1);
+            Assert.Contains(dialog + "/Music [Toggle] " + (on ? "off" : "on"), s.Show());
             foreach (string toggle in new[] { "Music", "Audio", "Enter", "Sit", "Speak" })
                 s.Do("click " + dialog + "/" + toggle);
             s.Do("call " + dialog + " HandleConfirm");

@@ -715,7 +715,9 @@ public class GameServer
             _data = new WerewolfClientData
             {
                 _roomId = g._roomId, _tableId = g._tableId, _users = g._users, _role = t.roles[chair], _chairId = (short)chair,
-                _currentChairId = g._currentChairId, _status = g._status, _stage = g._stage, _inningId = g._inningId
+                _currentChairId = g._currentChairId, _stage = g._stage, _inningId = g._inningId,
+                // only a werewolf sees the werewolves
+                _status = g._status.Select(x => new Status(x.Value) { BeWerewolf = x.BeWerewolf && t.roles[chair] == Role.Werewolf }).ToList()
             }
         });
         ToTable(t, new JoinGameMessage { _userId = u.Id, _tableId = t.Id, _chairId = (short)chair });

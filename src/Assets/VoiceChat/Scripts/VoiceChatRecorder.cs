@@ -98,7 +98,7 @@ namespace VoiceChat
                 VolumnChange(snipFragment);
 
                 Thread encodeThread = new Thread(Encode);
-                encodeThread.Start(snipFragment);
+                encodeThread.Start(snipFragment.Clone());
             }
             else
             {
