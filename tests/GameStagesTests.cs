@@ -188,28 +188,24 @@ public class GameStagesTests
         bots[0].Wait<GameActionMessage>(m => m._action == (byte)GameAction.EndSpeak && m._from == 0);
         To(s, St.Speak_D2, from: 1);
         Ok(s, s.UntilShows("ButtonEnter2/Text [Text] \"自爆\"") && !s.Shows("结束发言"));
+        Choose(s, "EnterButton2CB"); // the werewolf blows itself up
+        Ok(s, Chat(s, "狼人自爆,1号玩家认狼"));
 
-        To(s, St.Vote_D2);
+        To(s, (St)360); // the next day's vote
         Ok(s, s.Until(() => Button(s, 4)) && !Button(s, 3));
         Choose(s, "Player2");
-        Act(bots[1], GameAction.Vote, 160, 2, 0);
+        Act(bots[1], GameAction.Vote, 360, 2, 0);
         bots[1].Wait<GameActionMessage>(m => m._action == (byte)GameAction.Vote && m._from == 0);
-        To(s, St.PKSpeak_D2, from: 0);
+        To(s, (St)368, from: 0);
         Ok(s, Chat(s, "1号,2号票数相同"));
-        To(s, St.PKVote_D2); // one in the PK doesn't vote in it
+        To(s, (St)372); // one in the PK doesn't vote in it
         Ok(s, s.UntilShows("\"弃票\"") && !Button(s, 2));
-        Act(bots[2], GameAction.Vote, 172, 3, 1);
-        To(s, St.VoteResult_D2);
-        Ok(s, Chat(s, "4号玩家把票投给了2号玩家") && s.Shows("Content/Text(Clone) [Text] \"2号(1票) :  4号\""));
-        Push(s, GameAction.VoteResult, 180, to0: 1, to1: 1);
-        Ok(s, Chat(s, "2号玩家是个白痴，没有被放逐") && s.Shows("CanvasGame/Player2/RoleCard ["));
-
-        To(s, (St)356, from: 1); // the next day: the werewolf blows itself up
-        Ok(s, s.UntilShows("\"自爆\""));
-        Choose(s, "EnterButton2CB");
-        Ok(s, Chat(s, "狼人自爆,1号玩家认狼"));
-        Deal(s, 0, Role.Hunter);
+        Act(bots[2], GameAction.Vote, 372, 3, 1);
         To(s, (St)380);
+        Ok(s, Chat(s, "4号玩家把票投给了2号玩家") && s.Shows("Content/Text(Clone) [Text] \"2号(1票) :  4号\""));
+        Push(s, GameAction.VoteResult, 380, to0: 1, to1: 1);
+        Ok(s, Chat(s, "2号玩家是个白痴，没有被放逐") && s.Shows("CanvasGame/Player2/RoleCard ["));
+        Deal(s, 0, Role.Hunter);
         Push(s, GameAction.Dead, 380, 0, 1);
         Ok(s, Chat(s, "你可以开枪带走一位玩家") && Chat(s, "请其他玩家等待技能发动"));
         Ok(s, s.Shows("\"不开枪\"") && Button(s, 4) && !Button(s, 1));

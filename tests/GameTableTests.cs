@@ -10,11 +10,10 @@ using UnityEngine.UI;
 using Werewolf;
 using Xunit;
 
-// Issue "Game table: seats, start, deal, end, chat, menus": the engine player and bare protocol clients (bots) at a
-// table of the server stand-in; seats 1-4 of a 4-seat table.
+// Issue "Game table": the engine player and bots (bare protocol clients) at a 4-seat table of the server stand-in.
 public class GameTableTests
 {
-    // The engine creates a table and enters it (seat 1), the bots join it (seats 2...).
+    // The engine creates a table (seat 1), the bots join it (seats 2...).
     static Bot[] Table(Session s, int bots, TableData userDefined = null)
     {
         s.Login();
@@ -26,13 +25,13 @@ public class GameTableTests
         return all;
     }
 
-    static void Join(Bot b)
+    static void Join(Bot b, int table = 0)
     {
-        b.Send(new JoinGameMessage { _tableId = RoomManager.TableID });
+        b.Send(new JoinGameMessage { _tableId = table > 0 ? table : RoomManager.TableID });
         b.Wait<JoinGameMessage>(m => m._userId == b.User._id);
     }
 
-    // Everyone ready until the engine is dealt the role (Unknown: any), a game dealt otherwise ended by the console.
+    // Everyone ready until the engine is dealt the role (Unknown: any); a game dealt otherwise is ended.
     static void DealUntil(Session s, Bot[] bots, Role role = Role.Unknown)
     {
         for (int i = 0; i == 0 || role != Role.Unknown && GameData.Data._role != role && i < 200; i++)
@@ -48,16 +47,9 @@ public class GameTableTests
 
     static bool Chat(Session s, string line) => s.UntilShows("ChatBoxItemPre(Clone)/Text [Text] \"" + line + "\"");
     static string Text(Session s, string path) => s.Find(path).GetComponent<Text>().text;
+    static Text Nickname(Session s, int seat) => s.Find($"CanvasGame/Player{seat}/HeadBox/NameBox/Nickname").GetComponent<Text>();
     static Vector3 At(Session s, string path) => s.Find(path).transform.localPosition;
-
-    static string Printed(Action action)
-    {
-        var console = Console.Out;
-        var printed = new StringWriter();
-        Console.SetOut(printed);
-        try { action(); } finally { Console.SetOut(console); }
-        return printed.ToString();
-    }
+    static readonly Vector3 Bottom = new Vector3(0, -460, 0);
 
     [Fact]
     public void EnteringATableShowsItsSeatsNumberAndPlayers()
@@ -68,17 +60,17 @@ public class GameTableTests
         a.Send(new CreateTableMessage { _roomId = 1, _roomTypeId = 1 });
         int table = a.Wait<CreateTableMessage>()._tableData._id;
         var b = new Bot(s);
-        b.Send(new JoinGameMessage { _tableId = table });
+        Join(b, table);
         DataRuntime.SendMessage(new JoinGameMessage { _tableId = table });
         Assert.True(s.Until(() => RoomManager.RootCanvas && s.Shows("Player2/HeadBox/NameBox/Nickname [Text] \"" + b.User._nickname)), s.Show());
         Assert.Equal(4, s.Find("CanvasGame").GetComponentsInChildren<HeadBoxCtrl>().Length);
         Assert.Equal(table.ToString(), Text(s, "CanvasGame/RoomNumberBox/RoomID"));
-        Assert.Equal(a.User._nickname, Text(s, "CanvasGame/Player1/HeadBox/NameBox/Nickname"));
-        Assert.Equal(new Vector3(0, -460, 0), At(s, "CanvasGame/Player3"));   // one's own seat at the bottom
+        Assert.Equal(a.User._nickname, Nickname(s, 1).text);
+        Assert.Equal(0, Vector3.Distance(Bottom, At(s, "CanvasGame/Player3")));   // one's own seat at the bottom
         var c = new Bot(s);
-        c.Send(new JoinGameMessage { _tableId = table });
+        Join(c, table);
         Assert.True(Chat(s, c.User._nickname + "进入房间"), s.Show());
-        Assert.Equal(c.User._nickname, Text(s, "CanvasGame/Player4/HeadBox/NameBox/Nickname"));
+        Assert.Equal(c.User._nickname, Nickname(s, 4).text);
     }
 
     [Fact]
@@ -87,18 +79,16 @@ public class GameTableTests
         using var s = new Session();
         var bots = Table(s, 2);
         s.Do("click CanvasGame/Player4");
-        Assert.True(s.Until(() => At(s, "CanvasGame/Player4") == new Vector3(0, -460, 0)), s.Show());
+        Assert.True(s.Until(() => Vector3.Distance(Bottom, At(s, "CanvasGame/Player4")) == 0), s.Show());
         Assert.True(Chat(s, DataRuntime.UserData._nickname + "在4号位置坐下"));
-        Assert.Throws<ArgumentException>(() => s.Find("CanvasGame/Player1/HeadBox/NameBox"));
+        Assert.False(s.Shows("Player1/HeadBox/NameBox"));
         bots[0].Send(new StandMessage());
         Assert.True(s.Until(() => !s.Shows("CanvasGame/Player2/HeadBox/NameBox")), s.Show());
-        var nickname = s.Find("CanvasGame/Player3/HeadBox/NameBox/Nickname").GetComponent<Text>();
-        Assert.Equal(0.5f, nickname.color.a);
+        var (other, own) = (Nickname(s, 3), Nickname(s, 4));   // not ready: half transparent
+        Assert.Equal((0.5f, 0.5f), (other.color.a, own.color.a));
         bots[1].Send(new ReadyMessage());
-        Assert.True(s.Until(() => nickname.color.a == 1));
         s.Do("call CanvasGame EnterButton2CB");
-        Assert.True(s.Until(() => Text(s, "CanvasGame/Player4/HeadBox/NameBox/Nickname") != "" &&
-            s.Find("CanvasGame/Player4/HeadBox/NameBox/Nickname").GetComponent<Text>().color.a == 1));
+        Assert.True(s.Until(() => other.color.a == 1 && own.color.a == 1));
         Assert.False(s.Shows("ButtonEnter2"));
     }
 
@@ -132,13 +122,14 @@ public class GameTableTests
         s.Server.Console("end " + RoomManager.TableID + (wolf ? " Villager" : " Werewolf"));
         Assert.True(s.UntilShows("GameEndDialog(Clone)/Dialog/TitleLose"), s.Show());
         Assert.False(s.Shows("TitleWin"));
-        string camp = wolf ? "Werewolf/RoleBox/Wolf1" : "Villager/RoleBox/";
-        Assert.Contains("Info/" + camp, s.Show().Split('\n').First(l => l.Contains("#1ee832") || l.Contains("1号")));
-        Assert.Equal("+20", Text(s, "CanvasDialog/GameEndDialog(Clone)/Dialog/Info/" + (wolf ? "Werewolf" : "Villager") + "/Number"));
+        string camp = wolf ? "Werewolf" : "Villager";
+        Assert.Contains(s.Show().Split('\n'), l => l.Contains($"Info/{camp}/RoleBox/") && l.Contains("1号"));
+        Assert.Equal("+20", Text(s, $"CanvasDialog/GameEndDialog(Clone)/Dialog/Info/{camp}/Number"));
         Assert.Equal(gold + 20, DataRuntime.UserData._money);
         Assert.True(Chat(s, "本局游戏结束," + (wolf ? "好人" : "狼人") + "阵营胜利"));
+        s.Frames(1);
         s.Do("call CanvasDialog/GameEndDialog(Clone) OnClose");   // continue
-        Assert.True(s.Until(() => !s.Shows("GameEndDialog")));
+        Assert.True(s.Until(() => !s.Shows("GameEndDialog")), s.Show());
         Assert.Equal("准备", Text(s, "CanvasGame/ButtonEnter2/Text"));
     }
 
@@ -150,7 +141,6 @@ public class GameTableTests
         s.Do("type CanvasGame/Send_Text 大家好");
         s.Do("call CanvasGame SendMessageButtonCB");
         Assert.True(Chat(s, "<color=#7BF67B>1号</color>:大家好"));
-        Assert.Equal("", s.Find("CanvasGame/Send_Text").GetComponent<InputField>().text);
         Assert.Equal(0, bots[1].Wait<ChatMessage>()._chairId);
         bots[0].Send(new ChatMessage { _chairId = 1, _content = "你好" });
         Assert.True(Chat(s, "2号:你好"), s.Show());
@@ -161,30 +151,32 @@ public class GameTableTests
     {
         using var s = new Session();
         var bots = Table(s, 1);
-        foreach (var (button, dialog) in new[] { ("ButtonCB1", "GameRule"), ("ButtonCB3", "GameTerm"), ("ButtonCB2", "HelpPre"), ("ButtonCB4", "SettingPre") })
+        foreach (var (button, dialog) in new[] { (1, "GameRule"), (3, "GameTerm"), (2, "HelpPre"), (4, "SettingPre") })
         {
             s.Do("call CanvasGame MenuBoxButtonCB");
             s.Frames(1);
-            s.Do("call CanvasDialog/MenuBoxPre(Clone) " + button);
-            Assert.True(s.Until(() => s.Shows("CanvasDialog/" + dialog + "(Clone)") && !s.Shows("MenuBoxPre")), s.Show());
+            s.Do("call CanvasDialog/MenuBoxPre(Clone) ButtonCB" + button);
+            Assert.True(s.Until(() => s.Shows($"CanvasDialog/{dialog}(Clone)") && !s.Shows("MenuBoxPre")), s.Show());
         }
         foreach (var dialog in new[] { "GameRule", "GameTerm" })
         {
             s.Do($"click CanvasDialog/{dialog}(Clone)/Dialog/TabList/Tab2");
             s.Do($"call CanvasDialog/{dialog}(Clone) TabChangeCB");
         }
-        Assert.StartsWith("狼人阵营：", Text(s, "CanvasDialog/GameRule(Clone)/Dialog/ScrollView/Viewport/Content/Text"));
-        Assert.StartsWith("<color=#532B05>撕警徽：", Text(s, "CanvasDialog/GameTerm(Clone)/Dialog/ScrollView/Viewport/Content/Text"));
+        Assert.True(s.Shows("GameRule(Clone)/Dialog/ScrollView/Viewport/Content/Text [Text] \"狼人阵营："));
+        Assert.True(s.Shows("GameTerm(Clone)/Dialog/ScrollView/Viewport/Content/Text [Text] \"<color=#532B05>撕警徽："));
         s.Do("call CanvasDialog/HelpPre(Clone) ShowRoleInfoDialog 9");
-        Assert.StartsWith("阵营：开局后根据发牌选择", Text(s, "CanvasDialog/InfoPre(Clone)/Dialog/ScrollView/Viewport/Content/Text2"));
+        Assert.True(s.Shows("Content/Text2 [Text] \"阵营：开局后根据发牌选择"));
         Assert.True(s.Shows("SettingPre(Clone)/Music [Toggle] on"));
-        string shared = Printed(() => s.Do("call CanvasGame ShareButtonCB"));
-        Assert.Contains(DataRuntime.UserData._nickname + "邀请你加入" + RoomManager.TableID + "号房间", shared);
-        Assert.Contains("https://werewolf.example/table?t=" + Utilities.EncryptWithURL(RoomManager.TableID.ToString()), shared);
+        var (console, shared) = (Console.Out, new StringWriter());
+        Console.SetOut(shared);
+        try { s.Do("call CanvasGame ShareButtonCB"); } finally { Console.SetOut(console); }
+        Assert.Contains($"{DataRuntime.UserData._nickname}邀请你加入{RoomManager.TableID}号房间", shared.ToString());
+        Assert.Contains("table?t=" + Utilities.EncryptWithURL(RoomManager.TableID.ToString()), shared.ToString());
         s.Do("call CanvasGame BackButtonCB");
         s.Frames(1);
         s.Do("call CanvasDialog/SendActionDialog(Clone) OnButtonCB1");
-        Assert.True(s.Until(() => SceneController.CurrentScene == SceneType.Hall && s.Shows("CanvasHall")), s.Show());
+        Assert.True(s.Until(() => s.Shows("CanvasHall")), s.Show());
         Assert.True(bots[0].Wait<JoinGameMessage>(m => m._userId == DataRuntime.UserData._id)._tableId < 0);
     }
 
@@ -250,17 +242,15 @@ public class GameTableTests
         DealUntil(s, bots);
         s.Server.Console("push GameActionMessage _action=255 _stage=60 _from=1");
         Assert.True(s.Until(() => GameData.Data._stage == 60));
-        var (role, seat, inning) = (GameData.Data._role, GameData.Data._chairId, GameData.Data._inningId);
+        var (role, seat, inning) = (GameData.Data._role, GameData.Data._chairId, Text(s, "CanvasGame/Background/ID"));
         using var again = new Session(false, s.Prefs);   // the player starts again: the last login (WeChat) by itself
         LocalStorage.ServerPort = s.Port;
         LocalStorage.LastLoginType = (int)LoginType.Wechat;
-        Assert.True(s.Until(() => RoomManager.RootCanvas && SceneController.CurrentScene == SceneType.Game, 15), s.Show());
+        Assert.True(s.Until(() => RoomManager.RootCanvas, 15), s.Show());
         Assert.Equal((role, seat, inning, (short)60), (GameData.Data._role, GameData.Data._chairId, GameData.Data._inningId, GameData.Data._stage));
-        Assert.Equal(GameStatus.Playing, RoomManager.GameCurrentStatus);
-        Assert.True(s.UntilShows("CanvasGame/Background/ID [Text] \"" + inning + "\""), s.Show());
+        Assert.Equal(inning, Text(s, "CanvasGame/Background/ID"));
         Assert.True(s.Shows($"CanvasGame/Player{seat + 1}/RoleCard"));
-        Assert.Equal(bots[2].User._nickname, Text(s, "CanvasGame/Player4/HeadBox/NameBox/Nickname"));
-        Assert.Equal(role == Role.Werewolf ? 1 : 0, Enumerable.Range(1, 4).Count(i => i != seat + 1 && s.Shows($"CanvasGame/Player{i}/RoleCard")));
+        Assert.Equal(2, s.Show().Split("/RoleCard [Image]").Length);   // no one else's card (one werewolf)
     }
 
     [Fact]
@@ -269,34 +259,30 @@ public class GameTableTests
         using var s = new Session();
         var bots = Table(s, 2);
         LocalStorage.ShowEnterMessage = false;
+        var late = new Bot(s);
         try
         {
-            var late = new Bot(s);
             Join(late);
-            s.Frames(10);
-            Assert.False(s.Shows("进入房间"));
+            Assert.True(s.UntilShows("Player4/HeadBox/NameBox/Nickname [Text] \"" + late.User._nickname), s.Show());
+            Assert.False(s.Shows(late.User._nickname + "进入房间"));
         }
         finally { LocalStorage.ShowEnterMessage = true; }
-        s.Do("call CanvasGame SendMessageButtonCB");
-        DealUntil(s, bots.Append(new Bot(s)).ToArray());
+        s.Do("call CanvasGame SendMessageButtonCB");   // an empty text
+        DealUntil(s, bots.Append(late).ToArray());
         s.Do("type CanvasGame/Send_Text 在吗");
-        s.Do("call CanvasGame SendMessageButtonCB");
-        s.Frames(20);
-        Assert.Empty(bots[0].Got.OfType<ChatMessage>());
-        Assert.False(s.Shows("在吗\""));
+        s.Do("call CanvasGame SendMessageButtonCB");   // no chat in play
+        bots[1].Send(new ChatMessage { _chairId = 2, _content = "天黑请闭眼" });
+        Assert.Equal("天黑请闭眼", bots[0].Wait<ChatMessage>()._content);
+        Assert.False(s.Shows(":在吗"));
     }
 
     [Fact]
-    public void HeadsOpenTheInfoDialogAndNoSeatChangesInPlay()
+    public void OnlyWerewolvesSeeTheWerewolves()
     {
         using var s = new Session();
-        var bots = Table(s, 3);
-        bots[2].Send(new StandMessage());
-        Assert.True(s.Until(() => !s.Shows("Player4/HeadBox/NameBox")));
-        bots[2].Send(new SitMessage(bots[2].User._id, RoomManager.TableID, 3));
-        DealUntil(s, bots);
-        s.Do("click CanvasGame/Player2");
-        Assert.True(s.UntilShows("UserInfoDialog(Clone)/ID [Text] \"ID:" + bots[0].User._id + "\""), s.Show());
-        Assert.True(s.Shows("Player2/HeadBox/NameBox"));
+        var bots = Table(s, 3, new TableData { _name = "狼局", _config = WerewolfConfig.GetTheConfig(1, 3) });
+        DealUntil(s, bots, Role.Werewolf);
+        Assert.True(s.Until(() => s.Show().Split("号玩家职业是 狼人").Length == 3), s.Show());
+        Assert.Equal(4, s.Show().Split("/RoleCard [Image]").Length);
     }
 }

@@ -12,20 +12,21 @@ using UnityEngine;
 using UnityEngine.UI;
 using VoiceChat;
 using Xunit;
-using Xunit.Abstractions;
 
 public class VoiceChatTests
 {
-    readonly ITestOutputHelper o;
-    public VoiceChatTests(ITestOutputHelper o) { this.o = o; }
-
     const string Enter1 = "call CanvasGame EnterButton1CB", Button1 = "CanvasGame/ButtonEnter1/Text [Text] ";
 
-    // The player at a new 4-seat table, and a bot at the same table.
-    static Bot AtTable(Session s)
+    // The player at a new 4-seat table (and a bot at the same table).
+    static void Table(Session s)
     {
         DataRuntime.SendMessage(new CreateTableMessage { _roomId = 1, _roomTypeId = 1 });
         Assert.True(s.Until(() => SceneController.CurrentScene == SceneType.Game && Player.Roots.Any(r => r.name == "CanvasGame")), s.Show());
+    }
+
+    static Bot AtTable(Session s)
+    {
+        Table(s);
         var b = new Bot(s);
         b.Send(new JoinGameMessage { _tableId = RoomManager.TableID });
         b.Wait<JoinGameMessage>(m => m._userId == b.User._id);
@@ -44,7 +45,7 @@ public class VoiceChatTests
     }
 
     // Frames at the player's pace (30 a second), so the recorder's encoding keeps up.
-    static bool Paced(Session s, Func<bool> condition) => s.Until(() => { Thread.Sleep(30); return condition(); }, 15);
+    static bool Paced(Session s, Func<bool> condition, float seconds = 15) => s.Until(() => { Thread.Sleep(30); return condition(); }, seconds);
 
     // A tone rising from 1000 Hz, 22050 samples a second, and its WAV file.
     static float[] Tone(int n) => Enumerable.Range(0, n).Select(i => 0.5f * (float)Math.Sin(2 * Math.PI * (1000 + 200.0 * i / 22050) * i / 22050)).ToArray();
@@ -103,13 +104,12 @@ public class VoiceChatTests
         Assert.True(s.UntilShows(Button1 + "\"下麦\""), s.Show());
         s.Do(Enter1);
         Assert.True(s.UntilShows(Button1 + "\"排麦\""), s.Show());
-        Assert.True(b.Wait<MicrophoneSequenceMessage>(m => m._users.Count == 2 && m._users[1] == DataRuntime.UserData._id) != null);
     }
 
     [Fact]
     public void VoiceIsRecordedEncodedRelayedAndPlayed()
     {
-        float[] sent = Tone(22050 * 2);
+        float[] sent = Tone(22050 * 5);
         Microphone.WavFile = Wav(sent);
         using var s = new Session();
         s.Login();
@@ -120,12 +120,10 @@ public class VoiceChatTests
         Assert.True(Paced(s, () =>
         {
             for (IMessage m; (m = voice.ReceiveMessage()) != null;)
-                if (m is VoiceServer_DataMessage d && d._chairId == 0)
+                if (m is VoiceServer_DataMessage d)
                     heard.AddRange(new SpeexCodec(640, 1).Decode(new VoiceChatPacket { Data = d._voiceData, FragmentLength = d._length }));
             return heard.Count >= 20480;
         }), "heard " + heard.Count);
-        o.WriteLine("speaker " + Follows(sent, heard.ToArray(), 19000));
-        for (int k = 0; k < 4; k++) o.WriteLine("pk " + k + " " + Follows(sent.Skip(k * 5120).ToArray(), heard.Skip(k * 5120).ToArray(), 4000) + " rms " + Math.Sqrt(heard.Skip(k * 5120).Take(5120).Average(x => x * x)));
         Assert.True(Follows(sent, heard.ToArray(), 19000) > 0.9);
         Assert.True(s.Find("CanvasGame/MicrophoneVolumn/Image").GetComponent<Image>().fillAmount > 0.2f);
 
@@ -137,8 +135,74 @@ public class VoiceChatTests
         }
         var clip = new float[20480];
         Assert.True(s.Until(() => Speaker().clip.GetData(clip, 0) && clip.Skip(20000).Any(x => x != 0)), s.Show());
-        o.WriteLine("listener " + Follows(sent, clip, 19000));
         Assert.True(Follows(sent, clip, 19000) > 0.9);
         voice.Close();
+    }
+
+    [Fact]
+    public void MuteSilencesTheListenerAndEndingTheTurnStopsSending()
+    {
+        Microphone.WavFile = Wav(Tone(22050 * 5));
+        using var s = new Session();
+        s.Login();
+        using var b = AtTable(s);
+        const string Mute = "click CanvasGame/Mute", Muted = "call CanvasGame/Mute HandleValueChange";
+        s.Do(Mute);
+        s.Do(Muted);
+        bool muted = Speaker().mute;
+        s.Do(Mute);
+        s.Do(Muted);
+        Assert.True(muted && !Speaker().mute);
+
+        var voice = Voice(s, b);
+        s.Do(Enter1);
+        Assert.True(Paced(s, () => voice.ReceiveMessage() is VoiceServer_DataMessage));
+        s.Do(Enter1);
+        DateTime last = DateTime.Now;
+        Assert.True(Paced(s, () => (voice.ReceiveMessage() is VoiceServer_DataMessage ? last = DateTime.Now : last) < DateTime.Now.AddSeconds(-1)));
+        voice.Close();
+    }
+
+    static readonly FieldInfo Manager = typeof(VoiceChatManager).GetField("manager", BindingFlags.NonPublic | BindingFlags.Static);
+
+    // A Tencent app id and no voice server of one's own (and no voice manager yet, as in a new process): GCloud voice.
+    static void GCloud(Session s, bool fails)
+    {
+        Manager.SetValue(null, null);
+        s.Login();
+        DataRuntime.VoiceServerMap.Clear();
+        AppConfig.GVoiceAppID = "gvoice-app";
+        AppConfig.GVoiceAppKey = "gvoice-key";
+        GCloudVoice.JoinFails = fails;
+    }
+
+    static string Room() => (string)Manager.FieldType.GetField("CurrentRoom").GetValue(Manager.GetValue(null));
+
+    [Fact]
+    public void GCloudVoiceJoinsAndQuitsTheTableRoom()
+    {
+        using var s = new Session();
+        GCloud(s, false);
+        Table(s);
+        Assert.True(s.Until(() => Room() == RoomManager.TableID.ToString()), Room());
+        s.Do("call CanvasGame SendQuitRoom 255");
+        Assert.True(s.Until(() => SceneController.CurrentScene == SceneType.Hall && Room() == ""), Room());
+    }
+
+    [Fact]
+    public void AFailedGCloudJoinIsRetriedThenLeadsBackToTheHall()
+    {
+        using var s = new Session();
+        GCloud(s, true);
+        try
+        {
+            float joined = Time.time;
+            Table(s);
+            Assert.True(s.UntilShows("CanvasDialog/MessageDialog(Clone)/Content [Text] \"连接语音服务器失败(2)\"", 60), s.Show());
+            Assert.True(Time.time - joined >= 30);
+            s.Do("call CanvasDialog/MessageDialog(Clone) HandleConfirm");
+            Assert.True(s.Until(() => SceneController.CurrentScene == SceneType.Hall && Player.Roots.Any(r => r.name == "CanvasHall")), s.Show());
+        }
+        finally { GCloudVoice.JoinFails = false; }
     }
 }

@@ -86,7 +86,7 @@ namespace Game.Client.Mono.Game
             Debug.LogFormat("发送玩家动作: action = {0}; _to0 = {1}; _to1 = {2}", action, to0, to1);
             DataRuntime.SendMessage(new GameActionMessage
             {
-                _stage = (byte)GameData.Data._stage,
+                _stage = GameData.Data._stage,
                 _action = (byte)action,
                 _from = (byte)SeatID,
                 _to0 = to0,

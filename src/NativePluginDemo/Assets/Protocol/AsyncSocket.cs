@@ -72,7 +72,11 @@ public class AsyncSocket
             {
                 return;
             }
-            socket.Receive(_readBuffer.GetBuffer(), HEAD_LENGTH, length, SocketFlags.None);
+            if (socket.Receive(_readBuffer.GetBuffer(), HEAD_LENGTH, length, SocketFlags.None) == 0)
+            {
+                Status = NetStatus.ConnectError;
+                return;
+            }
             _readBuffer.Seek(0);
             IMessage msg = MessageFactory.ParseMessage(_readBuffer);
             if (msg != null)
