@@ -2,23 +2,20 @@
 // Points the client at the server, loads Welcome, runs 30 frames a second and takes commands from standard input.
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Diagnostics;
-using System.Linq;
 using System.Reflection;
 using System.Threading;
 using UnityEngine;
-using UnityEngine.EventSystems;
-using UnityEngine.UI;
 
-var options = new System.Collections.Generic.Dictionary<string, string>();
+var options = new Dictionary<string, string>();
 for (int i = 0; i + 1 < args.Length; i += 2) options[args[i]] = args[i + 1];
 if (options.TryGetValue("--prefs", out string prefs)) PlayerPrefs.FilePath = prefs;
 if (options.TryGetValue("--mic", out string mic)) Microphone.WavFile = mic;
-if (options.TryGetValue("--server", out string server))
-{
-    PlayerPrefs.SetString("ServerIP", server.Split(':')[0]);
-    PlayerPrefs.SetInt("ServerPort", int.Parse(server.Split(':')[1]));
-}
+// Never AppConfig's fixed address: the server stand-in on this machine unless another is named.
+string server = options.GetValueOrDefault("--server", "127.0.0.1:6060");
+PlayerPrefs.SetString("ServerIP", server.Split(':')[0]);
+PlayerPrefs.SetInt("ServerPort", int.Parse(server.Split(':')[1]));
 if (options.TryGetValue("--uri", out string uri)) DataRuntime.OpenUri = uri; // the link the app was opened with, as the platform hands it
 
 var lines = new BlockingCollection<string>();
