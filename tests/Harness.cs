@@ -18,10 +18,12 @@ public sealed class Session : IDisposable
     public readonly GameServer Server;
     public readonly int Port;
     public readonly string Prefs;
+    readonly bool ownPrefs;
 
     public Session(bool server = true, string prefs = null)
     {
         Port = FreePort();
+        ownPrefs = prefs == null;
         Prefs = prefs ?? Path.GetTempFileName();
         PlayerPrefs.FilePath = Prefs;
         Player.Reset();
@@ -109,6 +111,7 @@ public sealed class Session : IDisposable
         Server?.Stop();
         DataRuntime._socket?.Close();
         Player.Reset();
+        if (ownPrefs) File.Delete(Prefs);
     }
 }
 

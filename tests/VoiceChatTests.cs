@@ -52,7 +52,7 @@ public class VoiceChatTests
 
     static string Wav(float[] sound)
     {
-        string path = Path.GetTempFileName();
+        string path = Path.Combine(Path.GetTempPath(), "werewolf-test-mic.wav");
         using var w = new BinaryWriter(File.Create(path));
         w.Write("RIFF".ToCharArray()); w.Write(36 + sound.Length * 2); w.Write("WAVEfmt ".ToCharArray());
         w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(22050); w.Write(44100); w.Write((short)2); w.Write((short)16);
