@@ -52,6 +52,7 @@ public sealed class Session : IDisposable
         DataRuntime.ContinuePlayMessageCache = null;
         DataRuntime.InviteInfo = null;
         CanvasWelcome.isLoginEver = false;
+        Microphone.WavFile = null;
         LocalStorage.LastLoginType = -1;
         typeof(SceneController).GetProperty("CurrentScene").SetValue(null, SceneType.Welcome);
     }

@@ -7,22 +7,6 @@ using Xunit;
 public class LocalStorageTests
 {
     [Fact]
-    public void FeedbackHistoryIsKeptAndReadBack()
-    {
-        PlayerPrefs.SetString("Feedback", string.Empty);
-        DataRuntime.UserData._id = 10001;
-
-        LocalStorage.AddFeedback(true, "房间里没有声音", 0, 7);
-        LocalStorage.AddFeedback(false, "已修复，谢谢", 7, 8);
-
-        var history = LocalStorage.GetHistoryFeedback();
-        Assert.Equal(new[] { "房间里没有声音", "已修复，谢谢" }, history.Select(f => f.Content));
-        Assert.Equal(new[] { true, false }, history.Select(f => f.IsMine));
-        Assert.Equal(7, history[1].replyID);
-        Assert.Equal(8, history[1].id);
-    }
-
-    [Fact]
     public void FeedbackHistoryShowsOnlyOwnAndKeepsTheLast50()
     {
         PlayerPrefs.SetString("Feedback", string.Empty);

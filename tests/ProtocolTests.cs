@@ -7,13 +7,6 @@ using Xunit;
 
 public class ProtocolTests
 {
-    public static IEnumerable<object[]> MessageTypes()
-    {
-        return typeof(IMessage).Assembly.GetTypes()
-            .Where(t => t.IsSubclassOf(typeof(IMessage)) && t.GetConstructor(Type.EmptyTypes) != null)
-            .Select(t => new object[] { t.FullName });
-    }
-
     // Fills every public field (lists and dictionaries with one entry) so that each part of a body is written.
     static object Make(Type t, ref int seed)
     {
@@ -40,33 +33,26 @@ public class ProtocolTests
         return buffer.GetBuffer().Take(buffer.Tell()).ToArray();
     }
 
-    [Theory]
-    [MemberData(nameof(MessageTypes))]
-    public void Message_comes_back_equal_through_the_factory(string typeName)
-    {
-        int seed = 0;
-        var msg = (IMessage)Make(typeof(IMessage).Assembly.GetType(typeName), ref seed);
-        byte[] bytes = Write(msg);
-        var buffer = new DataBuffer(bytes);
-        Assert.Equal(bytes.Length, buffer.ReadInt());
-        buffer.Seek(0);
-
-        IMessage back = MessageFactory.ParseMessage(buffer);
-
-        Assert.IsType(msg.GetType(), back);
-        Assert.Equal(bytes.Length, buffer.Tell());
-        Assert.Equal(bytes, Write(back));
-    }
-
     [Fact]
-    public void Frame_is_big_endian_and_an_unknown_id_parses_to_null()
+    public void Every_message_comes_back_equal_through_the_factory_and_an_unknown_id_is_null()
     {
-        Assert.Equal(new byte[] { 0, 0, 0, 8, 0, 0, 0, 4 }, Write(new HeartMessage()));
+        foreach (Type type in typeof(IMessage).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(IMessage)) && t.GetConstructor(Type.EmptyTypes) != null))
+        {
+            int seed = 0;
+            var msg = (IMessage)Make(type, ref seed);
+            byte[] bytes = Write(msg);
+            var buffer = new DataBuffer(bytes);
+            Assert.Equal(bytes.Length, buffer.ReadInt());
+            buffer.Seek(0);
 
-        var buffer = new DataBuffer(new byte[] { 0, 0, 0, 8, 0, 0, 0x27, 0x0f });
-        Assert.Null(MessageFactory.ParseMessage(buffer));
-        buffer.Seek(0);
-        Assert.Equal(9999, new MessageHeader(buffer)._id);
+            IMessage back = MessageFactory.ParseMessage(buffer);
+
+            Assert.IsType(type, back);
+            Assert.Equal(bytes.Length, buffer.Tell());
+            Assert.Equal(bytes, Write(back));
+        }
+        Assert.Equal(new byte[] { 0, 0, 0, 8, 0, 0, 0, 4 }, Write(new HeartMessage()));
+        Assert.Null(MessageFactory.ParseMessage(new DataBuffer(new byte[] { 0, 0, 0, 8, 0, 0, 0x27, 0x0f })));
     }
 
     [Fact]

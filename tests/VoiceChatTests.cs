@@ -110,8 +110,8 @@ public class VoiceChatTests
     public void VoiceIsRecordedEncodedRelayedAndPlayed()
     {
         float[] sent = Tone(22050 * 5);
-        Microphone.WavFile = Wav(sent);
         using var s = new Session();
+        Microphone.WavFile = Wav(sent);
         s.Login();
         using var b = AtTable(s);
         var voice = Voice(s, b);
@@ -142,8 +142,8 @@ public class VoiceChatTests
     [Fact]
     public void MuteSilencesTheListenerAndEndingTheTurnStopsSending()
     {
-        Microphone.WavFile = Wav(Tone(22050 * 5));
         using var s = new Session();
+        Microphone.WavFile = Wav(Tone(22050 * 5));
         s.Login();
         using var b = AtTable(s);
         const string Mute = "click CanvasGame/Mute", Muted = "call CanvasGame/Mute HandleValueChange";

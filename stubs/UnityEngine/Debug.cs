@@ -5,15 +5,12 @@ namespace UnityEngine
 {
     public static class Debug
     {
-        // Stand-in only: silences Log (not warnings, errors or exceptions), for tests.
-        public static bool Quiet;
-
         static void Print(string level, object message)
         {
             lock (Console.Out) Console.Out.WriteLine(level + (message ?? "Null"));
         }
 
-        public static void Log(object message) { if (!Quiet) Print("[Log] ", message); }
+        public static void Log(object message) => Print("[Log] ", message);
         public static void Log(object message, Object context) => Log(message);
         public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
         public static void LogWarning(object message) => Print("[Warning] ", message);

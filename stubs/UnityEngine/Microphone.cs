@@ -33,7 +33,6 @@ namespace UnityEngine
 
         public static void End(string deviceName) { Fill(); recording = false; }
 
-        public static bool IsRecording(string deviceName) => recording;
 
         public static int GetPosition(string deviceName)
         {
