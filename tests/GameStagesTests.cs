@@ -15,12 +15,7 @@ public class GameStagesTests
     {
         var s = new Session();
         s.Login();
-        DataRuntime.SendMessage(new CreateTableMessage { _roomId = 3, _tableData = new TableData
-            { _name = "t", _config = WerewolfConfig.GetTheConfig(1, 1, Role.Witch, Role.Seer), _secondsSpeak = speak } });
-        Ok(s, s.Until(() => Player.Roots.Any(r => r.name == "CanvasGame")));
-        bots = new[] { new Bot(s), new Bot(s), new Bot(s) };
-        foreach (var b in bots) b.Send(new JoinGameMessage { _tableId = RoomManager.TableID });
-        bots = bots.OrderBy(b => b.Wait<JoinGameMessage>(m => m._userId == b.User._id)._chairId).ToArray();
+        bots = s.AtTable(3, new TableData { _name = "t", _config = WerewolfConfig.GetTheConfig(1, 1, Role.Witch, Role.Seer), _secondsSpeak = speak });
         s.Do("call CanvasGame EnterButton2CB");
         foreach (var b in bots) b.Send(new ReadyMessage());
         Ok(s, s.Until(() => GameData.Data._role != Role.Unknown));

@@ -13,24 +13,6 @@ using Xunit;
 // Issue "Game table": the engine player and bots (bare protocol clients) at a 4-seat table of the server stand-in.
 public class GameTableTests
 {
-    // The engine creates a table (seat 1), the bots join it (seats 2...).
-    static Bot[] Table(Session s, int bots, TableData userDefined = null)
-    {
-        s.Login();
-        DataRuntime.SendMessage(userDefined == null ? new CreateTableMessage { _roomId = 1, _roomTypeId = 1 }
-            : new CreateTableMessage { _roomId = 3, _tableData = userDefined });
-        Assert.True(s.Until(() => RoomManager.RootCanvas), s.Show());
-        var all = Enumerable.Range(0, bots).Select(i => new Bot(s)).ToArray();
-        foreach (var b in all) Join(b);
-        return all;
-    }
-
-    static void Join(Bot b, int table = 0)
-    {
-        b.Send(new JoinGameMessage { _tableId = table > 0 ? table : RoomManager.TableID });
-        b.Wait<JoinGameMessage>(m => m._userId == b.User._id);
-    }
-
     // Everyone ready until the engine is dealt the role (Unknown: any); a game dealt otherwise is ended.
     static void DealUntil(Session s, Bot[] bots, Role role = Role.Unknown)
     {
@@ -60,7 +42,7 @@ public class GameTableTests
         a.Send(new CreateTableMessage { _roomId = 1, _roomTypeId = 1 });
         int table = a.Wait<CreateTableMessage>()._tableData._id;
         var b = new Bot(s);
-        Join(b, table);
+        b.Join(table);
         DataRuntime.SendMessage(new JoinGameMessage { _tableId = table });
         Assert.True(s.Until(() => RoomManager.RootCanvas && s.Shows("Player2/HeadBox/NameBox/Nickname [Text] \"" + b.User._nickname)), s.Show());
         Assert.Equal(4, s.Find("CanvasGame").GetComponentsInChildren<HeadBoxCtrl>().Length);
@@ -68,7 +50,7 @@ public class GameTableTests
         Assert.Equal(a.User._nickname, Nickname(s, 1).text);
         Assert.Equal(0, Vector3.Distance(Bottom, At(s, "CanvasGame/Player3")));   // one's own seat at the bottom
         var c = new Bot(s);
-        Join(c, table);
+        c.Join(table);
         Assert.True(Chat(s, c.User._nickname + "进入房间"), s.Show());
         Assert.Equal(c.User._nickname, Nickname(s, 4).text);
     }
@@ -77,7 +59,8 @@ public class GameTableTests
     public void SitStandAndReadyShowOnTheHeads()
     {
         using var s = new Session();
-        var bots = Table(s, 2);
+        s.Login();
+        var bots = s.AtTable(2);
         s.Do("click CanvasGame/Player4");
         Assert.True(s.Until(() => Vector3.Distance(Bottom, At(s, "CanvasGame/Player4")) == 0), s.Show());
         Assert.True(Chat(s, DataRuntime.UserData._nickname + "在4号位置坐下"));
@@ -96,7 +79,8 @@ public class GameTableTests
     public void StartDealAndTheThiefsChoice()
     {
         using var s = new Session();
-        var bots = Table(s, 3, new TableData { _name = "盗贼局", _config = WerewolfConfig.GetTheConfig(1, 1, Role.Thief, Role.Seer) });
+        s.Login();
+        var bots = s.AtTable(3, new TableData { _name = "盗贼局", _config = WerewolfConfig.GetTheConfig(1, 1, Role.Thief, Role.Seer) });
         Assert.Equal("盗贼局", Text(s, "CanvasGame/RoomNumberBox/RoomID"));
         DealUntil(s, bots, Role.Thief);
         Assert.True(s.UntilShows("CanvasGame/Background/ID [Text] \"" + RoomManager.TableID + "-"), s.Show());
@@ -115,7 +99,8 @@ public class GameTableTests
     public void GameEndShowsCampsAndGoldThenContinues()
     {
         using var s = new Session();
-        var bots = Table(s, 3);
+        s.Login();
+        var bots = s.AtTable(3);
         DealUntil(s, bots);
         bool wolf = GameData.Data._role == Role.Werewolf;
         int gold = DataRuntime.UserData._money;
@@ -137,7 +122,8 @@ public class GameTableTests
     public void ChatGoesToEveryPlayerWithItsSeat()
     {
         using var s = new Session();
-        var bots = Table(s, 2);
+        s.Login();
+        var bots = s.AtTable(2);
         s.Do("type CanvasGame/Send_Text 大家好");
         s.Do("call CanvasGame SendMessageButtonCB");
         Assert.True(Chat(s, "<color=#7BF67B>1号</color>:大家好"));
@@ -150,7 +136,8 @@ public class GameTableTests
     public void MenusRulesTermsHelpSettingsShareAndLeave()
     {
         using var s = new Session();
-        var bots = Table(s, 1);
+        s.Login();
+        var bots = s.AtTable(1);
         foreach (var (button, dialog) in new[] { (1, "GameRule"), (3, "GameTerm"), (2, "HelpPre"), (4, "SettingPre") })
         {
             s.Do("call CanvasGame MenuBoxButtonCB");
@@ -184,7 +171,8 @@ public class GameTableTests
     public void PropsAndBadgesFlyFromHeadToHead()
     {
         using var s = new Session();
-        var bots = Table(s, 3);
+        s.Login();
+        var bots = s.AtTable(3);
         int gold = DataRuntime.UserData._money;
         s.Do("click CanvasGame/Player2");
         Assert.True(s.UntilShows("UserInfoDialog(Clone)/GiftList/GiftItemTemplate(Clone)"), s.Show());
@@ -218,7 +206,8 @@ public class GameTableTests
     public void MuteAndTitleCompleted()
     {
         using var s = new Session();
-        Table(s, 0);
+        s.Login();
+        s.AtTable();
         s.Do("click CanvasGame/Mute");
         s.Do("call CanvasGame/Mute HandleValueChange");
         Assert.True(s.Find("MusicManager").GetComponent<AudioSource>().mute);
@@ -238,7 +227,8 @@ public class GameTableTests
         using var s = new Session();
         s.Until(() => DataRuntime.CanLogin);
         s.Do("call CanvasWelcome HandleWeChatLogin");
-        var bots = Table(s, 3);
+        s.Login();
+        var bots = s.AtTable(3);
         DealUntil(s, bots);
         s.Server.Console("push GameActionMessage _action=255 _stage=60 _from=1");
         Assert.True(s.Until(() => GameData.Data._stage == 60));
@@ -257,12 +247,13 @@ public class GameTableTests
     public void NoEmptyChatNorChatInPlayAndNoEnterLinesWhenSwitchedOff()
     {
         using var s = new Session();
-        var bots = Table(s, 2);
+        s.Login();
+        var bots = s.AtTable(2);
         LocalStorage.ShowEnterMessage = false;
         var late = new Bot(s);
         try
         {
-            Join(late);
+            late.Join(RoomManager.TableID);
             Assert.True(s.UntilShows("Player4/HeadBox/NameBox/Nickname [Text] \"" + late.User._nickname), s.Show());
             Assert.False(s.Shows(late.User._nickname + "进入房间"));
         }
@@ -280,7 +271,8 @@ public class GameTableTests
     public void OnlyWerewolvesSeeTheWerewolves()
     {
         using var s = new Session();
-        var bots = Table(s, 3, new TableData { _name = "狼局", _config = WerewolfConfig.GetTheConfig(1, 3) });
+        s.Login();
+        var bots = s.AtTable(3, new TableData { _name = "狼局", _config = WerewolfConfig.GetTheConfig(1, 3) });
         DealUntil(s, bots, Role.Werewolf);
         Assert.True(s.Until(() => s.Show().Split("号玩家职业是 狼人").Length == 3), s.Show());
         Assert.Equal(4, s.Show().Split("/RoleCard [Image]").Length);

@@ -33,8 +33,6 @@ public class HallDialogsTests
         s.Find(list).GetComponentsInChildren<Text>().First(t => t.text == name).transform.parent.gameObject;
 
     // The loading box a request opens (it shows itself only after a delay).
-    static bool Loading(Session s) => s.Find("CanvasDialog").transform.Cast<Transform>().Any(t => t.name == "Loading(Clone)");
-
     static string Sprite(Session s, string path) => s.Find(path).GetComponent<Image>().sprite?.texture.name;
 
     [Fact]
@@ -73,8 +71,8 @@ public class HallDialogsTests
         See(s, Info + "/OtherFansCount [Text] \"0\"");
         Assert.False(s.Shows("AttentionItemTemplate(Clone)"));
         s.Do("call " + Info + " HandleFollow");
-        Assert.True(Loading(s));
-        Assert.True(s.Until(() => !Loading(s)));
+        Assert.True(s.Loading());
+        Assert.True(s.Until(() => !s.Loading()));
 
         s.Do("call " + Info + " Close");
         Gone(s, Info);
@@ -144,7 +142,7 @@ public class HallDialogsTests
         s.Do("call " + Info + " HandleShowTitleDialog");
         See(s, D + "TitleDialogPrefab(Clone)/Content/ListTemplate(Clone)/102");
         s.Do("click " + D + "TitleDialogPrefab(Clone)/Content/ListTemplate(Clone)/102");
-        Assert.False(Loading(s));
+        Assert.False(s.Loading());
         s.Do("click " + D + "TitleDialogPrefab(Clone)/Content/ListTemplate(Clone)/101");
         See(s, Info + "/Achievement");
         Assert.Equal("t101", Sprite(s, Info + "/Achievement"));
@@ -186,7 +184,7 @@ public class HallDialogsTests
         Item(s, items, "1280钻石").SendMessage("HandleBuy");
         See(s, D + "MessageDialog(Clone)/Content [Text] \"购买1280钻石失败，未支付\"");
         Assert.Equal(20, DataRuntime.UserData._diamond);
-        Assert.True(s.Until(() => !Loading(s)));
+        Assert.True(s.Until(() => !s.Loading()));
     }
 
     [Fact]
@@ -217,9 +215,9 @@ public class HallDialogsTests
         Assert.Contains(dialog + "/DayItem2/GiftName [Text] \"1经验卡\"", s.Show());
         Assert.Contains(dialog + "/DayItem0/Today", s.Show());
         Assert.DoesNotContain(dialog + "/DayItem1/Today", s.Show());
-        Assert.False(Loading(s));
+        Assert.False(s.Loading());
         s.Do("call " + dialog + " HandleCheckIn 2");
-        Assert.False(Loading(s));
+        Assert.False(s.Loading());
         s.Do("call " + dialog + " HandleCheckIn 1");
         See(s, D + "MessageDialog(Clone)/Content [Text] \"签到成功\"");
         See(s, "CanvasHall/GoldNum [Text] \"2,100\"");
@@ -228,7 +226,7 @@ public class HallDialogsTests
         s.Do("call CanvasHall HandleShowCheckInDialog");
         See(s, dialog + "/DayItem0/HasCheck");
         s.Do("call " + dialog + " HandleCheckIn 1");
-        Assert.False(Loading(s));
+        Assert.False(s.Loading());
     }
 
     [Fact]

@@ -30,8 +30,6 @@ public class HallTests
     static bool InGame(Session s, string room = null) =>
         s.Until(() => SceneController.CurrentScene == SceneType.Game && s.Shows("CanvasGame/RoomNumberBox/RoomID [Text] \"" + (room ?? RoomManager.TableID.ToString()) + "\""), 15);
 
-    static bool Loading(Session s) => s.Find("CanvasDialog").GetComponentsInChildren<LoadingManager>(true).Length > 0;
-
     static void Vip(Session s) => s.Server.Console("push MyPropUpdate @" + DataRuntime.UserData._id + " propId=-5 realCount=86400");
 
     [Fact]
@@ -217,8 +215,8 @@ public class HallTests
         Login(s);
         Assert.True(s.UntilShows("/PeopelNum [Text] \"4/4\""), s.Show());
         s.Do("click " + Room1 + "/TableItemPrefab(Clone)");
-        Assert.True(Loading(s));
-        Assert.True(s.Until(() => !Loading(s)), s.Show());
+        Assert.True(s.Loading());
+        Assert.True(s.Until(() => !s.Loading()), s.Show());
         s.Frames(10);
         Assert.Equal(SceneType.Hall, SceneController.CurrentScene);
         bots.ForEach(b => b.Dispose());
@@ -230,8 +228,8 @@ public class HallTests
         using var s = new Session();
         DataRuntime.OpenUri = "https://werewolf.example/table?t=" + Utilities.EncryptWithURL("999");
         Login(s);
-        Assert.True(s.Until(() => Loading(s)), s.Show());
-        Assert.True(s.Until(() => !Loading(s)), s.Show());
+        Assert.True(s.Until(() => s.Loading()), s.Show());
+        Assert.True(s.Until(() => !s.Loading()), s.Show());
         s.Frames(10);
         Assert.Equal(SceneType.Hall, SceneController.CurrentScene);
     }

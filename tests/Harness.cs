@@ -5,6 +5,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using Game.Client;
+using Game.Client.Mono.Game;
 using Game.Client.Mono.Public;
 using Game.Client.Mono.Welcome;
 using UnityEngine;
@@ -95,6 +96,8 @@ public sealed class Session : IDisposable
     public bool Shows(string text) => Show().Contains(text);
     public bool UntilShows(string text, float seconds = 10) => Until(() => Shows(text), seconds);
     public GameObject Find(string path) => Commands.Path(path);
+    // The loading box made (shown or not yet), until it goes.
+    public bool Loading() => Find("CanvasDialog").GetComponentsInChildren<LoadingManager>(true).Length > 0;
 
     // Visitor login from the Welcome scene, until the hall shows.
     public void Login()
@@ -103,6 +106,18 @@ public sealed class Session : IDisposable
         Do("call CanvasWelcome HandleVisitLogin");
         if (!Until(() => SceneController.CurrentScene == SceneType.Hall && Player.Roots.Any(r => r.name == "CanvasHall"), 15))
             throw new TimeoutException("no hall:\n" + Show());
+    }
+
+    // A new table (the preset 4-seat type, or the user-defined data) with the player at seat 1, then the bots
+    // joining it one after another (seats 2...).
+    public Bot[] AtTable(int bots = 0, TableData userDefined = null)
+    {
+        DataRuntime.SendMessage(userDefined == null ? new CreateTableMessage { _roomId = 1, _roomTypeId = 1 }
+            : new CreateTableMessage { _roomId = 3, _tableData = userDefined });
+        if (!Until(() => RoomManager.RootCanvas)) throw new TimeoutException("no table:\n" + Show());
+        var all = Enumerable.Range(0, bots).Select(i => new Bot(this)).ToArray();
+        foreach (var b in all) b.Join(RoomManager.TableID);
+        return all;
     }
 
     public void Dispose()
@@ -136,6 +151,12 @@ public sealed class Bot : IDisposable
     }
 
     public void Send(IMessage m) => socket.Send(m);
+
+    public void Join(int table)
+    {
+        Send(new JoinGameMessage { _tableId = table });
+        Wait<JoinGameMessage>(m => m._userId == User._id);
+    }
 
     // The first message of that type (and condition) received, running the player's frames meanwhile.
     public T Wait<T>(Func<T, bool> condition = null) where T : IMessage

@@ -17,22 +17,6 @@ public class VoiceChatTests
 {
     const string Enter1 = "call CanvasGame EnterButton1CB", Button1 = "CanvasGame/ButtonEnter1/Text [Text] ";
 
-    // The player at a new 4-seat table (and a bot at the same table).
-    static void Table(Session s)
-    {
-        DataRuntime.SendMessage(new CreateTableMessage { _roomId = 1, _roomTypeId = 1 });
-        Assert.True(s.Until(() => SceneController.CurrentScene == SceneType.Game && Player.Roots.Any(r => r.name == "CanvasGame")), s.Show());
-    }
-
-    static Bot AtTable(Session s)
-    {
-        Table(s);
-        var b = new Bot(s);
-        b.Send(new JoinGameMessage { _tableId = RoomManager.TableID });
-        b.Wait<JoinGameMessage>(m => m._userId == b.User._id);
-        return b;
-    }
-
     // The bot's voice connection, entered at the table.
     static AsyncSocket Voice(Session s, Bot b)
     {
@@ -81,7 +65,7 @@ public class VoiceChatTests
     {
         using var s = new Session();
         s.Login();
-        using var b = AtTable(s);
+        using var b = s.AtTable(1)[0];
         s.Do(Enter1);
         Assert.True(s.UntilShows(Button1 + "\"结束发言\""), s.Show());
         Assert.True(s.Until(() => s.Shows("CanvasGame/MicrophoneVolumn [")), s.Show());
@@ -113,7 +97,7 @@ public class VoiceChatTests
         using var s = new Session();
         Microphone.WavFile = Wav(sent);
         s.Login();
-        using var b = AtTable(s);
+        using var b = s.AtTable(1)[0];
         var voice = Voice(s, b);
         s.Do(Enter1);
         var heard = new List<float>();
@@ -145,7 +129,7 @@ public class VoiceChatTests
         using var s = new Session();
         Microphone.WavFile = Wav(Tone(22050 * 5));
         s.Login();
-        using var b = AtTable(s);
+        using var b = s.AtTable(1)[0];
         const string Mute = "click CanvasGame/Mute", Muted = "call CanvasGame/Mute HandleValueChange";
         s.Do(Mute);
         s.Do(Muted);
@@ -183,7 +167,7 @@ public class VoiceChatTests
     {
         using var s = new Session();
         GCloud(s, false);
-        Table(s);
+        s.AtTable();
         Assert.True(s.Until(() => Room() == RoomManager.TableID.ToString()), Room());
         s.Do("call CanvasGame SendQuitRoom 255");
         Assert.True(s.Until(() => SceneController.CurrentScene == SceneType.Hall && Room() == ""), Room());
@@ -197,7 +181,7 @@ public class VoiceChatTests
         try
         {
             float joined = Time.time;
-            Table(s);
+            s.AtTable();
             Assert.True(s.UntilShows("CanvasDialog/MessageDialog(Clone)/Content [Text] \"连接语音服务器失败(2)\"", 60), s.Show());
             Assert.True(Time.time - joined >= 30);
             s.Do("call CanvasDialog/MessageDialog(Clone) HandleConfirm");

@@ -232,10 +232,7 @@ public class GameServer
             case StandMessage _:
                 if (t != null && !t.playing && t.ChairOf(u) >= 0)
                 {
-                    int chair = t.ChairOf(u);
-                    t.seats[chair] = 0;
-                    t.ready[chair] = false;
-                    ToTable(t, new StandMessage { _userId = u.Id, _tableId = t.Id, _chairId = (short)chair });
+                    Stand(u, t, t.ChairOf(u));
                     SitCounts(t);
                 }
                 break;
@@ -525,7 +522,6 @@ public class GameServer
             return;
         }
         if (u.table != null) Leave(u, -1);
-        tables[t.Id] = t;
         Send(u, new TablesMessage { _roomId = -1, _tables = { t.data } });
         foreach (User o in t.members)
         {
@@ -592,15 +588,17 @@ public class GameServer
             if (old >= 0) Send(u, new SitMessage(u.Id, t.Id, (short)old));
             return;
         }
-        if (old >= 0)
-        {
-            t.seats[old] = 0;
-            t.ready[old] = false;
-            ToTable(t, new StandMessage { _userId = u.Id, _tableId = t.Id, _chairId = (short)old });
-        }
+        if (old >= 0) Stand(u, t, old);
         t.seats[to] = u.Id;
         ToTable(t, new SitMessage(u.Id, t.Id, to));
         SitCounts(t);
+    }
+
+    void Stand(User u, Table t, int chair)
+    {
+        t.seats[chair] = 0;
+        t.ready[chair] = false;
+        ToTable(t, new StandMessage { _userId = u.Id, _tableId = t.Id, _chairId = (short)chair });
     }
 
     void Ready(User u, Table t)

@@ -185,8 +185,9 @@ namespace UnityEngine
         static Transform Listed(Transform owner, string field)
         {
             foreach (Transform t in listed)
-                for (Transform p = t; t && t.name == field && p; p = p.parent)
-                    if (p.parent == owner) return t;
+                if (t && t.name == field)
+                    for (Transform p = t; p; p = p.parent)
+                        if (p.parent == owner) return t;
             return null;
         }
 
