@@ -66,17 +66,11 @@ namespace Game.Client
         }
 
         /// <summary>
-        /// 退出房间（和房间里的退出按钮一样），服务器回复后CanvasGame返回大厅
+        /// 退出房间（房间里的退出按钮），服务器回复后CanvasGame返回大厅
         /// </summary>
         public static void QuitGame()
         {
-            DataRuntime.SendMessage(new JoinGameMessage()
-            {
-                _chairId = RoomManager.SeatID,
-                _userId = DataRuntime.UserData._id,
-                _tableId = RoomManager.GameCurrentStatus < GameStatus.Playing ? -1 : -2
-            });
-            MessageBoxManager.ShowLoading("请稍等");
+            RoomManager.RootCanvas.SendMessage("SendQuitRoom", (byte)0);
         }
 
         /// <summary>
