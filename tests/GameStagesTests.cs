@@ -133,27 +133,33 @@ public class GameStagesTests
         using var s = Game(Role.Villager, out var bots);
         To(s, St.PoliceJoin);
         Ok(s, s.UntilShows("ButtonEnter2/Text [Text] \"不上警\""));
+        Act(bots[0], GameAction.Police_Join, 110, 1);
+        Act(bots[1], GameAction.Police_Join, 110, 2); // each join first to its sender only: the others still choose
+        s.Frames(5);
+        Ok(s, s.Shows("ButtonEnter2/Text [Text] \"不上警\"") && !s.Shows("SheriffCard"));
         Choose(s, "EnterButton2CB");
         Assert.DoesNotContain("CanvasGame/ButtonEnter", s.Show());
-        Act(bots[0], GameAction.Police_Join, 110, 1);
-        Act(bots[1], GameAction.Police_Join, 110, 2);
-        Ok(s, Chat(s, "3号玩家上警") && s.Shows("CanvasGame/Player2/SheriffCard ["));
         To(s, St.PoliceSpeak, from: 1);
+        Ok(s, Chat(s, "2号玩家上警") && Chat(s, "3号玩家上警") && s.Shows("CanvasGame/Player2/SheriffCard [") && s.Shows("CanvasGame/Player3/SheriffCard ["));
+        bots[0].Wait<GameActionMessage>(m => m._action == (byte)GameAction.Police_Join && m._from == 2);
         Ok(s, Chat(s, "2号玩家请发言") && s.UntilShows("CanvasGame/Player2/Speaking ["));
         Assert.DoesNotContain("CanvasGame/ButtonEnter", s.Show());
 
         To(s, St.PoliceVote);
         Ok(s, s.Until(() => Button(s, 2) && Button(s, 3)) && !Button(s, 4));
-        Choose(s, "Player2");
-        bots[2].Wait<GameActionMessage>(m => m._action == (byte)GameAction.Police_Vote && m._from == 0 && m._to0 == 1);
         Act(bots[2], GameAction.Police_Vote, 120, 3, 2);
+        s.Frames(5);
+        Ok(s, Button(s, 2) && Button(s, 3)); // the other's vote leaves one's own choice
+        Choose(s, "Player2");
         To(s, St.PoliceVoteCount);
+        bots[2].Wait<GameActionMessage>(m => m._action == (byte)GameAction.Police_Vote && m._from == 0 && m._to0 == 1);
         To(s, St.PolicePKSpeak, from: 1);
         Ok(s, Chat(s, "2号,3号票数相同") && Chat(s, "现在进入平票PK环节"));
-        Ok(s, s.Shows("1号玩家把票投给了2号玩家"));
+        Ok(s, s.Shows("1号玩家把票投给了2号玩家") && s.Shows("4号玩家把票投给了3号玩家"));
         To(s, St.PolicePKVote); // the two in the PK
         Ok(s, s.Until(() => Button(s, 2) && Button(s, 3)) && !Button(s, 4));
         Choose(s, "EnterButton1CB"); // "弃票"
+        To(s, St.PolicePKVoteCount);
         bots[2].Wait<GameActionMessage>(m => m._action == (byte)GameAction.Police_Vote && m._stage == 132 && m._to0 == 255);
         Push(s, GameAction.Police_Result, 136, to0: 1);
         Ok(s, Chat(s, "2号玩家当选警长") && Chat(s, "1号玩家弃票"));
@@ -227,6 +233,13 @@ public class GameStagesTests
         Ok(s, s.UntilShows("ClockNumber [Text] \"2\"") && s.Shows("结束发言"));
         bots[0].Wait<GameActionMessage>(m => m._action == (byte)GameAction.Timeout && m._from == 0);
         Ok(s, s.Shows("ClockNumber [Text] \"0\"") && !s.Shows("结束发言"));
+        To(s, (St)356, from: 1); // another's speech on day 2: its end is not one's own Timeout
+        Ok(s, s.UntilShows("ClockNumber [Text] \"2\"") && s.UntilShows("ClockNumber [Text] \"0\""));
+        To(s, (St)360);
+        Ok(s, s.Until(() => Button(s, 2)));
+        Choose(s, "Player2");
+        bots[0].Wait<GameActionMessage>(m => m._action == (byte)GameAction.Vote && m._from == 0);
+        Assert.DoesNotContain(bots[0].Got, m => m is GameActionMessage a && a._action == (byte)GameAction.Timeout && a._stage == 356);
     }
 
     [Fact]
@@ -235,9 +248,14 @@ public class GameStagesTests
         using var s = Game(Role.Villager, out var bots);
         To(s, St.PoliceJoin);
         Ok(s, s.UntilShows("\"上警\""));
-        Choose(s, "EnterButton1CB");
+        Act(bots[1], GameAction.Police_Join, 110, 2);
+        s.Frames(5);
+        Ok(s, s.Shows("\"上警\""));
+        Choose(s, "EnterButton1CB"); // joins after another
         Ok(s, Chat(s, "成功报名上警"));
         To(s, St.PoliceSpeak, from: 0);
+        Ok(s, Chat(s, "3号玩家上警") && s.Shows("CanvasGame/Player3/SheriffCard ["));
+        bots[1].Wait<GameActionMessage>(m => m._action == (byte)GameAction.Police_Join && m._from == 0);
         Ok(s, s.UntilShows("ButtonEnter2/Text [Text] \"退警\""));
         Choose(s, "EnterButton1CB"); // "结束发言"
         bots[0].Wait<GameActionMessage>(m => m._action == (byte)GameAction.EndSpeak && m._from == 0);

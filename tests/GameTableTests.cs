@@ -27,7 +27,7 @@ public class GameTableTests
         Assert.True(role == Role.Unknown || GameData.Data._role == role);
     }
 
-    static bool Chat(Session s, string line) => s.UntilShows("ChatBoxItemPre(Clone)/Text [Text] \"" + line + "\"");
+    static bool Chat(Session s, string line) => s.Until(() => s.Show().Split('\n').Any(l => l.Contains("/ChatBoxItemPre(Clone)") && l.EndsWith("/Text [Text] \"" + line + "\"")));
     static string Text(Session s, string path) => s.Find(path).GetComponent<Text>().text;
     static Text Nickname(Session s, int seat) => s.Find($"CanvasGame/Player{seat}/HeadBox/NameBox/Nickname").GetComponent<Text>();
     static Vector3 At(Session s, string path) => s.Find(path).transform.localPosition;

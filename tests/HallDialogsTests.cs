@@ -43,11 +43,14 @@ public class HallDialogsTests
         using var b = new Bot(s);
         b.Send(new UserFavoriteMessage { _action = 1, _toUserId = me });
         b.Wait<UserFavoriteMessage>();
+        b.Send(new InteractionMessage { _to = me, _propId = 301, _count = 1 }); // a flower: charm for the one who gets it
+        b.Wait<InteractionMessage>();
         s.Server.Console("push MyPropUpdateMessage @" + me + " _propId=-5 _realCount=259200");
         s.Do("call CanvasHall HandleShowPersonalInfoDialog");
         See(s, Info + "/VIPDay [Text] \"3天\"");
+        See(s, Info + "/CharmCount [Text] \"魅力值：1\"");
         foreach (string line in new[] { "/ID [Text] \"ID:" + me, "/Wallet/Gold [Text] \"2,000\"", "/Wallet/Diamond [Text] \"20\"",
-            "/CharmCount [Text] \"魅力值：0\"", "/WinRatio [Text] \"总胜率：0.00%\"", "/GenderGroup/GenderMale [Toggle] on" })
+            "/WinRatio [Text] \"总胜率：0.00%\"", "/GenderGroup/GenderMale [Toggle] on" })
             Assert.Contains(Info + line, s.Show());
         Assert.Equal("head101", Sprite(s, Info + "/Head"));
         s.Do("click " + Info + "/GenderGroup/GenderFemale");
@@ -90,7 +93,7 @@ public class HallDialogsTests
         See(s, "是否花费<color=red>100金币</color>购买改名卡");
         s.Do(Confirm);
         const string dialog = D + "ChangeNameDialogPrefab(Clone)";
-        See(s, dialog);
+        See(s, dialog + "/CardNum [Text] \"X 1\""); // once the bought card has come
         s.Do("type " + dialog + "/NewName 一二三四五六七八");
         s.Do("call " + dialog + " HandleValueChange");
         Assert.Contains(dialog + "/NewName [InputField] \"一二三四五六七\"", s.Show());
@@ -129,7 +132,7 @@ public class HallDialogsTests
         Buy(s, 152);
         s.Do("call CanvasHall ShowChangeHeadDialog");
         See(s, "ChangeHeadDialogPregab(Clone)/HeadContent/ItemTemplate(Clone)");
-        s.Find(D + "ChangeHeadDialogPregab(Clone)/HeadContent").GetComponentsInChildren<HeadItem>().First(h => h.HeadIndex == 102).OnPointerClick(null);
+        s.Do("click " + D + "ChangeHeadDialogPregab(Clone)/HeadContent/ItemTemplate(Clone)#2"); // the second head: 102
         Assert.True(s.Until(() => Sprite(s, "CanvasHall/HeadImg") == "head102"));
 
         s.Do("call CanvasHall HandleShowPersonalInfoDialog");
@@ -180,7 +183,7 @@ public class HallDialogsTests
         using var s = Hall();
         s.Do("call CanvasHall HandleShowPurchaseDialog");
         const string items = D + "RMBShopDialogPrefab(Clone)/PropListContent";
-        See(s, items + "/PropItemTemplate(Clone)/PriceText [Text] \"128元\"");
+        See(s, items + "/PropItemTemplate(Clone)#2/PriceText [Text] \"128元\"");
         Item(s, items, "1280钻石").SendMessage("HandleBuy");
         See(s, D + "MessageDialog(Clone)/Content [Text] \"购买1280钻石失败，未支付\"");
         Assert.Equal(20, DataRuntime.UserData._diamond);

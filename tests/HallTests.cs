@@ -77,9 +77,19 @@ public class HallTests
     {
         using var s = new Session();
         Login(s);
+        const string types = "CanvasDialog/CreateTableDialogPrefab(Clone)/ItemList/ItemTemplate(Clone)";
+        DataRuntime.SendMessage(new GoodsBuyMessage { _goodsId = 202, _count = 3 }); // 5 diamonds left
+        s.Do("click CanvasHall/PageContent/Room2/Viewport/Content/BtnCreate");
+        s.Frames(2);
+        s.Do("click " + types + "#2"); // room 2's second type: 10 diamonds
+        s.Do("call CanvasDialog/MessageDialog(Clone) HandleConfirm");
+        Assert.True(s.UntilShows("\"您的钻石不足\""), s.Show());
+        Assert.True(s.Until(() => !s.Loading()) && SceneController.CurrentScene == SceneType.Hall);
+        s.Do("call CanvasDialog/CreateTableDialogPrefab(Clone) Close");
+        Assert.True(s.Until(() => !s.Shows("CreateTableDialogPrefab")));
         s.Do("click " + Room1 + "/BtnCreate");
         s.Frames(2);
-        s.Find("CanvasDialog").GetComponentsInChildren<TableCreateItem>().Single(i => i.TableType == 3).OnPointerClick(null);
+        s.Do("click " + types + "#3");
         Assert.True(s.UntilShows("确认花费<color='red'>100金币</color>创建房间"), s.Show());
         s.Do("call CanvasDialog/MessageDialog(Clone) HandleConfirm");
         Assert.True(InGame(s), s.Show());

@@ -21,7 +21,7 @@ public sealed class Session : IDisposable
     public readonly string Prefs;
     readonly bool ownPrefs;
 
-    public Session(bool server = true, string prefs = null)
+    public Session(bool server = true, string prefs = null, bool gcloud = false)
     {
         Port = FreePort();
         ownPrefs = prefs == null;
@@ -33,7 +33,7 @@ public sealed class Session : IDisposable
         LocalStorage.ServerPort = Port;
         if (server)
         {
-            Server = new GameServer(Port);
+            Server = new GameServer(Port, gcloud);
             Server.Start();
         }
         Player.Start("Welcome");

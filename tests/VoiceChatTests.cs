@@ -11,6 +11,7 @@ using gcloud_voice;
 using UnityEngine;
 using UnityEngine.UI;
 using VoiceChat;
+using Werewolf;
 using Xunit;
 
 public class VoiceChatTests
@@ -97,8 +98,9 @@ public class VoiceChatTests
         using var s = new Session();
         Microphone.WavFile = Wav(sent);
         s.Login();
-        using var b = s.AtTable(1)[0];
+        using var b = s.AtTable(1, new TableData { _name = "t", _config = WerewolfConfig.GetTheConfig(1, 1, Role.Witch), _secondsSpeak = 200 })[0];
         var voice = Voice(s, b);
+        float start = Time.time;
         s.Do(Enter1);
         var heard = new List<float>();
         Assert.True(Paced(s, () =>
@@ -120,6 +122,16 @@ public class VoiceChatTests
         var clip = new float[20480];
         Assert.True(s.Until(() => Speaker().clip.GetData(clip, 0) && clip.Skip(20000).Any(x => x != 0)), s.Show());
         Assert.True(Follows(sent, clip, 19000) > 0.9);
+
+        // past the microphone clip's 120 s (game time, at 2 ms a frame): the tone of the first 5 s isn't read again
+        var volume = s.Find("CanvasGame/MicrophoneVolumn/Image").GetComponent<Image>();
+        float loudest = 0;
+        Assert.True(s.Until(() =>
+        {
+            if (Time.time > start + 8) loudest = Math.Max(loudest, volume.fillAmount);
+            return Time.time >= start + 124;
+        }, 30));
+        Assert.Equal(0, loudest);
         voice.Close();
     }
 
@@ -149,15 +161,15 @@ public class VoiceChatTests
 
     static readonly FieldInfo Manager = typeof(VoiceChatManager).GetField("manager", BindingFlags.NonPublic | BindingFlags.Static);
 
-    // A Tencent app id and no voice server of one's own (and no voice manager yet, as in a new process): GCloud voice.
-    static void GCloud(Session s, bool fails)
+    // The server stand-in under --gcloud (a Tencent app id, no voice server of its own), and no voice manager yet,
+    // as in a new process: GCloud voice.
+    static Session GCloud(bool fails)
     {
+        var s = new Session(gcloud: true);
         Manager.SetValue(null, null);
         s.Login();
-        DataRuntime.VoiceServerMap.Clear();
-        AppConfig.GVoiceAppID = "gvoice-app";
-        AppConfig.GVoiceAppKey = "gvoice-key";
         GCloudVoice.JoinFails = fails;
+        return s;
     }
 
     static string Room() => (string)Manager.FieldType.GetField("CurrentRoom").GetValue(Manager.GetValue(null));
@@ -165,8 +177,7 @@ public class VoiceChatTests
     [Fact]
     public void GCloudVoiceJoinsAndQuitsTheTableRoom()
     {
-        using var s = new Session();
-        GCloud(s, false);
+        using var s = GCloud(false);
         s.AtTable();
         Assert.True(s.Until(() => Room() == RoomManager.TableID.ToString()), Room());
         s.Do("call CanvasGame SendQuitRoom 255");
@@ -176,8 +187,7 @@ public class VoiceChatTests
     [Fact]
     public void AFailedGCloudJoinIsRetriedThenLeadsBackToTheHall()
     {
-        using var s = new Session();
-        GCloud(s, true);
+        using var s = GCloud(true);
         try
         {
             float joined = Time.time;

@@ -1,5 +1,6 @@
 // The player's commands (DESIGN.md, "The start"): show, click, call, type; `wait` and `quit` belong to the frame loop.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Text;
@@ -16,7 +17,7 @@ public static class Commands
         {
             case "show":
                 var shown = new StringBuilder();
-                foreach (GameObject root in UnityEngine.Player.Roots) Show(root, root.name, shown);
+                foreach (var (name, root) in Steps(UnityEngine.Player.Roots)) Show(root, name, shown);
                 return shown.ToString();
             case "click":
                 foreach (IPointerClickHandler handler in Path(words[1]).GetComponents<IPointerClickHandler>())
@@ -37,22 +38,38 @@ public static class Commands
 
     static void Show(GameObject g, string path, StringBuilder shown)
     {
-        if (!g.activeSelf) return;
         string line = path + " [" + string.Join(" ", g.GetComponents<Component>().Where(c => !(c is Transform)).Select(c => c.GetType().Name)) + "]";
         if (g.GetComponents<Text>().FirstOrDefault() is Text text) line += " \"" + text.text.Replace("\n", "\\n") + "\"";
         if (g.GetComponents<InputField>().FirstOrDefault() is InputField input) line += " \"" + input.text + "\"";
         if (g.GetComponents<Toggle>().FirstOrDefault() is Toggle toggle) line += toggle.isOn ? " on" : " off";
         shown.AppendLine(line);
-        foreach (Transform child in g.transform) Show(child.gameObject, path + "/" + child.name, shown);
+        foreach (var (name, child) in Steps(Children(g))) Show(child, path + "/" + name, shown);
+    }
+
+    static IEnumerable<GameObject> Children(GameObject g) => g.transform.Cast<Transform>().Select(t => t.gameObject);
+
+    // The active ones of these objects with their step in a path: the name, and a later one of the same name with its place (NAME#2).
+    static IEnumerable<(string, GameObject)> Steps(IEnumerable<GameObject> objects)
+    {
+        var seen = new Dictionary<string, int>();
+        foreach (GameObject g in objects.Where(o => o.activeSelf))
+        {
+            int place = seen[g.name] = seen.GetValueOrDefault(g.name) + 1;
+            yield return (place > 1 ? g.name + "#" + place : g.name, g);
+        }
     }
 
     // An active object by its path from its root; never makes one.
     public static GameObject Path(string path)
     {
-        string[] names = path.Split('/');
-        GameObject g = UnityEngine.Player.Roots.FirstOrDefault(r => r.activeSelf && r.name == names[0]);
-        foreach (string name in names.Skip(1))
-            g = g?.transform.Cast<Transform>().Select(t => t.gameObject).FirstOrDefault(c => c.activeSelf && c.name == name);
+        GameObject g = null;
+        IEnumerable<GameObject> level = UnityEngine.Player.Roots;
+        foreach (string name in path.Split('/'))
+        {
+            g = Steps(level).FirstOrDefault(s => s.Item1 == name).Item2;
+            if (g == null) break;
+            level = Children(g);
+        }
         return g ?? throw new ArgumentException("no active object " + path);
     }
 

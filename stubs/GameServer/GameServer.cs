@@ -24,6 +24,7 @@ public class GameServer
     }
 
     readonly int port;
+    readonly bool gcloud; // Tencent's GCloud voice (world.json's app id and key) instead of its own voice server
     readonly object world = new object();
     readonly World w;
     readonly Dictionary<int, User> users = new Dictionary<int, User>();
@@ -35,10 +36,12 @@ public class GameServer
     Timer timer;
     int nextUser = 10001, nextTable = 1001, nextFeedback = 1;
 
-    public GameServer(int port)
+    public GameServer(int port, bool gcloud = false)
     {
         this.port = port;
+        this.gcloud = gcloud;
         w = World.Load(Path.Combine(AppContext.BaseDirectory, "world.json"));
+        if (!gcloud) w.config._tencentVoiceAppId = w.config._tencentVoiceAppKey = string.Empty;
     }
 
     public void Start()
@@ -357,7 +360,9 @@ public class GameServer
         Send(u, new MyTitlesMessage { _myTitles = u.titles });
         Send(u, new MyPropsListMessage { _props = u.bag });
         Send(u, new UserFavoriteListMessage { _users = u.favorites.ToList() });
-        Send(u, new VoiceServersMessage { _servers = { new VoiceServerData { _id = 1, _ip = "127.0.0.1", _port = port + 1 } } });
+        VoiceServersMessage voice = new VoiceServersMessage();
+        if (!gcloud) voice._servers.Add(new VoiceServerData { _id = 1, _ip = "127.0.0.1", _port = port + 1 });
+        Send(u, voice);
         Send(u, new NotifyMessage { MessageType = (byte)NotifyMessage.TYPE.SYSTEM_MSG, MessageString = w.notice });
         Send(u, u.invite);
         Table t = tables.Values.FirstOrDefault(x => x.playing && x.game._users.Contains(u.Id));
@@ -450,7 +455,7 @@ public class GameServer
         int count = Math.Max((short)1, m._count);
         if (g != null && !Pay(u, g._priceType != 1, g._price * count)) return;
         m._from = u.Id;
-        if (users.ContainsKey(m._to)) users[m._to].data._glamour += count;
+        if (users.ContainsKey(m._to)) Award(users[m._to], MyPropUpdateMessage.PropID_Glamour, count);
         if (u.table != null) ToTable(u.table, m);
         else
         {
@@ -485,7 +490,9 @@ public class GameServer
         {
             TableTypeData type = room._tableTypes.Find(x => x._id == m._roomTypeId);
             TableConfig s = w.tableConfigs.Find(x => x.id == m._roomTypeId);
-            if (type != null && s != null && Pay(u, type._priceType == 0, type._price))
+            if (type != null && s != null && !Pay(u, type._priceType == 0, type._price))
+                Toast(u, type._priceType == 0 ? "您的金币不足" : "您的钻石不足");
+            else if (type != null && s != null)
                 d = new TableData
                 {
                     _name = type._name, _config = WerewolfConfig.GetTheConfig(s.villagers, s.werewolves, s.roles),
@@ -627,6 +634,7 @@ public class GameServer
         };
         t.data._stage = (short)Stage.Deal;
         t.mic.Clear();
+        t.held.Clear();
         ToTable(t, new StartGameMessage { _roomId = t.data._roomId, _tableId = t.Id, _status = StartGameMessage.Status.BeginGame, _inningId = t.game._inningId });
         foreach (User o in t.members.ToList())
         {
@@ -642,7 +650,8 @@ public class GameServer
     }
 
     // A night's own choice goes back to the one who made it (the witch's save names the one the Witch stage named),
-    // a werewolf's pick to the werewolves, a hunter's shot at nobody to no one, the rest to the table.
+    // a werewolf's pick to the werewolves, a hunter's shot at nobody to no one, a police join or vote to its sender
+    // (the others' buttons stay), the rest to the table.
     void Relay(Table t, User u, GameActionMessage m)
     {
         switch (t.playing ? (GameAction)m._action : GameAction.StageChanged)
@@ -660,6 +669,10 @@ public class GameServer
                 break;
             case GameAction.Fire when m._to0 == byte.MaxValue:
                 break;
+            case GameAction.Police_Join: case GameAction.Police_Vote: // the rest of the table gets it when the stage moves on
+                Send(u, m);
+                t.held.Add(new KeyValuePair<User, GameActionMessage>(u, m));
+                break;
             default:
                 ToTable(t, m);
                 break;
@@ -674,6 +687,8 @@ public class GameServer
         switch ((GameAction)m._action)
         {
             case GameAction.StageChanged:
+                foreach (var held in t.held) ToTable(t, held.Value, held.Key);
+                t.held.Clear();
                 t.game._stage = t.data._stage = m._stage;
                 t.game._currentChairId = m._from;
                 break;
@@ -833,11 +848,11 @@ public class GameServer
         }
         List<User> targets = to == null ? users.Values.Where(x => x.conn != null).ToList()
             : new List<User> { users[int.Parse(to.Substring(1))] };
-        foreach (User u in targets) Send(u, m);
-        if (to == null) foreach (Conn c in conns.Where(x => !x.voice && x.user == null).ToList()) Send(c, m);
         if (m is GameActionMessage g)
             foreach (Table t in targets.Where(x => x.table != null).Select(x => x.table).Distinct().ToList())
                 Track(t, g);
+        foreach (User u in targets) Send(u, m);
+        if (to == null) foreach (Conn c in conns.Where(x => !x.voice && x.user == null).ToList()) Send(c, m);
     }
 
     static object Convert(string value, Type type)

@@ -63,6 +63,7 @@ public class Table
     public bool[] ready;
     public List<User> members = new List<User>();
     public List<int> mic = new List<int>();
+    public List<KeyValuePair<User, GameActionMessage>> held = new List<KeyValuePair<User, GameActionMessage>>(); // police joins and votes, for the next stage
     public DateTime micStart;
     public bool playing;
     public int innings;

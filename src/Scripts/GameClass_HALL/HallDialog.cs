@@ -123,7 +123,24 @@ namespace Game.Client.Mono.Hall
         private void Start()
         {
             base.Start();
-            CardNum.text = "X " + DataRuntime.MyBagMap[201];
+            ShowCardNum();
+            DataRuntime.AddObserver(this, MessageID.MyPropUpdate);
+        }
+
+        private void OnMessage(IMessage msg)
+        {
+            if ((MessageID)msg._header._id == MessageID.MyPropUpdate)  //买的改名卡到了
+            {
+                ShowCardNum();
+            }
+        }
+
+        private void ShowCardNum()
+        {
+            if (DataRuntime.MyBagMap.ContainsKey(201))
+            {
+                CardNum.text = "X " + DataRuntime.MyBagMap[201];
+            }
         }
 
         public void HandleValueChange()

@@ -85,7 +85,7 @@ namespace VoiceChat
                 {
                     offsetSample = snipFragment.Length - overflow;
                     var temp = new float[offsetSample];
-                    audioClip.GetData(snipFragment, overflow);
+                    audioClip.GetData(snipFragment, audioClip.samples - overflow);
                     audioClip.GetData(temp, 0);
                     Array.Copy(temp, 0, snipFragment, overflow, offsetSample);
                 }

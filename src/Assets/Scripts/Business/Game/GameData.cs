@@ -97,7 +97,7 @@ namespace Game.Client.Mono.Game
                     PlayOffLine(message);
                     break;
                 case GameAction.StageChanged:
-                    switch ((Stage)message._stage)
+                    switch ((Stage)(message._stage % 200))
                     {
                         case Stage.PoliceSpeak:
                         case Stage.PolicePKSpeak:
