@@ -1,6 +1,5 @@
 using System.Linq;
 using Game.Client;
-using Game.Client.Mono.Hall;
 using Game.Client.Mono.Public;
 using UnityEngine;
 using UnityEngine.UI;
