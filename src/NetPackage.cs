@@ -95,12 +95,8 @@ public class SynchronizedDictionary<TKey, TValue> {
 	public TValue this[TKey key] {
 		get {
 			TValue val = default(TValue);
-			try {
+			lock (_syncRoot) {
 				this._dictionaryBase.TryGetValue(key, out val);
-			} catch {
-				lock (_syncRoot) {
-					this._dictionaryBase.TryGetValue(key, out val);
-				}
 			}
 			return val;
 		}

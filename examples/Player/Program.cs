@@ -36,8 +36,11 @@ while (!UnityEngine.Player.QuitRequested)
     {
         string[] words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
         if (words.Length > 0 && words[0] == "quit") return;
-        if (words.Length > 0 && words[0] == "wait") resume = clock.Elapsed.TotalSeconds + double.Parse(words[1]);
-        else try { if (words.Length > 0) Console.Write(Commands.Run(words)); }
+        try
+        {
+            if (words.Length > 0 && words[0] == "wait") resume = clock.Elapsed.TotalSeconds + double.Parse(words[1]);
+            else if (words.Length > 0) Console.Write(Commands.Run(words));
+        }
         catch (Exception e) { Console.WriteLine("error: " + e.Message); }
     }
     else if (lines.IsCompleted && clock.Elapsed.TotalSeconds >= resume) return;

@@ -399,7 +399,7 @@ internal static class DataRuntime
             return;
         }
         List<Component> removeList = new List<Component>();
-        foreach (Component component in observerList)
+        foreach (Component component in observerList.ToArray())
         {
             if (!component)
             {

@@ -150,6 +150,10 @@ namespace Game.Client.Mono.Game
 
         static private void RunDestroySheriff(byte _from, byte _to)
         {
+            if (_from == byte.MaxValue) //没有撕警徽的玩家
+            {
+                return;
+            }
             Vector3 from = RoomManager.GetPlayerLocation(_from) + new Vector3(-40, 40);
             GameObject gameObject = CreateGameObject("PrankAnimation/ui_langren_fjtb20.png", from);
             RectTransform rect = gameObject.transform as RectTransform;

@@ -178,8 +178,14 @@ public static class AppConfig
         var path = Directory.GetCurrentDirectory() + "\\ip.txt";
         if (File.Exists(path))
         {
-            var addrString = File.ReadAllText(path);
-            return IPAddress.Parse(addrString.Trim());
+            try
+            {
+                var addrString = File.ReadAllText(path);
+                return IPAddress.Parse(addrString.Trim());
+            }
+            catch (System.Exception)
+            {
+            }
         }
 
         path = "/mnt/sdcard/ip.txt";

@@ -187,6 +187,11 @@ namespace Game.Client.Mono.Hall
             DrawList();
         }
 
+        private void OnDestroy()
+        {
+            Destroy(greyMaterial);
+        }
+
         private void AddList()
         {
             var skinList = DataRuntime.PropMap.Where(x => x.Value._type == 5).ToList();
@@ -495,7 +500,7 @@ namespace Game.Client.Mono.Hall
                 Debug.LogFormat("Send FeedbackMessage. _feedbackId={0}", _getFeedbackMessage._feedbackId);
             }
             StartCoroutine(SetContentCoroutine());
-            DataRuntime.AddObserver(this, MessageID.GameRecord);
+            DataRuntime.AddObserver(this, MessageID.Feedback);
         }
 
         private void OnMessage(IMessage message)

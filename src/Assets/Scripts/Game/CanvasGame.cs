@@ -150,6 +150,7 @@ namespace Game.Client.Mono.Game
 			{ 16, LocationPos_16 },
 		};
 		private Dictionary<Stage, SourceType[]> AudioMap = new Dictionary<Stage, SourceType[]> {
+			{ Stage.Seedtime, new SourceType[0] },
 			{ Stage.Deal, new SourceType[0] },
 			{ Stage.Select, new SourceType[] { SourceType.OutThief } },
 			{ Stage.Cupido, new SourceType[] { SourceType.OutCupido } },

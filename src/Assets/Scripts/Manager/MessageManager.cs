@@ -408,10 +408,7 @@ namespace Game.Client
             SignMessage message = (SignMessage)msg;
             Debug.LogFormat("Get SignMessage. _continueDays={0}", message._continueDays);
 
-            if (message._continueDays < 0)
-            {
-                DataRuntime.ContinueCheckInDay = message._continueDays;
-            }
+            DataRuntime.ContinueCheckInDay = message._continueDays;
         }
 
         private static void DoContinuePlayMessage(IMessage msg)
@@ -534,7 +531,7 @@ namespace Game.Client
             InteractionMessage message = (InteractionMessage)msg;
             Debug.LogFormat("Get InteractionMessage. _from={0}, _propId={1}", message._from, message._propId);
 
-            if (DataRuntime.PropMap.ContainsKey(message._propId) && message._from == DataRuntime.UserData._id)
+            if (DataRuntime.GoodsMap.ContainsKey(message._propId) && message._from == DataRuntime.UserData._id)
             {
                 AnalyticCustom.InteractionProp(DataRuntime.GoodsMap[message._propId], "购买成功");
             }

@@ -91,6 +91,7 @@ namespace VoiceChat
             {
                 rawData[i] = sampleBuffer[i] / (float) short.MaxValue;
             }
+            samplePool.Return(sampleBuffer);
 
             return rawData;
         }

@@ -16,6 +16,8 @@ namespace VoiceChat
         private float[] voiceBuffer;
         private int voiceBufferEndIndex;
         private int playLoopCount;
+        private int playedLoopCount;
+        private float playedClipTime;
 
         private int frequency;
         private float cacheTime;
@@ -36,7 +38,13 @@ namespace VoiceChat
                 LoadDataToClip();
                 if (source.isPlaying)
                 {
-                    if(source.time >= cacheTime)
+                    //循环的clip每播完一遍，time回到0
+                    if (source.time < playedClipTime)
+                    {
+                        playedLoopCount++;
+                    }
+                    playedClipTime = source.time;
+                    if(source.time + playedLoopCount * clip.length >= cacheTime)
                     {
                         Stop();
                     }
@@ -57,6 +65,8 @@ namespace VoiceChat
             unPlayTime = 0;
             voiceBufferEndIndex = 0;
             playLoopCount = 0;
+            playedLoopCount = 0;
+            playedClipTime = 0;
             source.time = 0;
             source.Stop();
             Debug.Log("VoiceChatPlayer Stop");
@@ -121,7 +131,7 @@ namespace VoiceChat
 
             if(clip)
             {
-                float packTime = raw.Length/clip.frequency;
+                float packTime = raw.Length/(float)clip.frequency;
                 maxUnplayTime = Math.Max(sourceTotalSecond - packTime, maxUnplayTime);
             }
         }

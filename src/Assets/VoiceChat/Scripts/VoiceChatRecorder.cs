@@ -1,5 +1,5 @@
 using System;
-using System.Threading;
+using System.Threading.Tasks;
 using UnityEngine;
 
 namespace VoiceChat
@@ -31,6 +31,7 @@ namespace VoiceChat
         public VolumnChangeHandler VolumnChangeCallback;
 
         private object encodeLock = new object();
+        private Task encodeTask = Task.CompletedTask;   //按录音顺序依次编码发送
 
         private float transmitInternal
         {
@@ -97,8 +98,8 @@ namespace VoiceChat
 
                 VolumnChange(snipFragment);
 
-                Thread encodeThread = new Thread(Encode);
-                encodeThread.Start(snipFragment.Clone());
+                object fragment = snipFragment.Clone();
+                encodeTask = encodeTask.ContinueWith(t => Encode(fragment));
             }
             else
             {

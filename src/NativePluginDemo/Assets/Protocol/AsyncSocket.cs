@@ -1,7 +1,6 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
-using System.Collections.Generic;
 using UnityEngine;
 
 public class AsyncSocket
@@ -39,6 +38,27 @@ public class AsyncSocket
             }
             socket.BeginReceive(_readBuffer.GetBuffer(), 0, HEAD_LENGTH, SocketFlags.None, (ar) =>
             {
+                try
+                {
+                    //包头可能分几段到达，读满4个字节；0字节为对方已关闭
+                    int got = socket.EndReceive(ar);
+                    while (got > 0 && got < HEAD_LENGTH)
+                    {
+                        int more = socket.Receive(_readBuffer.GetBuffer(), got, HEAD_LENGTH - got, SocketFlags.None);
+                        got = more > 0 ? got + more : 0;
+                    }
+                    if (got == 0)
+                    {
+                        Status = NetStatus.ConnectError;
+                        return;
+                    }
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                    Status = NetStatus.ConnectError;
+                    return;
+                }
                 _readBuffer.Seek(0);
                 int length = _readBuffer.ReadInt();
                 length -= HEAD_LENGTH;
@@ -72,10 +92,14 @@ public class AsyncSocket
             {
                 return;
             }
-            if (socket.Receive(_readBuffer.GetBuffer(), HEAD_LENGTH, length, SocketFlags.None) == 0)
+            //大的包体可能分几段到达，读满length个字节
+            for (int got = 0, more; got < length; got += more)
             {
-                Status = NetStatus.ConnectError;
-                return;
+                if ((more = socket.Receive(_readBuffer.GetBuffer(), HEAD_LENGTH + got, length - got, SocketFlags.None)) == 0)
+                {
+                    Status = NetStatus.ConnectError;
+                    return;
+                }
             }
             _readBuffer.Seek(0);
             IMessage msg = MessageFactory.ParseMessage(_readBuffer);
@@ -108,8 +132,8 @@ public class AsyncSocket
             try
             {
                 socket.EndConnect(ar);
-                Receive();
                 Status = NetStatus.ConnectOK;
+                Receive();
                 if (connectCallback != null)
                 {
                     connectCallback();
@@ -125,7 +149,7 @@ public class AsyncSocket
 
     public NetStatus Status { get; private set; }
 
-    Queue<IMessage> msgQueue = new Queue<IMessage>();
+    SynchronizedQueue<IMessage> msgQueue = new SynchronizedQueue<IMessage>();
 
     public IMessage ReceiveMessage()
     {

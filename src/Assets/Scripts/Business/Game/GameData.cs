@@ -55,6 +55,7 @@ namespace Game.Client.Mono.Game
                 case GameAction.Recognize:
                     break;
                 case GameAction.Guard:
+                    PlayerGuard(message);
                     break;
                 case GameAction.See:
                     SeerCheck(message);

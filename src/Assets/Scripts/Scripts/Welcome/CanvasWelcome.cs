@@ -102,9 +102,10 @@ namespace Game.Client.Mono.Welcome
             WWW www = new WWW(url);
             yield return www;
 
-            if (!www.responseHeaders["STATUS"].Contains("200"))
+            string status;  //网络失败时没有STATUS
+            if (!www.responseHeaders.TryGetValue("STATUS", out status) || !status.Contains("200"))
             {
-                Debug.LogWarning("Get order failed. Status=" + www.responseHeaders["STATUS"]);
+                Debug.LogWarning("Get order failed. Status=" + status);
             }
             else
             {
@@ -328,7 +329,7 @@ namespace Game.Client.Mono.Welcome
             if (!string.IsNullOrEmpty(code))
             {
                 LocalStorage.WechatCode = code;
-                instance.hasSendLogin = false;
+                instance.hasSendLogin = true;
                 instance.ShowProgress();
 
                 instance.loginType = (byte)LoginType.Wechat;

@@ -127,6 +127,7 @@ namespace Game.Client.Mono.Widget
                     Debug.LogException(e);
                 }
             }
+            www.Dispose();
         }
 
         //取本地游戏资源路径：只读

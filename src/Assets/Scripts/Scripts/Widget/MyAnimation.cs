@@ -54,6 +54,9 @@ namespace Game.Client.Mono.Widget
         //组合动画的可执行次数
         private int mCount;
 
+        //组合动画的总执行次数，重新初始化时恢复
+        private int mTotalCount;
+
         //当前正在执行的动画索引
         private int mIndex = 0;
 
@@ -62,6 +65,7 @@ namespace Game.Client.Mono.Widget
         {
             //count<1,默认为1
             mCount = count < 1 ? 1 : count;
+            mTotalCount = mCount;
 
             //添加动画
             foreach (MyAnimation animation in args)
@@ -120,6 +124,8 @@ namespace Game.Client.Mono.Widget
         public override void InitAnimation()
         {
             base.InitAnimation();
+            mIndex = 0;
+            mCount = mTotalCount;
             //所有动画初始化
             foreach (MyAnimation action in ActionList)
             {
@@ -250,6 +256,9 @@ namespace Game.Client.Mono.Widget
         //动画是否循环播放
         private bool IsLoop = true;
 
+        //已加载的各帧图片，切帧时复用
+        private Dictionary<string, Sprite> mSprites = new Dictionary<string, Sprite>();
+
         public InFrame(Transform target, float time, int rate, List<string> image, bool loop = true)
         {
             //目标不是图片
@@ -268,7 +277,8 @@ namespace Game.Client.Mono.Widget
 
         public override void update()
         {
-            if (mTime > 0)
+            //时间用完但还有帧没播放时，继续播放剩下的帧
+            if (mTime > 0 || (!IsLoop && FrameIndex < mImage.Count))
             {
                 //第一次播放需要初始化播放第一帧的图片
                 if (!IsInit)
@@ -299,7 +309,13 @@ namespace Game.Client.Mono.Widget
 
                     if (FrameIndex < mImage.Count)
                     {
-                        LoadImage.LoadTexture(mImage[FrameIndex % mImage.Count], Target.gameObject);
+                        string image = mImage[FrameIndex % mImage.Count];
+                        if (!mSprites.ContainsKey(image))
+                        {
+                            LoadImage.LoadTexture(image, Target.gameObject);
+                            mSprites[image] = Target.GetComponent<Image>().sprite;
+                        }
+                        Target.GetComponent<Image>().sprite = mSprites[image];
                     }
                 }
                 //总时间用完且所有帧已播放，动画结束
@@ -311,11 +327,13 @@ namespace Game.Client.Mono.Widget
             }
         }
 
-        //重新初始化时，不必先播放第一帧动画
+        //重新初始化时，不必先播放第一帧动画，从头计帧
         public override void InitAnimation()
         {
             base.InitAnimation();
             this.IsInit = true;
+            FrameIndex = 0;
+            CurrentTime = 0;
         }
     }
 
@@ -452,10 +470,10 @@ namespace Game.Client.Mono.Widget
                     //将目标角度约束在正负360度之间（-360,360）。例如： Angle = 223.444，Angle%360f = 223.444f, Angle = 730.564,Angle%360f = 10.564f
                     Vector3 nextAngle = new Vector3(Angle.x % 360, Angle.y % 360, Angle.z % 360);
 
-                    //当前角度大于0，则正常计算欧拉角；当前角度小于0，则将欧拉角约束在（-360,0）
-                    Vector3 curAngle = new Vector3(Target.localRotation.x >= 0 ? Target.localRotation.eulerAngles.x : Target.localRotation.eulerAngles.x - 360,
-                                                   Target.localRotation.y >= 0 ? Target.localRotation.eulerAngles.y : Target.localRotation.eulerAngles.y - 360,
-                                                   Target.localRotation.z >= 0 ? Target.localRotation.eulerAngles.z : Target.localRotation.eulerAngles.z - 360);
+                    //当前角度大于0（欧拉角不超过180），则正常计算欧拉角；当前角度小于0，则将欧拉角约束在（-360,0）
+                    Vector3 curAngle = new Vector3(Target.localRotation.eulerAngles.x <= 180 ? Target.localRotation.eulerAngles.x : Target.localRotation.eulerAngles.x - 360,
+                                                   Target.localRotation.eulerAngles.y <= 180 ? Target.localRotation.eulerAngles.y : Target.localRotation.eulerAngles.y - 360,
+                                                   Target.localRotation.eulerAngles.z <= 180 ? Target.localRotation.eulerAngles.z : Target.localRotation.eulerAngles.z - 360);
 
                     //计算角速度
                     Speed = (nextAngle - curAngle) / mTime;

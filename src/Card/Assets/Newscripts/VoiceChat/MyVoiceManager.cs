@@ -92,6 +92,7 @@ namespace VoiceChat
             voiceSocket.Close();
 
             voiceStatus = NetStatus.Beginning;
+            vocieHasLogin = false;
         }
 
         private void ConnectVocieServer(string ip, int port)
@@ -99,13 +100,21 @@ namespace VoiceChat
             try
             {
                 Debug.Log("*****Begin connect voice server");
+                if (voiceSocket != null)
+                {
+                    voiceSocket.Close();
+                }
                 voiceSocket = new Socket (AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                 voiceSocket.Connect(ParseIP(ip), port);
                 voiceStatus = NetStatus.ConnectOK;
                 Debug.Log("*****Connect voice server OK");
             }
-            catch (SocketException ex)
+            catch (Exception ex)
             {
+                if (voiceSocket != null)
+                {
+                    voiceSocket.Close();
+                }
                 voiceStatus = NetStatus.ConnectError;
                 Debug.LogError("服务器连接失败：" + ex.Message);
             }
@@ -117,7 +126,7 @@ namespace VoiceChat
             {
                 try
                 {
-                    return Dns.GetHostAddresses(host)[0];
+                    return Array.Find(Dns.GetHostAddresses(host), a => a.AddressFamily == AddressFamily.InterNetwork);
                 }
                 catch (Exception)
                 {
@@ -131,25 +140,33 @@ namespace VoiceChat
         {
             try
             {
-                if (voiceReadHeader && voiceSocket.Available >= 4)
+                //读完已到达的所有消息
+                while (true)
                 {
-                    voiceReadHeader = false;
-                    voiceSocket.Receive(voiceReadBuffer.GetBuffer(), 0, 4, SocketFlags.None);
-                    voiceReadBuffer.Seek(0);
-                    voiceHeadLength = voiceReadBuffer.ReadInt();
-                }
-                else if (voiceSocket.Available >= voiceHeadLength - 4)
-                {
-                    voiceReadHeader = true;
-                    if (voiceHeadLength > 0)
+                    if (voiceReadHeader && voiceSocket.Available >= 4)
                     {
-                        voiceSocket.Receive(voiceReadBuffer.GetBuffer(), 4, voiceHeadLength - 4, SocketFlags.None);
+                        voiceReadHeader = false;
+                        voiceSocket.Receive(voiceReadBuffer.GetBuffer(), 0, 4, SocketFlags.None);
                         voiceReadBuffer.Seek(0);
-                        IMessage message = MessageFactory.ParseMessage(voiceReadBuffer);
-                        if (message != null)
+                        voiceHeadLength = voiceReadBuffer.ReadInt();
+                    }
+                    else if (!voiceReadHeader && voiceSocket.Available >= voiceHeadLength - 4)
+                    {
+                        voiceReadHeader = true;
+                        if (voiceHeadLength > 0)
                         {
-                            OnMessage(message);
+                            voiceSocket.Receive(voiceReadBuffer.GetBuffer(), 4, voiceHeadLength - 4, SocketFlags.None);
+                            voiceReadBuffer.Seek(0);
+                            IMessage message = MessageFactory.ParseMessage(voiceReadBuffer);
+                            if (message != null)
+                            {
+                                OnMessage(message);
+                            }
                         }
+                    }
+                    else
+                    {
+                        break;
                     }
                 }
             }
@@ -302,8 +319,12 @@ namespace VoiceChat
         {
             if (recorder)
             {
-                microphoneVolumn.SetActive(false);
+                if (microphoneVolumn)
+                {
+                    microphoneVolumn.SetActive(false);
+                }
                 recorder.StopRecord();
+                recorder = null;    //停止的录音器发完余下的数据后自行销毁，再开麦时新建
                 Debug.Log("Microphone Speak End");
             }
         }

@@ -73,7 +73,7 @@ namespace Game.Client.Mono.Hall
 
         void AddItem(int userID)
         {
-            if (itemMap.ContainsKey(userID))
+            if (itemMap.ContainsKey(userID) || !DataRuntime.UserDataMap.ContainsKey(userID))   //资料未到时，UsersInfoResponse再加
             {
                 return;
             }
