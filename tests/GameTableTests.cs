@@ -1,10 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Game.Client;
 using Game.Client.Mono.Game;
 using Game.Client.Mono.Public;
 using Game.Client.Mono.Welcome;
+using Game.Client.Mono.Widget;
 using UnityEngine;
 using UnityEngine.UI;
 using Werewolf;
@@ -155,11 +157,9 @@ public class GameTableTests
         s.Do("call CanvasDialog/HelpPre(Clone) ShowRoleInfoDialog 9");
         Assert.True(s.Shows("Content/Text2 [Text] \"阵营：开局后根据发牌选择"));
         Assert.True(s.Shows("SettingPre(Clone)/Music [Toggle] on"));
-        var (console, shared) = (Console.Out, new StringWriter());
-        Console.SetOut(shared);
-        try { s.Do("call CanvasGame ShareButtonCB"); } finally { Console.SetOut(console); }
-        Assert.Contains($"{DataRuntime.UserData._nickname}邀请你加入{RoomManager.TableID}号房间", shared.ToString());
-        Assert.Contains("table?t=" + Utilities.EncryptWithURL(RoomManager.TableID.ToString()), shared.ToString());
+        string shared = Session.Printed(() => s.Do("call CanvasGame ShareButtonCB"));
+        Assert.Contains($"{DataRuntime.UserData._nickname}邀请你加入{RoomManager.TableID}号房间", shared);
+        Assert.Contains("table?t=" + Utilities.EncryptWithURL(RoomManager.TableID.ToString()), shared);
         s.Do("call CanvasGame BackButtonCB");
         s.Frames(1);
         s.Do("call CanvasDialog/SendActionDialog(Clone) OnButtonCB1");
@@ -187,11 +187,46 @@ public class GameTableTests
             bots[1].Send(new InteractionMessage { _to = bots[2].User._id, _propId = prop, _count = 1 });
             Assert.True(Flies(s, At(s, "CanvasGame/Player4") + offset), prop.ToString());
         }
+        s.Server.Console($"push InteractionMessage _from={DataRuntime.UserData._id} _to={bots[0].User._id} _propId=101 _count=1"); // a prop not sold
+        Assert.True(Chat(s, $"{DataRuntime.UserData._nickname}给{bots[0].User._nickname}送了村民头像"), s.Show());
         DealUntil(s, bots);
         s.Server.Console("push GameActionMessage _action=8 _from=1 _to0=2");   // the sheriff at seat 2 passes the badge to seat 3
         Assert.True(s.UntilShows("CanvasGame/Player3/SheriffCard"), s.Show());
         s.Server.Console("push GameActionMessage _action=8 _from=2 _to0=255");   // and seat 3 tears it up
         Assert.True(s.Until(() => !s.Shows("SheriffCard") && !s.Shows("PrankAnimation")), s.Show());
+    }
+
+    // The props' animations, stepped as SerialAnimation steps them (1/30 s a step); the frames shown, until the end.
+    static List<string> Play(MyAnimation a, Image image)
+    {
+        var shown = new List<string>();
+        for (int i = 0; i < 100 && !a.IsEnd; i++)
+        {
+            a.update();
+            if (shown.LastOrDefault() != image.sprite?.texture.name) shown.Add(image.sprite?.texture.name);
+        }
+        return a.IsEnd ? shown : null;
+    }
+
+    [Fact]
+    public void PropAnimationsEndReplayAndKeepTheirFrames()
+    {
+        var image = new GameObject("PrankAnimation").AddComponent<Image>();
+        int calls = 0;
+        var twice = new SerialAction(2, new SerialAction(1, new FunctionCB<byte>(_ => calls++, 0)));
+        Assert.NotNull(Play(twice, image));
+        Assert.Equal(2, calls);
+
+        // four frames at 10 a second in 0.1 s: the time runs out first, yet every frame plays, again after a reset
+        var frames = new InFrame(image.transform, 0.1f, 10, new List<string> { "F/1.png", "F/2.png", "F/3.png", "F/4.png" }, false);
+        Assert.Equal(new[] { "1", "2", "3", "4" }, Play(frames, image));
+        frames.InitAnimation();
+        Assert.Equal(new[] { "4", "2", "3", "4" }, Play(frames, image));
+
+        var loop = new InFrame(image.transform, 1f, 10, new List<string> { "L/a.png", "L/b.png" });
+        var sprites = new HashSet<Sprite>();
+        while (!loop.IsEnd) { loop.update(); sprites.Add(image.sprite); }
+        Assert.Equal(2, sprites.Count); // each frame's image loaded once
     }
 
     // A prop's animation runs, reaches the target and goes.

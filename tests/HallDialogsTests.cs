@@ -69,6 +69,12 @@ public class HallDialogsTests
         Assert.Contains(Info + "/OtherFansCount [Text] \"1\"", s.Show());
         s.Do("call " + Info + " HandleMyAttention");
         See(s, "AttentionItemTemplate(Clone)/Sign [Text] \"ID:" + b.User._id + "\"");
+        string printed = Session.Printed(() => // a follow of one whose data hasn't come: no item and no error until it comes
+        {
+            s.Server.Console($"push UserFavoriteMessage _fromUserId={me} _toUserId=99 _action=1");
+            Assert.True(s.Until(() => DataRuntime.UserFavoriteList.Contains(99)));
+        });
+        Assert.DoesNotContain("Exception", printed);
         s.Do("call " + Info + " HandleAttention");
         See(s, Info + "/OtherFansCount [Text] \"0\"");
         Assert.False(s.Shows("AttentionItemTemplate(Clone)"));
@@ -229,6 +235,13 @@ public class HallDialogsTests
         See(s, dialog + "/DayItem0/HasCheck");
         s.Do("call " + dialog + " HandleCheckIn 1");
         Assert.False(s.Loading());
+
+        s.Server.Console("push SignMessage _continueDays=3"); // the server's count: three days in a row, not yet today
+        s.Do("call " + dialog + " Close");
+        Gone(s, dialog);
+        s.Do("call CanvasHall HandleShowCheckInDialog");
+        See(s, dialog + "/DayItem3/Today");
+        Assert.Contains(dialog + "/DayItem2/HasCheck", s.Show());
     }
 
     [Fact]

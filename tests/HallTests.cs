@@ -183,11 +183,8 @@ public class HallTests
         Assert.True(s.UntilShows("已领取: <color=#ff0000>10</color>钻石, <color=#ff0000>3</color>天VIP"), s.Show());
         Assert.True(s.UntilShows("CanvasHall/DiamondNum [Text] \"40\""), s.Show());
         Assert.Contains("CanvasHall/VIP", s.Show());
-        var output = new StringWriter();
-        var console = Console.Out;
-        Console.SetOut(output);
-        try { s.Do("call " + d + " WeiXinCB"); } finally { Console.SetOut(console); }
-        Assert.Contains("WeChat share (scene 0): 玩家" + DataRuntime.UserData._id + "邀请你玩全民狼人杀 | 我的邀请码是" + DataRuntime.UserData._id + " | https://werewolf.example/invite?iu=" + DataRuntime.UserData._id, output.ToString());
+        Assert.Contains("WeChat share (scene 0): 玩家" + DataRuntime.UserData._id + "邀请你玩全民狼人杀 | 我的邀请码是" + DataRuntime.UserData._id + " | https://werewolf.example/invite?iu=" + DataRuntime.UserData._id,
+            Session.Printed(() => s.Do("call " + d + " WeiXinCB")));
     }
 
     [Fact]

@@ -96,6 +96,14 @@ public sealed class Session : IDisposable
     public bool Shows(string text) => Show().Contains(text);
     public bool UntilShows(string text, float seconds = 10) => Until(() => Shows(text), seconds);
     public GameObject Find(string path) => Commands.Path(path);
+    // What the player (and the stand-ins) printed while run ran.
+    public static string Printed(Action run)
+    {
+        var (console, printed) = (Console.Out, new StringWriter());
+        Console.SetOut(printed);
+        try { run(); } finally { Console.SetOut(console); }
+        return printed.ToString();
+    }
     // The loading box made (shown or not yet), until it goes.
     public bool Loading() => Find("CanvasDialog").GetComponentsInChildren<LoadingManager>(true).Length > 0;
 

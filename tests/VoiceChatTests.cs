@@ -114,13 +114,16 @@ public class VoiceChatTests
         Assert.True(s.Find("CanvasGame/MicrophoneVolumn/Image").GetComponent<Image>().fillAmount > 0.2f);
 
         var codec = new SpeexCodec(640, 1);
-        for (int k = 0; k < 4; k++)
+        for (int k = 0; k < 20; k++) // 20 packets at once: all of them are played after a few frames
         {
             VoiceChatPacket p = codec.Encode(sent.Skip(k * 5120).Take(5120).ToArray());
             voice.Send(new VoiceServer_DataMessage { _tableId = RoomManager.TableID, _chairId = 1, _length = p.FragmentLength, _voiceData = p.Data });
         }
-        var clip = new float[20480];
-        Assert.True(s.Until(() => Speaker().clip.GetData(clip, 0) && clip.Skip(20000).Any(x => x != 0)), s.Show());
+        var clip = new float[20 * 5120];
+        Assert.True(s.Until(() => Speaker().clip.GetData(clip, 0) && clip.Any(x => x != 0)), s.Show());
+        Thread.Sleep(300);
+        s.Frames(4);
+        Assert.True(Speaker().clip.GetData(clip, 0) && clip.Skip(19 * 5120 + 1000).Any(x => x != 0));
         Assert.True(Follows(sent, clip, 19000) > 0.9);
 
         // past the microphone clip's 120 s (game time, at 2 ms a frame): the tone of the first 5 s isn't read again
@@ -153,6 +156,11 @@ public class VoiceChatTests
         var voice = Voice(s, b);
         s.Do(Enter1);
         Assert.True(Paced(s, () => voice.ReceiveMessage() is VoiceServer_DataMessage));
+        s.Do(Enter1);
+        Assert.True(Paced(s, () => s.Shows(Button1 + "\"排麦\"")), s.Show());
+        s.Do(Enter1); // at once again: the microphone records again
+        Assert.True(Paced(s, () => s.Shows("CanvasGame/MicrophoneVolumn [")), s.Show());
+        s.Frames(1); // the new recorder starts
         s.Do(Enter1);
         DateTime last = DateTime.Now;
         Assert.True(Paced(s, () => (voice.ReceiveMessage() is VoiceServer_DataMessage ? last = DateTime.Now : last) < DateTime.Now.AddSeconds(-1)));

@@ -83,6 +83,16 @@ public class WelcomeTests
     }
 
     [Fact]
+    public void WechatLoginRefusedThenAuthorizedIsSentOnce()
+    {
+        using var s = new Session();
+        LocalStorage.WechatCode = "";                       // the server refuses the last run's blank code,
+        LocalStorage.LastLoginType = (int)LoginType.Wechat; // WeChat then answers with a code: that login goes once
+        string printed = Session.Printed(() => UntilHall(s));
+        Assert.Equal(2, printed.Split("Send ThridPartyLoginMessage").Length - 1);
+    }
+
+    [Fact]
     public void AppleLoginOpensTheHall()
     {
         using var s = new Session();
@@ -117,12 +127,7 @@ public class WelcomeTests
         Assert.Contains("BtnConfirmText [Text] \"下载\"", s.Show());
         LocalStorage.LastLoginType = (int)LoginType.Visit; // a returning player: Welcome would log in by itself once it may
 
-        var console = Console.Out;
-        var printed = new StringWriter();
-        Console.SetOut(printed);
-        try { s.Do("call " + Dialog + " HandleConfirm"); }
-        finally { Console.SetOut(console); }
-        Assert.Contains("OpenURL: http://127.0.0.1/werewolf.apk", printed.ToString());
+        Assert.Contains("OpenURL: http://127.0.0.1/werewolf.apk", Session.Printed(() => s.Do("call " + Dialog + " HandleConfirm")));
 
         Assert.True(s.UntilShows("\"新的版本已经开始下载，请在浏览器或通知栏中查看并安装\""), s.Show());
         s.Wait(1);
@@ -183,11 +188,18 @@ public class WelcomeTests
     {
         using var s = new Session();
         var http = Http("404 Not Found", new byte[0]);
+        var none = new TcpListener(IPAddress.Loopback, 0); // and no server at all: no status
+        none.Start();
+        none.Stop();
         try
         {
             UntilConnected(s);
-            s.Server.Console("push QRCodeMessage _type=1 _url=http://127.0.0.1:" + ((IPEndPoint)http.LocalEndpoint).Port + "/qr.png");
-            Assert.False(s.UntilShows("CanvasWelcome/Qrcode", 2), s.Show());
+            foreach (var server in new[] { http, none })
+                Assert.Contains("[Warning] Get order failed", Session.Printed(() =>
+                {
+                    s.Server.Console("push QRCodeMessage _type=1 _url=http://127.0.0.1:" + ((IPEndPoint)server.LocalEndpoint).Port + "/qr.png");
+                    Assert.False(s.UntilShows("CanvasWelcome/Qrcode", 2), s.Show());
+                }));
         }
         finally { http.Stop(); }
     }
@@ -227,6 +239,31 @@ public class WelcomeTests
         Assert.True(SpinWait.SpinUntil(() => (answer = socket.ReceiveMessage()) != null, 10000));
         Assert.Equal(s.Port, Assert.IsType<ServerConfigMessage>(answer)._serverPort);
         socket.Close();
+    }
+
+    [Fact]
+    public void AsyncSocketJoinsAMessageThatArrivesInPiecesAndSeesTheClose()
+    {
+        var server = new TcpListener(IPAddress.Loopback, 0);
+        server.Start();
+        var socket = new AsyncSocket(IPAddress.Loopback, ((IPEndPoint)server.LocalEndpoint).Port);
+        socket.BeginConnect();
+        using (var peer = server.AcceptTcpClient())
+        {
+            var buffer = new DataBuffer(new byte[40960]);
+            new NotifyMessage { MessageType = 4, MessageString = new string('狼', 3000) }.WriteToBuffer(buffer);
+            foreach (var (from, to) in new[] { (0, 2), (2, 1000), (1000, buffer.Tell()) }) // the header in two, the body in two
+            {
+                peer.GetStream().Write(buffer.GetBuffer(), from, to - from);
+                Thread.Sleep(100);
+            }
+            IMessage got = null;
+            Assert.True(SpinWait.SpinUntil(() => (got = socket.ReceiveMessage()) != null, 5000));
+            Assert.Equal(new string('狼', 3000), Assert.IsType<NotifyMessage>(got).MessageString);
+        }
+        Assert.True(SpinWait.SpinUntil(() => socket.Status == AsyncSocket.NetStatus.ConnectError, 5000));
+        socket.Close();
+        server.Stop();
     }
 
     [Fact]

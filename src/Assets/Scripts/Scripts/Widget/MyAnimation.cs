@@ -283,7 +283,7 @@ namespace Game.Client.Mono.Widget
                 //第一次播放需要初始化播放第一帧的图片
                 if (!IsInit)
                 {
-                    LoadImage.LoadTexture(mImage[FrameIndex % mImage.Count], Target.gameObject);
+                    ShowImage(mImage[FrameIndex % mImage.Count]);
                     IsInit = true;
                 }
 
@@ -309,13 +309,7 @@ namespace Game.Client.Mono.Widget
 
                     if (FrameIndex < mImage.Count)
                     {
-                        string image = mImage[FrameIndex % mImage.Count];
-                        if (!mSprites.ContainsKey(image))
-                        {
-                            LoadImage.LoadTexture(image, Target.gameObject);
-                            mSprites[image] = Target.GetComponent<Image>().sprite;
-                        }
-                        Target.GetComponent<Image>().sprite = mSprites[image];
+                        ShowImage(mImage[FrameIndex % mImage.Count]);
                     }
                 }
                 //总时间用完且所有帧已播放，动画结束
@@ -325,6 +319,17 @@ namespace Game.Client.Mono.Widget
                     return;
                 }
             }
+        }
+
+        //显示一帧图片，加载过的图片复用
+        private void ShowImage(string image)
+        {
+            if (!mSprites.ContainsKey(image))
+            {
+                LoadImage.LoadTexture(image, Target.gameObject);
+                mSprites[image] = Target.GetComponent<Image>().sprite;
+            }
+            Target.GetComponent<Image>().sprite = mSprites[image];
         }
 
         //重新初始化时，不必先播放第一帧动画，从头计帧
