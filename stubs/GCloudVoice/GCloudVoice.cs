@@ -1,6 +1,6 @@
 // Stands in for Tencent's GCloud voice SDK (namespace gcloud_voice): the engine and the
-// handlers and codes that src/Assets/VoiceChat/Scripts/GCloudVoiceManager.cs uses; its
-// error and mode enums are the project's own (src/_plugins/gcloud_voice.cs).
+// handlers and codes that src/VoiceChat/GCloudVoiceManager.cs uses; its
+// error and mode enums are the project's own (src/gcloud_voice/gcloud_voice.cs).
 // Plain: a join or quit is answered on the next Poll(); JoinFails (stand-in only) makes joins fail.
 using System.Collections.Generic;
 

@@ -1,5 +1,5 @@
 // Stands in for the NSpeex codec library (not served here): the members that
-// src/Assets/VoiceChat/Scripts/SpeexCodec.cs calls. It hands the real encoding and
+// src/VoiceChat/SpeexCodec.cs calls. It hands the real encoding and
 // decoding on to Concentus (Opus): narrowband, 8 kHz mono, fixed 160-sample frames
 // (20 ms, Speex's narrowband frame), constant bitrate so every frame has the same size,
 // lowest complexity so that it keeps up with real time.
