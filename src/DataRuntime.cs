@@ -256,7 +256,7 @@ internal static class DataRuntime
                 _writeBuffer.Seek(0);
                 msg.WriteToBuffer(_writeBuffer);
                 _socket.Send(_writeBuffer.GetBuffer(), _writeBuffer.Tell(), SocketFlags.None);
-                if (msg._header._id != 4)
+                if (msg._header._id != (int)MessageID.Heart)
                 {
                     Debug.Log("--------Send " + msg.GetType() + ", Time=" + DateTime.Now.ToString("yyyyMMdd-HH:mm:ss.FFF"));
                 }
@@ -388,7 +388,7 @@ internal static class DataRuntime
 			Debug.Log ("msg is null ");
 			return;
 		}
-        if (msg._header._id == 4)
+        if (msg._header._id == (int)MessageID.Heart)
         {
             return;
         }

@@ -54,7 +54,7 @@ namespace Game.Client
 
         public static void OnMessage(IMessage msg)
         {
-            if (msg._header._id == 4) return;
+            if (msg._header._id == (int)MessageID.Heart) return;
 
             Debug.Log("#########Message is " + msg.GetType() + ", Time=" + System.DateTime.Now.ToString("yyyyMMdd-HH:mm:ss.FFF"));
 
