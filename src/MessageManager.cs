@@ -260,18 +260,18 @@ namespace Game.Client
             if (message._fromUserId == DataRuntime.UserData._id)
             {
                 //关注和取消
-                if (message._action == 1)
+                if (message._action == (byte)UserFavoriteMessage.ACTION.ADD)
                 {
                     DataRuntime.UserFavoriteList.Add(message._toUserId);
                 }
-                else if (message._action == 2)
+                else if (message._action == (byte)UserFavoriteMessage.ACTION.REMOVE)
                 {
                     DataRuntime.UserFavoriteList.Remove(message._toUserId);
                 }
             }
             if (DataRuntime.UserDataMap.ContainsKey(message._toUserId))
             {
-                DataRuntime.UserDataMap[message._toUserId]._fansCount += (message._action == 1 ? 1 : -1);
+                DataRuntime.UserDataMap[message._toUserId]._fansCount += (message._action == (byte)UserFavoriteMessage.ACTION.ADD ? 1 : -1);
             }
         }
         private static void DoUserFavoriteListMessage(IMessage msg)
@@ -517,7 +517,7 @@ namespace Game.Client
             Debug.LogFormat("Get NotifyMessage. MessageType={0}, MessageIndex={1}, MessageString={2}",
                 message.MessageType, message.MessageIndex, message.MessageString);
 
-            if (message.MessageType == 4)
+            if (message.MessageType == (byte)NotifyMessage.TYPE.SYSTEM_MSG)
             {
                 DataRuntime.CurrentNotice = message.MessageString;
             }
