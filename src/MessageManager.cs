@@ -41,7 +41,7 @@ namespace Game.Client
             handlerMap.Add(MessageID.UpdateSex, DoUpdateSexMessage);
             handlerMap.Add(MessageID.Sign, DoSignMessage);
             handlerMap.Add(MessageID.TitleCompleteNotify, DoTitleCompleteNotifyMessage);
-            handlerMap.Add(MessageID.GameRecord, DoFeedbackMessage);
+            handlerMap.Add(MessageID.Feedback, DoFeedbackMessage);
             handlerMap.Add(MessageID.ServerConfig, DoServerConfigMessage);
             handlerMap.Add(MessageID.Notify, DoNotifyMessage);
             handlerMap.Add(MessageID.ContinuePlay, DoContinuePlayMessage);
