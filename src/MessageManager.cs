@@ -56,7 +56,7 @@ namespace Game.Client
         {
             if (msg._header._id == (int)MessageID.Heart) return;
 
-            Debug.Log("#########Message is " + msg.GetType() + ", Time=" + System.DateTime.Now.ToString("yyyyMMdd-HH:mm:ss.FFF"));
+            Debug.Log("#########Message is " + msg.GetType() + ", Time=" + DateTime.Now.ToString("yyyyMMdd-HH:mm:ss.FFF"));
 
             MessageID id = (MessageID)msg._header._id;
 

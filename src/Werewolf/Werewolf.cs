@@ -145,8 +145,8 @@ namespace Werewolf {
 		
 		private byte _villagerCount;
 		private byte _werewolfCount;
-		private List<Werewolf.Role> _roles = new List<Werewolf.Role>();
-		private Dictionary<Werewolf.Role, bool> _rolesMap = new Dictionary<Werewolf.Role, bool>();
+		private List<Role> _roles = new List<Role>();
+		private Dictionary<Role, bool> _rolesMap = new Dictionary<Role, bool>();
 
 		public WerewolfConfig(long config) {
 			
@@ -170,12 +170,12 @@ namespace Werewolf {
 			}
 		}
 
-		public WerewolfConfig(byte totalCount, byte villagerCount, byte werewolfCount, params Werewolf.Role[] roles) {
+		public WerewolfConfig(byte totalCount, byte villagerCount, byte werewolfCount, params Role[] roles) {
 			
 			_villagerCount = villagerCount;
 			_werewolfCount = werewolfCount;
 			_roles.AddRange(roles);
-			foreach (Werewolf.Role r in _roles) {
+			foreach (Role r in _roles) {
 				_rolesMap[r] = true;
 			}
 			if (totalCount != this.UserCount) {
@@ -183,7 +183,7 @@ namespace Werewolf {
 			}
 		}
 
-		public static long GetTheConfig(byte villagerCount, byte werewolfCount, params Werewolf.Role[] roles) {
+		public static long GetTheConfig(byte villagerCount, byte werewolfCount, params Role[] roles) {
 			
 			if (villagerCount > 15 || villagerCount <= 0) {
 				throw new Exception("村民人数应在1-15之间");
@@ -195,7 +195,7 @@ namespace Werewolf {
 			
 			long config = 0;
 			if (roles != null) {
-				foreach (Werewolf.Role r in roles) {
+				foreach (Role r in roles) {
 					config |= (1L << ((((byte)r - (byte)Role.Witch)) & 0x3f));
 				}
 			}
