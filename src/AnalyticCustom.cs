@@ -54,24 +54,24 @@ static class AnalyticCustom
         Dictionary<string, object> dic;
         if (isOpen != null)
         {
-            var name1 = "设置";
+            var confirmEventName = "设置";
             dic = new Dictionary<string, object>();
             dic.Add(name, isOpen.Value ? "确定开启" : "确定关闭");
-            Analytics.CustomEvent(name1, dic);
+            Analytics.CustomEvent(confirmEventName, dic);
         }
-        var name2 = "设置";
+        var clickEventName = "设置";
         dic = new Dictionary<string, object>();
         dic.Add(name, "点击");
-        Analytics.CustomEvent(name2, dic);
+        Analytics.CustomEvent(clickEventName, dic);
     }
 
     //大厅按钮
     public static void HallBtnClick(string name)
     {
-        var _name = "大厅按钮";
+        var eventName = "大厅按钮";
         var dic = new Dictionary<string, object>();
         dic.Add(name, "点击");
-        Analytics.CustomEvent(_name, dic);
+        Analytics.CustomEvent(eventName, dic);
     }
 
     //快捷购买
@@ -90,17 +90,17 @@ static class AnalyticCustom
     //用户信息
     public static void PersonalDialogBtnClick(string name,bool isInGame =false )
     {
-        var _name = "个人中心";
+        var clickEventName = "个人中心";
         var dic = new Dictionary<string, object>();
         dic.Add(name, "点击");
-        Analytics.CustomEvent(_name, dic);
+        Analytics.CustomEvent(clickEventName, dic);
 
         if (isInGame)
         {
-            var __name = "个人中心";
+            var inGameEventName = "个人中心";
             dic = new Dictionary<string, object>();
             dic.Add(name, "游戏内点击");
-            Analytics.CustomEvent(__name, dic);
+            Analytics.CustomEvent(inGameEventName, dic);
         }
     }
 
@@ -167,10 +167,10 @@ static class AnalyticCustom
 
     public static void RoomMenuClick(string name)
     {
-        var _name = "房间内菜单选项";
+        var eventName = "房间内菜单选项";
         var dic = new Dictionary<string, object>();
         dic.Add(name, "点击");
-        Analytics.CustomEvent(_name, dic);
+        Analytics.CustomEvent(eventName, dic);
     }
     #endregion
     #region 辅助信息
@@ -179,10 +179,10 @@ static class AnalyticCustom
     //断线重练
     public static void NetWork(string name)
     {
-        var _name = "断线重连";
+        var eventName = "断线重连";
         var dic = new Dictionary<string, object>();
         dic.Add("详情", name);
-        Analytics.CustomEvent(_name, dic);
+        Analytics.CustomEvent(eventName, dic);
     }
 
     //语音服务器连接
