@@ -94,7 +94,7 @@ internal static class DataRuntime
 
     public static string ShareLink_Table
     {
-        get { return shareLink_table + "?t=" + Utilities.EncryptWithURL(RoomManager.TableID.ToString()); }
+        get { return shareLink_table + "?" + AppConfig.URI_TABLEID_KEY + "=" + Utilities.EncryptWithURL(RoomManager.TableID.ToString()); }
         set { shareLink_table = value; }
     }
     public static string ShareTitle_Table
@@ -110,7 +110,7 @@ internal static class DataRuntime
 
     public static string ShareLink_Invite
     {
-        get { return shareLink_Invite + "?iu=" + UserData._id; }
+        get { return shareLink_Invite + "?" + AppConfig.URI_INVITE_USER_ID_KEY + "=" + UserData._id; }
         set { shareLink_Invite = value; }
     }
     public static string ShareTitle_Invite
