@@ -82,6 +82,7 @@ public class GameServer
         }
         catch (SocketException) { }
         catch (ObjectDisposedException) { }
+        catch (InvalidOperationException) { } // stopped before this thread first accepted
     }
 
     void ReadLoop(Conn c)
