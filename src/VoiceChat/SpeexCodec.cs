@@ -6,19 +6,19 @@ namespace VoiceChat
     {
         const int SAMPLE_RATIO = 15;
 
-        private int sampleRate;
+        private int samplesPerFragment;
         private BufferPool<byte> fragmentPool;
         private BufferPool<short> samplePool;
 
         private SpeexEncoder encoder;
         private SpeexDecoder decoder;
 
-        public SpeexCodec(int sampleRate, int mode, int channels = 1, int quality = 10)
+        public SpeexCodec(int samplesPerFragment, int mode, int channels = 1, int quality = 10)
         {
-            this.sampleRate = sampleRate;
+            this.samplesPerFragment = samplesPerFragment;
 
-            fragmentPool = new BufferPool<byte>(sampleRate);
-            samplePool = new BufferPool<short>(sampleRate * SAMPLE_RATIO);
+            fragmentPool = new BufferPool<byte>(samplesPerFragment);
+            samplePool = new BufferPool<short>(samplesPerFragment * SAMPLE_RATIO);
 
             encoder = new SpeexEncoder(BandMode.Narrow);
             decoder = new SpeexDecoder(BandMode.Narrow, true);
@@ -26,8 +26,8 @@ namespace VoiceChat
 
         private int Encode(short[] sample, byte[] fragmentBuffer, ref int sampleOffset)
         {
-            int fragmentLength = encoder.Encode(sample, sampleOffset, sampleRate, fragmentBuffer, 0, sampleRate);
-            sampleOffset += sampleRate;
+            int fragmentLength = encoder.Encode(sample, sampleOffset, samplesPerFragment, fragmentBuffer, 0, samplesPerFragment);
+            sampleOffset += samplesPerFragment;
             return fragmentLength;
         }
 
@@ -56,7 +56,7 @@ namespace VoiceChat
             }
             int sampleOffset = 0;
             int fragmentLength = Encode(sampleBuffer, fragmentBuffer, ref sampleOffset);
-            int packetLength = rawData.Length * fragmentLength / sampleRate;
+            int packetLength = rawData.Length * fragmentLength / samplesPerFragment;
             int packetOffset = 0;
             byte[] packet = new byte[packetLength];
             DumpToPacketData(packet, fragmentBuffer, fragmentLength, ref packetOffset);

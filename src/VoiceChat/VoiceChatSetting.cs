@@ -14,13 +14,13 @@ namespace VoiceChat
 
         public static int SnipFragmentLength
         {
-            get { return sampleRate * 8; }
+            get { return samplesPerFragment * 8; }
         }
 
         private static bool hasInit;
         private static CodecType codecType;
         private static ICodec codec;
-        private static int sampleRate;
+        private static int samplesPerFragment;
         private static int quality = 10;
 
         static VoiceChatSetting()
@@ -35,8 +35,8 @@ namespace VoiceChat
             switch (codecType)
             {
                 case CodecType.Speex:
-                    sampleRate = 640;
-                    codec = new SpeexCodec(sampleRate, 1, Channels, quality);
+                    samplesPerFragment = 640;
+                    codec = new SpeexCodec(samplesPerFragment, 1, Channels, quality);
                     break;
                 default:
                     break;
@@ -54,7 +54,7 @@ namespace VoiceChat
 
         public static ICodec GetCodec(CodecType codecType)
         {
-            return new SpeexCodec(sampleRate, 1, Channels, quality);
+            return new SpeexCodec(samplesPerFragment, 1, Channels, quality);
         }
     }
 }
