@@ -49,9 +49,9 @@ namespace VoiceChat
             }
             ReceiveVoiceMessage();
 
-            if (!vocieHasLogin)
+            if (!voiceHasLogin)
             {
-                vocieHasLogin = true;
+                voiceHasLogin = true;
 
                 VoiceServer_EnterTableMessage loginMsg = new VoiceServer_EnterTableMessage();
                 loginMsg._chairId = chairID;
@@ -92,10 +92,10 @@ namespace VoiceChat
             voiceSocket.Close();
 
             voiceStatus = NetStatus.Beginning;
-            vocieHasLogin = false;
+            voiceHasLogin = false;
         }
 
-        private void ConnectVocieServer(string ip, int port)
+        private void ConnectVoiceServer(string ip, int port)
         {
             try
             {
@@ -244,7 +244,7 @@ namespace VoiceChat
         {
             base.JoinRoom(room);
             string[] arr = room.Split('-');
-            ConnectVocieServer(arr[0], int.Parse(arr[1]));
+            ConnectVoiceServer(arr[0], int.Parse(arr[1]));
         }
 
         public override void OpenSpeaker()
@@ -261,7 +261,7 @@ namespace VoiceChat
         VoiceChatRecorder recorder;
         VoiceChatPlayer player;
 
-        private bool vocieHasLogin;
+        private bool voiceHasLogin;
 
         private bool playing;
         private void Listen(VoiceChatPacket packet)
