@@ -33,7 +33,7 @@ namespace VoiceChat
         private object encodeLock = new object();
         private Task encodeTask = Task.CompletedTask;   //按录音顺序依次编码发送
 
-        private float transmitInternal
+        private float transmitInterval
         {
             get { return (float) snipFragment.Length/frequency; }
         }
@@ -68,7 +68,7 @@ namespace VoiceChat
             audioClip = Microphone.Start(device, true, RECORD_SECOND, frequency);
             if (audioClip)
             {
-                InvokeRepeating("TransmitPacket", GET_PACKET_DELAY, transmitInternal);
+                InvokeRepeating("TransmitPacket", GET_PACKET_DELAY, transmitInterval);
                 isRecording = true;
             }
             else
@@ -106,7 +106,7 @@ namespace VoiceChat
                 if (!isRecording)
                 {
                     CancelInvoke("TransmitPacket");
-                    Destroy(gameObject, transmitInternal);
+                    Destroy(gameObject, transmitInterval);
                 }
             }
         }
