@@ -73,7 +73,7 @@ namespace VoiceChat
             }
             else
             {
-                Debug.LogWarning("Microphone Start addioClip is null");
+                Debug.LogWarning("Microphone Start audioClip is null");
             }
         }
 
