@@ -9,8 +9,8 @@ namespace VoiceChat
 {
     class MyVoiceManager : IVoiceManager
     {
-        private GameObject microphoneVolumn;
-        private Image volumnImage;
+        private GameObject microphoneVolume;
+        private Image volumeImage;
 
         private short chairID;
         private int tableID;
@@ -230,9 +230,9 @@ namespace VoiceChat
             }
         }
 
-        private void VolumnChange(float volumn)
+        private void VolumeChange(float volume)
         {
-            volumnImage.fillAmount = volumn;
+            volumeImage.fillAmount = volume;
         }
 
         public override void QuitRoom(string room = null)
@@ -304,11 +304,11 @@ namespace VoiceChat
                 var canvasGame = GameObject.Find("CanvasGame");
                 if (canvasGame)
                 {
-                    microphoneVolumn = canvasGame.transform.Find("MicrophoneVolumn").gameObject;
-                    recorder.VolumnChangeCallback = VolumnChange;
+                    microphoneVolume = canvasGame.transform.Find("MicrophoneVolumn").gameObject;
+                    recorder.VolumnChangeCallback = VolumeChange;
 
-                    volumnImage = microphoneVolumn.transform.Find("Image").GetComponent<Image>();
-                    microphoneVolumn.SetActive(true);
+                    volumeImage = microphoneVolume.transform.Find("Image").GetComponent<Image>();
+                    microphoneVolume.SetActive(true);
                 }
 
                 Debug.Log("Microphone Speak");
@@ -319,9 +319,9 @@ namespace VoiceChat
         {
             if (recorder)
             {
-                if (microphoneVolumn)
+                if (microphoneVolume)
                 {
-                    microphoneVolumn.SetActive(false);
+                    microphoneVolume.SetActive(false);
                 }
                 recorder.StopRecord();
                 recorder = null;    //停止的录音器发完余下的数据后自行销毁，再开麦时新建

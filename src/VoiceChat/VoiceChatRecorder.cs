@@ -8,7 +8,7 @@ namespace VoiceChat
     {
         public delegate void SendPacketHandler(VoiceChatPacket packet);
 
-        public delegate void VolumnChangeHandler(float volumn);
+        public delegate void VolumnChangeHandler(float volume);
 
         private const int RECORD_SECOND = 120;
         private const float GET_PACKET_DELAY = 0f;
@@ -96,7 +96,7 @@ namespace VoiceChat
                     offsetSample += snipFragment.Length;
                 }
 
-                VolumnChange(snipFragment);
+                VolumeChange(snipFragment);
 
                 object fragment = snipFragment.Clone();
                 encodeTask = encodeTask.ContinueWith(t => Encode(fragment));
@@ -120,7 +120,7 @@ namespace VoiceChat
             }
         }
 
-        private void VolumnChange(float[] snipFragment)
+        private void VolumeChange(float[] snipFragment)
         {
             if (VolumnChangeCallback != null)
             {
@@ -129,8 +129,8 @@ namespace VoiceChat
                 {
                     totalValue += Math.Abs(snipFragment[i]);
                 }
-                float volumn = totalValue / snipFragment.Length;
-                VolumnChangeCallback(volumn);
+                float volume = totalValue / snipFragment.Length;
+                VolumnChangeCallback(volume);
             }
         }
 
