@@ -54,7 +54,7 @@ namespace VoiceChat
         {
             if (manager != null && string.IsNullOrEmpty(manager.CurrentRoom) == false) //已进入房间，需要退出
             {
-                UnityEngine.Debug.LogWarning("GVoice CurrentRoom!=null. CurrentRoom=" + manager.CurrentRoom);
+                Debug.LogWarning("GVoice CurrentRoom!=null. CurrentRoom=" + manager.CurrentRoom);
                 manager.QuitRoom(manager.CurrentRoom);
                 if (Game.Client.SceneController.CurrentScene == Game.Client.SceneType.Game)
                 {
@@ -62,7 +62,7 @@ namespace VoiceChat
                         instance.StartCoroutine(instance.ReJoinRoom(room));
                     else
                     {
-                        UnityEngine.Debug.LogWarning("joinRoomCount=" + joinRoomCount);
+                        Debug.LogWarning("joinRoomCount=" + joinRoomCount);
                         joinRoomCount = 0;
                     }
                 }
