@@ -29,7 +29,7 @@ namespace VoiceChat
 
         private void SendPacket(VoiceChatPacket packet)
         {
-            VoiceServer_DataMessage voiceEx = new VoiceServer_DataMessage()
+            VoiceServer_DataMessage message = new VoiceServer_DataMessage()
             {
                 _chairId = chairID,
                 _length = packet.FragmentLength,
@@ -37,7 +37,7 @@ namespace VoiceChat
                 _voiceType = (byte) packet.Type,
                 _tableId = tableID,
             };
-            SendVoiceMessage(voiceEx);
+            SendVoiceMessage(message);
         }
 
         private void HandleVoiceConnectOK()
