@@ -116,7 +116,7 @@ namespace VoiceChat
             frequency = VoiceChatSetting.RecordFrequency;
             source = GetComponent<AudioSource>();
             source.loop = true;
-            source.clip = clip = AudioClip.Create("source", frequency * sourceTotalSecond, 1, frequency, false);
+            source.clip = clip = AudioClip.Create("source", frequency * sourceTotalSecond, VoiceChatSetting.Channels, frequency, false);
             voiceBuffer = new float[clip.samples];
             packetList.Clear();
             shouldPlay = false;
