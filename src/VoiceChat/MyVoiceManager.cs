@@ -9,8 +9,8 @@ namespace VoiceChat
 {
     class MyVoiceManager : IVoiceManager
     {
-        private GameObject microphoneVolumn;
-        private Image volumnImage;
+        private GameObject microphoneVolume;
+        private Image volumeImage;
 
         private short chairID;
         private int tableID;
@@ -29,7 +29,7 @@ namespace VoiceChat
 
         private void SendPacket(VoiceChatPacket packet)
         {
-            VoiceServer_DataMessage voiceEx = new VoiceServer_DataMessage()
+            VoiceServer_DataMessage message = new VoiceServer_DataMessage()
             {
                 _chairId = chairID,
                 _length = packet.FragmentLength,
@@ -37,7 +37,7 @@ namespace VoiceChat
                 _voiceType = (byte) packet.Type,
                 _tableId = tableID,
             };
-            SendVoiceMessage(voiceEx);
+            SendVoiceMessage(message);
         }
 
         private void HandleVoiceConnectOK()
@@ -49,9 +49,9 @@ namespace VoiceChat
             }
             ReceiveVoiceMessage();
 
-            if (!vocieHasLogin)
+            if (!voiceHasLogin)
             {
-                vocieHasLogin = true;
+                voiceHasLogin = true;
 
                 VoiceServer_EnterTableMessage loginMsg = new VoiceServer_EnterTableMessage();
                 loginMsg._chairId = chairID;
@@ -92,10 +92,10 @@ namespace VoiceChat
             voiceSocket.Close();
 
             voiceStatus = NetStatus.Beginning;
-            vocieHasLogin = false;
+            voiceHasLogin = false;
         }
 
-        private void ConnectVocieServer(string ip, int port)
+        private void ConnectVoiceServer(string ip, int port)
         {
             try
             {
@@ -230,9 +230,9 @@ namespace VoiceChat
             }
         }
 
-        private void VolumnChange(float volumn)
+        private void VolumeChange(float volume)
         {
-            volumnImage.fillAmount = volumn;
+            volumeImage.fillAmount = volume;
         }
 
         public override void QuitRoom(string room = null)
@@ -244,7 +244,7 @@ namespace VoiceChat
         {
             base.JoinRoom(room);
             string[] arr = room.Split('-');
-            ConnectVocieServer(arr[0], int.Parse(arr[1]));
+            ConnectVoiceServer(arr[0], int.Parse(arr[1]));
         }
 
         public override void OpenSpeaker()
@@ -261,7 +261,7 @@ namespace VoiceChat
         VoiceChatRecorder recorder;
         VoiceChatPlayer player;
 
-        private bool vocieHasLogin;
+        private bool voiceHasLogin;
 
         private bool playing;
         private void Listen(VoiceChatPacket packet)
@@ -304,11 +304,11 @@ namespace VoiceChat
                 var canvasGame = GameObject.Find("CanvasGame");
                 if (canvasGame)
                 {
-                    microphoneVolumn = canvasGame.transform.Find("MicrophoneVolumn").gameObject;
-                    recorder.VolumnChangeCallback = VolumnChange;
+                    microphoneVolume = canvasGame.transform.Find("MicrophoneVolumn").gameObject;
+                    recorder.VolumnChangeCallback = VolumeChange;
 
-                    volumnImage = microphoneVolumn.transform.Find("Image").GetComponent<Image>();
-                    microphoneVolumn.SetActive(true);
+                    volumeImage = microphoneVolume.transform.Find("Image").GetComponent<Image>();
+                    microphoneVolume.SetActive(true);
                 }
 
                 Debug.Log("Microphone Speak");
@@ -319,9 +319,9 @@ namespace VoiceChat
         {
             if (recorder)
             {
-                if (microphoneVolumn)
+                if (microphoneVolume)
                 {
-                    microphoneVolumn.SetActive(false);
+                    microphoneVolume.SetActive(false);
                 }
                 recorder.StopRecord();
                 recorder = null;    //停止的录音器发完余下的数据后自行销毁，再开麦时新建

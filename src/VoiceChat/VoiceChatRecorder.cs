@@ -8,7 +8,7 @@ namespace VoiceChat
     {
         public delegate void SendPacketHandler(VoiceChatPacket packet);
 
-        public delegate void VolumnChangeHandler(float volumn);
+        public delegate void VolumnChangeHandler(float volume);
 
         private const int RECORD_SECOND = 120;
         private const float GET_PACKET_DELAY = 0f;
@@ -33,7 +33,7 @@ namespace VoiceChat
         private object encodeLock = new object();
         private Task encodeTask = Task.CompletedTask;   //按录音顺序依次编码发送
 
-        private float transmitInternal
+        private float transmitInterval
         {
             get { return (float) snipFragment.Length/frequency; }
         }
@@ -68,12 +68,12 @@ namespace VoiceChat
             audioClip = Microphone.Start(device, true, RECORD_SECOND, frequency);
             if (audioClip)
             {
-                InvokeRepeating("TransmitPacket", GET_PACKET_DELAY, transmitInternal);
+                InvokeRepeating("TransmitPacket", GET_PACKET_DELAY, transmitInterval);
                 isRecording = true;
             }
             else
             {
-                Debug.LogWarning("Microphone Start addioClip is null");
+                Debug.LogWarning("Microphone Start audioClip is null");
             }
         }
 
@@ -96,7 +96,7 @@ namespace VoiceChat
                     offsetSample += snipFragment.Length;
                 }
 
-                VolumnChange(snipFragment);
+                VolumeChange(snipFragment);
 
                 object fragment = snipFragment.Clone();
                 encodeTask = encodeTask.ContinueWith(t => Encode(fragment));
@@ -106,7 +106,7 @@ namespace VoiceChat
                 if (!isRecording)
                 {
                     CancelInvoke("TransmitPacket");
-                    Destroy(gameObject, transmitInternal);
+                    Destroy(gameObject, transmitInterval);
                 }
             }
         }
@@ -120,7 +120,7 @@ namespace VoiceChat
             }
         }
 
-        private void VolumnChange(float[] snipFragment)
+        private void VolumeChange(float[] snipFragment)
         {
             if (VolumnChangeCallback != null)
             {
@@ -129,8 +129,8 @@ namespace VoiceChat
                 {
                     totalValue += Math.Abs(snipFragment[i]);
                 }
-                float volumn = totalValue / snipFragment.Length;
-                VolumnChangeCallback(volumn);
+                float volume = totalValue / snipFragment.Length;
+                VolumnChangeCallback(volume);
             }
         }
 
