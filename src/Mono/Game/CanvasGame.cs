@@ -138,7 +138,7 @@ namespace Game.Client.Mono.Game
 			new Vector3 (290, -290, 0),
 			new Vector3 (160, -460, 0)
 		};
-		public Dictionary<int, List<Vector3>> Locatin = new Dictionary<int, List<Vector3>> {
+		public Dictionary<int, List<Vector3>> Locations = new Dictionary<int, List<Vector3>> {
 			{ 4, LocationPos_4 },
 			{ 9, LocationPos_9 },
 			{ 10, LocationPos_10 },
@@ -290,7 +290,7 @@ namespace Game.Client.Mono.Game
 			GameStageHandle.Add(Stage.LastWords_D2, StageLastWords);
 
 			PlayerNumber = RoomManager.RoomConfig.UserCount;
-			if (!Locatin.ContainsKey (PlayerNumber)) {
+			if (!Locations.ContainsKey (PlayerNumber)) {
 				PlayerNumber = 16;
 			}
 

@@ -88,7 +88,7 @@ namespace Game.Client.Mono.Game
         /// <param name="index">Index.</param>
         public void Init(int index)
         {
-            Location = RoomManager.RootCanvas.Locatin[RoomManager.RootCanvas.PlayerNumber];
+            Location = RoomManager.RootCanvas.Locations[RoomManager.RootCanvas.PlayerNumber];
             LocationIndex = index;
             transform.localPosition = new Vector3(Location[LocationIndex].x, Location[LocationIndex].y, 0);
 

@@ -27,7 +27,7 @@ namespace Game.Client.Mono.Game
                 return Vector3.zero;
             }
             
-            return  RootCanvas.Locatin[RootCanvas.PlayerNumber][RootCanvas.IsOnlooker(SeatID)? chair_id:(chair_id + RootCanvas.PlayerNumber -SeatID)%RootCanvas.PlayerNumber];
+            return  RootCanvas.Locations[RootCanvas.PlayerNumber][RootCanvas.IsOnlooker(SeatID)? chair_id:(chair_id + RootCanvas.PlayerNumber -SeatID)%RootCanvas.PlayerNumber];
         }
 
         static public void MoveHeadBoxs(int number)
