@@ -850,18 +850,18 @@ namespace Game.Client.Mono.Game
 					if (head_box) {
 						head_box.SetSpeaking (true);
 					}
-					if (DoMicrophoneSequenceMessage_tmp != index) {
+					if (LastSpeakerSeat != index) {
 						RoomManager.AddMessageToChatBox (string.Format ("{0}号玩家开始发言", index + 1));
 					}
-					DoMicrophoneSequenceMessage_tmp = (byte)index;
+					LastSpeakerSeat = (byte)index;
 				}
 			} else {
 				RoomManager.CloseMic ();
-				DoMicrophoneSequenceMessage_tmp = 255;
+				LastSpeakerSeat = 255;
 			}
 			SetGameClock (msg._leftSeconds);
 		}
-		private static byte DoMicrophoneSequenceMessage_tmp = 255;
+		private static byte LastSpeakerSeat = 255;
 
 		/// <summary>
 		/// 收到成就达成消息: 弹窗 + 语音消息
@@ -1840,7 +1840,7 @@ namespace Game.Client.Mono.Game
 			RoomManager.RootCanvas = null;
 			RoomManager.RoomConfig = new WerewolfConfig (0);
 			RoomManager.GameCurrentStatus = GameStatus.Stand;
-			DoMicrophoneSequenceMessage_tmp = 255;
+			LastSpeakerSeat = 255;
 			SceneController.LoadScene (SceneType.Hall);
 		}
 
