@@ -259,7 +259,7 @@ namespace Game.Client.Mono.Game
 			GameActionHandle.Add(GameAction.StageChanged, GameStageChanged);
 
 			GameStageHandle.Add(Stage.Seedtime, StageSeedtime);
-			GameStageHandle.Add(Stage.Deal, StageSDeal);
+			GameStageHandle.Add(Stage.Deal, StageDeal);
 			GameStageHandle.Add(Stage.Select, StageSelect);
 			GameStageHandle.Add(Stage.Cupido, StageCupido);
 			GameStageHandle.Add(Stage.Lovers, StageLovers);
@@ -974,8 +974,8 @@ namespace Game.Client.Mono.Game
 		/// <param name="msg">Message.</param>
 		private void ActionKill(GameActionMessage msg){
 			Debug.LogFormat ("{0}号狼人想杀{1}号玩家", msg._from, msg._to0);
-			RoomNumberBoxCtrl boxcrtl = transform.Find("RoomNumberBox").GetComponent<RoomNumberBoxCtrl>();
-			boxcrtl.SetWolfHandle (msg._from, msg._to0);
+			RoomNumberBoxCtrl boxCtrl = transform.Find("RoomNumberBox").GetComponent<RoomNumberBoxCtrl>();
+			boxCtrl.SetWolfHandle (msg._from, msg._to0);
 		}
 
 		/// <summary>
@@ -1311,7 +1311,7 @@ namespace Game.Client.Mono.Game
 		/// 发牌阶段.
 		/// </summary>
 		/// <param name="msg">Message.</param>
-		private IEnumerator StageSDeal(GameActionMessage msg, float delayTime){
+		private IEnumerator StageDeal(GameActionMessage msg, float delayTime){
 			Debug.LogFormat ("发牌阶段({0}) ---- Data({1} | {2} | {3})", msg._stage, msg._from, msg._to0, msg._to1);
 			yield return new WaitForSeconds (delayTime);
 		}
@@ -2289,17 +2289,17 @@ namespace Game.Client.Mono.Game
 		/// 狼人键盘.
 		/// </summary>
 		void ShowWerewolfCtrlBox(int time){
-			RoomNumberBoxCtrl boxcrtl = transform.Find("RoomNumberBox").GetComponent<RoomNumberBoxCtrl>();
+			RoomNumberBoxCtrl boxCtrl = transform.Find("RoomNumberBox").GetComponent<RoomNumberBoxCtrl>();
 			GameTimer clock = new GameTimer (time, (float)(DateTime.Now - SystemDate).TotalSeconds,
-				boxcrtl.CountdownChange, boxcrtl.CountdownEnd);
+				boxCtrl.CountdownChange, boxCtrl.CountdownEnd);
 			SetCountdown ("WerewolfClock", clock);
 			IsChat = true;
-			boxcrtl.OpenBox (time);
+			boxCtrl.OpenBox (time);
 		}
 			
 		void HideWerewolfCtrlBox(){
-			RoomNumberBoxCtrl boxcrtl = transform.Find("RoomNumberBox").GetComponent<RoomNumberBoxCtrl>();
-			boxcrtl.CountdownEnd ();
+			RoomNumberBoxCtrl boxCtrl = transform.Find("RoomNumberBox").GetComponent<RoomNumberBoxCtrl>();
+			boxCtrl.CountdownEnd ();
 			IsChat = false;
 			GameCountdownList.Remove ("WerewolfClock");
 		}
@@ -2327,7 +2327,7 @@ namespace Game.Client.Mono.Game
 			if (VoteRecord.Count == 0) {
 				return;
 			}
-			VoteResult boxcrtl = RoomManager.RootCanvas.ShowVoteBox ().GetComponent<VoteResult> ();
+			VoteResult voteBox = RoomManager.RootCanvas.ShowVoteBox ().GetComponent<VoteResult> ();
 			RoomManager.AddMessageToChatBox ("投票结果:");
 			for (byte i = 0; i < PlayerNumber; i++) {
 				if (!VoteRecord.ContainsKey (i)) {
@@ -2342,7 +2342,7 @@ namespace Game.Client.Mono.Game
 						break;
 					}
 				}
-				boxcrtl.AddItem (string.Format("{0}号({1}票) :  {2}", i + 1, count, VoteRecord [i]));
+				voteBox.AddItem (string.Format("{0}号({1}票) :  {2}", i + 1, count, VoteRecord [i]));
 				if (count > max) {
 					max = count;
 					list = string.Format("{0}号", i + 1);
