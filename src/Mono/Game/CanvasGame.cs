@@ -1872,8 +1872,8 @@ namespace Game.Client.Mono.Game
 		/// <summary>
 		/// Sends the quit room.
 		/// </summary>
-		/// <param name="t">Seat.</param>
-		void SendQuitRoom(byte t){
+		/// <param name="seat">Seat.</param>
+		void SendQuitRoom(byte seat){
 			DataRuntime.SendMessage(new JoinGameMessage(){ 
 				_chairId = SeatID,
 				_userId = DataRuntime.UserData._id,
@@ -2431,8 +2431,8 @@ namespace Game.Client.Mono.Game
 			Destroy (dialog, 3f);
 			LoadImage.LoadTexture (title_path, dialog.transform.Find ("Title").gameObject);
 			dialog.transform.Find ("Title").localScale = new Vector3 (0.2f, 0.2f, 1);
-			SerialAnimation tract = dialog.transform.Find ("Title").GetComponent<SerialAnimation> ();
-			tract.Create (new ScaleTo (tract.transform, 0.3f, new Vector3 (2f, 2f, 1)));
+			SerialAnimation title = dialog.transform.Find ("Title").GetComponent<SerialAnimation> ();
+			title.Create (new ScaleTo (title.transform, 0.3f, new Vector3 (2f, 2f, 1)));
 			dialog.transform.Find ("Light").localScale = new Vector3 (0.2f, 0.2f, 1);
 			SerialAnimation light = dialog.transform.Find ("Light").GetComponent<SerialAnimation> ();
 			light.Create (
