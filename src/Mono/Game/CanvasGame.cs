@@ -1246,7 +1246,7 @@ namespace Game.Client.Mono.Game
 			float stageIsDay = Mathf.Ceil (msg._stage / 100f) % 2;
 			if (currentIsDay != stageIsDay) {
 				RoomManager.AddMessageToChatBox (stageIsDay == 0 ? "天亮了" : "天黑了");
-				TempAudioList.Add ((SourceType)(stageIsDay == 0 ? 17 : 2));
+				TempAudioList.Add (stageIsDay == 0 ? SourceType.BeginDay : SourceType.BeginNight);
 			}
 			transform.Find("ClockNumber").gameObject.SetActive(false);
 			GameCountdownList.Remove("GameClock");
@@ -1282,7 +1282,7 @@ namespace Game.Client.Mono.Game
 					hasSpeak = true;
 				}
 			}
-			if (msg._stage != 140) {
+			if (msg._stage != (int)Stage.Result_N1) {
 				delay = RoomManager.PlayGameVoice (TempAudioList);
 			}
 			if (delay > 0) {
