@@ -1071,9 +1071,9 @@ namespace Game.Client.Mono.Game
 			} else {
 				ShowVoteResult (false);
 				Debug.LogFormat ("{0}号玩家当选警长 ---- Data({1} | {2} | {3}", msg._to0, msg._stage, msg._from, msg._to0, msg._to1);
-				TempAudioList.Add ((SourceType)(SourceType.GoodMan1 + msg._to0));
+				TempAudioList.Add (SourceType.GoodMan1 + msg._to0);
 				TempAudioList.Add (SourceType.BePolice);
-				RoomManager.AddMessageToChatBox (AppConfig.JudgeAudioArray [(SourceType)(SourceType.GoodMan1 + msg._to0)] + AppConfig.JudgeAudioArray [SourceType.BePolice]);
+				RoomManager.AddMessageToChatBox (AppConfig.JudgeAudioArray [SourceType.GoodMan1 + msg._to0] + AppConfig.JudgeAudioArray [SourceType.BePolice]);
 				SetSheriff (msg._to0);
 			}
 		}
@@ -1086,19 +1086,19 @@ namespace Game.Client.Mono.Game
 			Debug.LogFormat ("{0}号玩家把警徽给了{1}号玩家", msg._from, msg._to0);
 			GameData.Data._status [msg._from].BePolice = false;
 			if (msg._to0 == 255) {
-				TempAudioList.Add ((SourceType)(SourceType.GoodMan1 + msg._from));
+				TempAudioList.Add (SourceType.GoodMan1 + msg._from);
 				TempAudioList.Add (SourceType.ScrapPoliceBadge);
-				RoomManager.AddMessageToChatBox (AppConfig.JudgeAudioArray [(SourceType)(SourceType.GoodMan1 + msg._from)] + AppConfig.JudgeAudioArray [SourceType.ScrapPoliceBadge]);
+				RoomManager.AddMessageToChatBox (AppConfig.JudgeAudioArray [SourceType.GoodMan1 + msg._from] + AppConfig.JudgeAudioArray [SourceType.ScrapPoliceBadge]);
 				PrankAnimation.RunAction (msg._from, msg._to0, "destroy_sheriff");
 			} else {
 				PrankAnimation.RunAction (msg._from, msg._to0, "give_sheriff");
 				GameData.Data._status [msg._to0].BePolice = true;
-				TempAudioList.Add ((SourceType)(SourceType.GoodMan1 + msg._from));
+				TempAudioList.Add (SourceType.GoodMan1 + msg._from);
 				TempAudioList.Add (SourceType.FlyPoliceBadgeTo);
-				TempAudioList.Add ((SourceType)(SourceType.GoodMan1 + msg._to0));
-				RoomManager.AddMessageToChatBox (AppConfig.JudgeAudioArray [(SourceType)(SourceType.GoodMan1 + msg._from)] + 
+				TempAudioList.Add (SourceType.GoodMan1 + msg._to0);
+				RoomManager.AddMessageToChatBox (AppConfig.JudgeAudioArray [SourceType.GoodMan1 + msg._from] + 
 					AppConfig.JudgeAudioArray [SourceType.FlyPoliceBadgeTo] + 
-					AppConfig.JudgeAudioArray [(SourceType)(SourceType.GoodMan1 + msg._to0)]);
+					AppConfig.JudgeAudioArray [SourceType.GoodMan1 + msg._to0]);
 			}
 			HideAllCtrlBtn ();
 			ShowEnterButton ();
@@ -1128,7 +1128,7 @@ namespace Game.Client.Mono.Game
 				transform.Find(string.Format("Player{0}", msg._from + 1)).GetComponent<HeadBoxCtrl> ().SetPlayerDead ();
 				if (msg._to0 == 1) {
 					RoomManager.AddMessageToChatBox (AppConfig.JudgeAudioArray [SourceType.WaitForSkill]);
-					TempAudioList.Add ((SourceType)(SourceType.GoodMan1 + msg._from));
+					TempAudioList.Add (SourceType.GoodMan1 + msg._from);
 					TempAudioList.Add (SourceType.GetOut);
 					TempAudioList.Add (SourceType.WaitForSkill);
 					RoomManager.PlayGameVoice (TempAudioList);
@@ -1143,7 +1143,7 @@ namespace Game.Client.Mono.Game
 					}
 					SetGameClock (DataRuntime.tableMap [RoomManager.TableID]._secondsDaylight);
 				} else {
-					TempAudioList.Add ((SourceType)(SourceType.GoodMan1 + msg._from));
+					TempAudioList.Add (SourceType.GoodMan1 + msg._from);
 					TempAudioList.Add (SourceType.GetOut);
 				}
 				if (msg._from == SeatID) {
@@ -1158,12 +1158,12 @@ namespace Game.Client.Mono.Game
 		/// <param name="msg">Message.</param>
 		private void ActionFire(GameActionMessage msg){
 			Debug.LogFormat ("{0}号玩家枪杀了{1}号玩家", msg._from, msg._to0);
-			TempAudioList.Add ((SourceType)(SourceType.GoodMan1 + msg._from));
+			TempAudioList.Add (SourceType.GoodMan1 + msg._from);
 			TempAudioList.Add (SourceType.UseSkill);
-			TempAudioList.Add ((SourceType)(SourceType.GoodMan1 + msg._to0));
-			RoomManager.AddMessageToChatBox (AppConfig.JudgeAudioArray [(SourceType)(SourceType.GoodMan1 + msg._from)] + 
+			TempAudioList.Add (SourceType.GoodMan1 + msg._to0);
+			RoomManager.AddMessageToChatBox (AppConfig.JudgeAudioArray [SourceType.GoodMan1 + msg._from] + 
 				AppConfig.JudgeAudioArray [SourceType.UseSkill] + 
-				AppConfig.JudgeAudioArray [(SourceType)(SourceType.GoodMan1 + msg._to0)]);
+				AppConfig.JudgeAudioArray [SourceType.GoodMan1 + msg._to0]);
 			AudioManager.PlayOneShot (SourceType.HunterGun);
 		}
 
@@ -1277,7 +1277,7 @@ namespace Game.Client.Mono.Game
 			foreach (var child in AudioMap[(Stage)(msg._stage % 200)]) {
 				TempAudioList.Add (child);
 				if (TempAudioList [TempAudioList.Count - 1] == SourceType.Player1) {
-					TempAudioList [TempAudioList.Count - 1] = (SourceType)(SourceType.GoodMan1 + msg._from);
+					TempAudioList [TempAudioList.Count - 1] = SourceType.GoodMan1 + msg._from;
 				} else if (TempAudioList [TempAudioList.Count - 1] == SourceType.Speak) {
 					hasSpeak = true;
 				}
@@ -1774,7 +1774,7 @@ namespace Game.Client.Mono.Game
 		{
 			for (int i = 0; i < PlayerNumber; i++) 
 			{
-				GameObject headObject = (GameObject)Instantiate(HeadPre, transform);
+				GameObject headObject = Instantiate(HeadPre, transform);
 				headObject.transform.localScale = new Vector3(1, 1, 1);
 				HeadBoxCtrl headBoxCtrl = headObject.GetComponent<HeadBoxCtrl>();
 				headBoxCtrl.Init(i);
@@ -1790,7 +1790,7 @@ namespace Game.Client.Mono.Game
 				_list.Add (AppConfig.GetRoleAssetsName ((byte)RoomManager.RoomConfig.Roles[i]));
 			}
 			for (int i = 0; i < _list.Count; i++) {
-				GameObject card_object = (GameObject)Instantiate (RolePre, transform.Find ("RoleBox"));
+				GameObject card_object = Instantiate (RolePre, transform.Find ("RoleBox"));
 				card_object.transform.localScale = Vector3.one;
 				card_object.transform.localPosition = Vector3.zero;
 				LoadImage.LoadTexture (string.Format ("Card/Small/{0}.png", _list[i]), card_object);
@@ -2267,7 +2267,7 @@ namespace Game.Client.Mono.Game
 				Transform card = transform.Find ("BottomBox/Card");
 				card.GetComponent<SerialAnimation> ().Create (
 					new RotateTo (card, 0.5f, new Vector3(0, 90, 0)),
-					new FunctionCB<byte>(TurnRoleCard, (byte)role),
+					new FunctionCB<byte>(TurnRoleCard, role),
 					new RotateTo (card, 0.5f, new Vector3(0, 0, 0))
 				);
 				RoomManager.PlayerRole = AppConfig.GetRoleName (role);
@@ -2282,7 +2282,7 @@ namespace Game.Client.Mono.Game
 		/// </summary>
 		public void TurnRoleCard(byte role){
 			Transform card = transform.Find ("BottomBox/Card");
-			LoadImage.LoadTexture (string.Format ("Card/Large/{0}.png", AppConfig.GetRoleAssetsName ((byte)role)), card.gameObject);
+			LoadImage.LoadTexture (string.Format ("Card/Large/{0}.png", AppConfig.GetRoleAssetsName (role)), card.gameObject);
 		}
 
 		/// <summary>
@@ -2424,7 +2424,7 @@ namespace Game.Client.Mono.Game
 		/// <param name="title_path">成就图片.</param>
 		public void ShowTitleCompleteNotifyBox(string title_path)
 		{
-			GameObject dialog = (GameObject)Instantiate (Resources.Load<GameObject> ("Game/TitleCompleteNotify"), 
+			GameObject dialog = Instantiate (Resources.Load<GameObject> ("Game/TitleCompleteNotify"), 
 				GameObject.Find("CanvasDialog").transform);
 			dialog.transform.localScale = Vector3.one;
 			dialog.transform.localPosition = Vector3.zero;

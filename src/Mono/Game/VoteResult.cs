@@ -30,7 +30,7 @@ namespace Game.Client.Mono.Game
         {
             Transform Content = transform.Find("Dialog/ScrollView/Viewport/Content");
 
-            var go = (GameObject)Instantiate(transform.Find("Text").gameObject, Content);
+            var go = Instantiate(transform.Find("Text").gameObject, Content);
             go.SetActive(true);
             go.transform.localPosition = new Vector3(0, -Content.transform.GetComponent<RectTransform>().sizeDelta.y, 0);
 
