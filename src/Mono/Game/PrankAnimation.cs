@@ -39,8 +39,8 @@ namespace Game.Client.Mono.Game
         static private GameObject CreateGameObject(string path, Vector3 from)
         {
             GameObject go = new GameObject("PrankAnimation");
-            Image image; image = go.AddComponent<Image>();
-            SerialAnimation action = go.AddComponent<SerialAnimation>();
+            go.AddComponent<Image>();
+            go.AddComponent<SerialAnimation>();
             LoadImage.LoadTexture(path, go);
             go.layer = RoomManager.RootCanvas.gameObject.layer;
             RectTransform rect = go.transform as RectTransform;

@@ -22,7 +22,7 @@ namespace Game.Client.Mono.Game
         private void CreateHalo()
         {
             GameObject go = new GameObject("PrankAnimation");
-            Image image; image = go.AddComponent<Image>();
+            go.AddComponent<Image>();
             SerialAnimation action = go.AddComponent<SerialAnimation>();
             Widget.LoadImage.LoadTexture("Game/ui_langren_piao20.png", go);
             go.layer = gameObject.layer;
