@@ -24,7 +24,7 @@ namespace Game.Client.Mono.Game
             GameObject go = new GameObject("PrankAnimation");
             go.AddComponent<Image>();
             SerialAnimation action = go.AddComponent<SerialAnimation>();
-            Widget.LoadImage.LoadTexture("Game/ui_langren_piao20.png", go);
+            LoadImage.LoadTexture("Game/ui_langren_piao20.png", go);
             go.layer = gameObject.layer;
             RectTransform rect = go.transform as RectTransform;
             if (rect)

@@ -24,13 +24,13 @@ namespace Game.Client.Mono.Game
 
         public void OnNoSelect()
         {
-            if (Role1 == (byte)Werewolf.Role.Werewolf && Role2 == (byte)Werewolf.Role.Werewolf)
+            if (Role1 == (byte)Role.Werewolf && Role2 == (byte)Role.Werewolf)
             {
-                RoomManager.SendPlayerAction(GameAction.Select, (byte)Werewolf.Role.Werewolf);
+                RoomManager.SendPlayerAction(GameAction.Select, (byte)Role.Werewolf);
             }
             else
             {
-                RoomManager.SendPlayerAction(GameAction.Select, (byte)Werewolf.Role.Thief);
+                RoomManager.SendPlayerAction(GameAction.Select, (byte)Role.Thief);
             }
             Close();
         }
