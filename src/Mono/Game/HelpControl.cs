@@ -13,7 +13,7 @@ namespace Game.Client.Mono.Game {
         public GameObject InfoPre;
         public GameObject TextPre;
 
-        Dictionary<Role, string> RoomMap = new Dictionary<Role, string> {
+        Dictionary<Role, string> RoleMap = new Dictionary<Role, string> {
             {Role.Villager, "阵营：好人阵营、民\n" +
         "技能：无。村民所能做的就是上警、发言及放逐投票。"},
             {Role.Werewolf, "阵营：狼人阵营\n" +
@@ -61,7 +61,7 @@ namespace Game.Client.Mono.Game {
             GameObject dialog = DialogManager.CreateDialog(InfoPre);
             LoadImage.LoadTexture(string.Format("Card/Large/{0}.png", AppConfig.GetRoleAssetsName((byte)_index)), 
                 dialog.transform.Find("Dialog/Icon").gameObject);
-            dialog.transform.Find("Dialog/ScrollView/Viewport/Content/Text2").GetComponent<Text>().text = RoomMap[(Role)(byte)_index];
+            dialog.transform.Find("Dialog/ScrollView/Viewport/Content/Text2").GetComponent<Text>().text = RoleMap[(Role)(byte)_index];
         }
     }
 }
