@@ -50,8 +50,8 @@ namespace Game.Client.Mono.Game {
         }
 
         public void TabChangeCB() {
-            var toolGroup = transform.Find("Dialog/TabList").GetComponent<ToggleGroup>();
-            var list = toolGroup.ActiveToggles();
+            var toggleGroup = transform.Find("Dialog/TabList").GetComponent<ToggleGroup>();
+            var list = toggleGroup.ActiveToggles();
             foreach (var item in list) {
                 transform.Find("Dialog/ScrollView/Viewport/Content/Text").GetComponent<Text>().text = StringMap[item.name];
             }
