@@ -92,10 +92,10 @@ namespace Game.Client.Mono.Game
                     PlayerOut(message);
                     break;
                 case GameAction.Escape:
-                    PlayEscape(message);
+                    PlayerEscape(message);
                     break;
                 case GameAction.Offline:
-                    PlayOffLine(message);
+                    PlayerOffLine(message);
                     break;
                 case GameAction.StageChanged:
                     switch ((Stage)(message._stage % 200))
@@ -199,7 +199,7 @@ namespace Game.Client.Mono.Game
             Data._status[msg._from].Dead = true;
         }
 
-        static void PlayEscape(GameActionMessage msg)
+        static void PlayerEscape(GameActionMessage msg)
         {
             if (!StatusCheckBorder(msg._from))
             {
@@ -208,7 +208,7 @@ namespace Game.Client.Mono.Game
             Data._status[msg._from].Escape = true;
         }
 
-        static void PlayOffLine(GameActionMessage msg)
+        static void PlayerOffLine(GameActionMessage msg)
         {
             if (!StatusCheckBorder(msg._from))
             {
