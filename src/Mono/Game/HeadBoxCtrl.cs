@@ -149,9 +149,9 @@ namespace Game.Client.Mono.Game
             SetAlpha(transform.Find("HeadBox"), 0.5f);
         }
 
-        public void SetPlayerStandUp(int useID)
+        public void SetPlayerStandUp(int userID)
         {
-            if (_UserData != null && _UserData._id != useID)
+            if (_UserData != null && _UserData._id != userID)
             {
                 return;
             }
