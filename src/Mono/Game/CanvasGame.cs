@@ -686,7 +686,7 @@ namespace Game.Client.Mono.Game
 
 			if (msg._userId == DataRuntime.UserData._id) {
 				// 设置位置
-				RoomManager.MoveHeadBoxs((SeatID + PlayerNumber - msg._chairId) % PlayerNumber);
+				RoomManager.MoveHeadBoxes((SeatID + PlayerNumber - msg._chairId) % PlayerNumber);
 				SeatID = msg._chairId;
 				RoomManager.SeatID = msg._chairId;
 				GameData.Data._chairId = msg._chairId;

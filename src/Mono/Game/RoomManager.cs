@@ -30,11 +30,11 @@ namespace Game.Client.Mono.Game
             return  RootCanvas.Locations[RootCanvas.PlayerNumber][RootCanvas.IsOnlooker(SeatID)? chair_id:(chair_id + RootCanvas.PlayerNumber -SeatID)%RootCanvas.PlayerNumber];
         }
 
-        static public void MoveHeadBoxs(int number)
+        static public void MoveHeadBoxes(int number)
         {
             if (!RootCanvas) return;
-            HeadBoxCtrl[] headboxs = RootCanvas.GetComponentsInChildren<HeadBoxCtrl>();
-            foreach (var i in headboxs)
+            HeadBoxCtrl[] headBoxes = RootCanvas.GetComponentsInChildren<HeadBoxCtrl>();
+            foreach (var i in headBoxes)
             {
                 i.MoveHeadBox(number);
             }
