@@ -138,7 +138,7 @@ namespace Game.Client.Mono.Game
 			new Vector3 (290, -290, 0),
 			new Vector3 (160, -460, 0)
 		};
-		public Dictionary<int, List<Vector3>> Locatin = new Dictionary<int, List<Vector3>> {
+		public Dictionary<int, List<Vector3>> Locations = new Dictionary<int, List<Vector3>> {
 			{ 4, LocationPos_4 },
 			{ 9, LocationPos_9 },
 			{ 10, LocationPos_10 },
@@ -259,7 +259,7 @@ namespace Game.Client.Mono.Game
 			GameActionHandle.Add(GameAction.StageChanged, GameStageChanged);
 
 			GameStageHandle.Add(Stage.Seedtime, StageSeedtime);
-			GameStageHandle.Add(Stage.Deal, StageSDeal);
+			GameStageHandle.Add(Stage.Deal, StageDeal);
 			GameStageHandle.Add(Stage.Select, StageSelect);
 			GameStageHandle.Add(Stage.Cupido, StageCupido);
 			GameStageHandle.Add(Stage.Lovers, StageLovers);
@@ -290,7 +290,7 @@ namespace Game.Client.Mono.Game
 			GameStageHandle.Add(Stage.LastWords_D2, StageLastWords);
 
 			PlayerNumber = RoomManager.RoomConfig.UserCount;
-			if (!Locatin.ContainsKey (PlayerNumber)) {
+			if (!Locations.ContainsKey (PlayerNumber)) {
 				PlayerNumber = 16;
 			}
 
@@ -686,7 +686,7 @@ namespace Game.Client.Mono.Game
 
 			if (msg._userId == DataRuntime.UserData._id) {
 				// 设置位置
-				RoomManager.MoveHeadBoxs((SeatID + PlayerNumber - msg._chairId) % PlayerNumber);
+				RoomManager.MoveHeadBoxes((SeatID + PlayerNumber - msg._chairId) % PlayerNumber);
 				SeatID = msg._chairId;
 				RoomManager.SeatID = msg._chairId;
 				GameData.Data._chairId = msg._chairId;
@@ -850,18 +850,18 @@ namespace Game.Client.Mono.Game
 					if (head_box) {
 						head_box.SetSpeaking (true);
 					}
-					if (DoMicrophoneSequenceMessage_tmp != index) {
+					if (LastSpeakerSeat != index) {
 						RoomManager.AddMessageToChatBox (string.Format ("{0}号玩家开始发言", index + 1));
 					}
-					DoMicrophoneSequenceMessage_tmp = (byte)index;
+					LastSpeakerSeat = (byte)index;
 				}
 			} else {
 				RoomManager.CloseMic ();
-				DoMicrophoneSequenceMessage_tmp = 255;
+				LastSpeakerSeat = 255;
 			}
 			SetGameClock (msg._leftSeconds);
 		}
-		private static byte DoMicrophoneSequenceMessage_tmp = 255;
+		private static byte LastSpeakerSeat = 255;
 
 		/// <summary>
 		/// 收到成就达成消息: 弹窗 + 语音消息
@@ -974,8 +974,8 @@ namespace Game.Client.Mono.Game
 		/// <param name="msg">Message.</param>
 		private void ActionKill(GameActionMessage msg){
 			Debug.LogFormat ("{0}号狼人想杀{1}号玩家", msg._from, msg._to0);
-			RoomNumberBoxCtrl boxcrtl = transform.Find("RoomNumberBox").GetComponent<RoomNumberBoxCtrl>();
-			boxcrtl.SetWolfHandle (msg._from, msg._to0);
+			RoomNumberBoxCtrl boxCtrl = transform.Find("RoomNumberBox").GetComponent<RoomNumberBoxCtrl>();
+			boxCtrl.SetWolfHandle (msg._from, msg._to0);
 		}
 
 		/// <summary>
@@ -1071,9 +1071,9 @@ namespace Game.Client.Mono.Game
 			} else {
 				ShowVoteResult (false);
 				Debug.LogFormat ("{0}号玩家当选警长 ---- Data({1} | {2} | {3}", msg._to0, msg._stage, msg._from, msg._to0, msg._to1);
-				TempAudioList.Add ((SourceType)(SourceType.GoodMan1 + msg._to0));
+				TempAudioList.Add (SourceType.GoodMan1 + msg._to0);
 				TempAudioList.Add (SourceType.BePolice);
-				RoomManager.AddMessageToChatBox (AppConfig.JudgeAudioArray [(SourceType)(SourceType.GoodMan1 + msg._to0)] + AppConfig.JudgeAudioArray [SourceType.BePolice]);
+				RoomManager.AddMessageToChatBox (AppConfig.JudgeAudioArray [SourceType.GoodMan1 + msg._to0] + AppConfig.JudgeAudioArray [SourceType.BePolice]);
 				SetSheriff (msg._to0);
 			}
 		}
@@ -1086,19 +1086,19 @@ namespace Game.Client.Mono.Game
 			Debug.LogFormat ("{0}号玩家把警徽给了{1}号玩家", msg._from, msg._to0);
 			GameData.Data._status [msg._from].BePolice = false;
 			if (msg._to0 == 255) {
-				TempAudioList.Add ((SourceType)(SourceType.GoodMan1 + msg._from));
+				TempAudioList.Add (SourceType.GoodMan1 + msg._from);
 				TempAudioList.Add (SourceType.ScrapPoliceBadge);
-				RoomManager.AddMessageToChatBox (AppConfig.JudgeAudioArray [(SourceType)(SourceType.GoodMan1 + msg._from)] + AppConfig.JudgeAudioArray [SourceType.ScrapPoliceBadge]);
+				RoomManager.AddMessageToChatBox (AppConfig.JudgeAudioArray [SourceType.GoodMan1 + msg._from] + AppConfig.JudgeAudioArray [SourceType.ScrapPoliceBadge]);
 				PrankAnimation.RunAction (msg._from, msg._to0, "destroy_sheriff");
 			} else {
 				PrankAnimation.RunAction (msg._from, msg._to0, "give_sheriff");
 				GameData.Data._status [msg._to0].BePolice = true;
-				TempAudioList.Add ((SourceType)(SourceType.GoodMan1 + msg._from));
+				TempAudioList.Add (SourceType.GoodMan1 + msg._from);
 				TempAudioList.Add (SourceType.FlyPoliceBadgeTo);
-				TempAudioList.Add ((SourceType)(SourceType.GoodMan1 + msg._to0));
-				RoomManager.AddMessageToChatBox (AppConfig.JudgeAudioArray [(SourceType)(SourceType.GoodMan1 + msg._from)] + 
+				TempAudioList.Add (SourceType.GoodMan1 + msg._to0);
+				RoomManager.AddMessageToChatBox (AppConfig.JudgeAudioArray [SourceType.GoodMan1 + msg._from] + 
 					AppConfig.JudgeAudioArray [SourceType.FlyPoliceBadgeTo] + 
-					AppConfig.JudgeAudioArray [(SourceType)(SourceType.GoodMan1 + msg._to0)]);
+					AppConfig.JudgeAudioArray [SourceType.GoodMan1 + msg._to0]);
 			}
 			HideAllCtrlBtn ();
 			ShowEnterButton ();
@@ -1128,7 +1128,7 @@ namespace Game.Client.Mono.Game
 				transform.Find(string.Format("Player{0}", msg._from + 1)).GetComponent<HeadBoxCtrl> ().SetPlayerDead ();
 				if (msg._to0 == 1) {
 					RoomManager.AddMessageToChatBox (AppConfig.JudgeAudioArray [SourceType.WaitForSkill]);
-					TempAudioList.Add ((SourceType)(SourceType.GoodMan1 + msg._from));
+					TempAudioList.Add (SourceType.GoodMan1 + msg._from);
 					TempAudioList.Add (SourceType.GetOut);
 					TempAudioList.Add (SourceType.WaitForSkill);
 					RoomManager.PlayGameVoice (TempAudioList);
@@ -1143,7 +1143,7 @@ namespace Game.Client.Mono.Game
 					}
 					SetGameClock (DataRuntime.tableMap [RoomManager.TableID]._secondsDaylight);
 				} else {
-					TempAudioList.Add ((SourceType)(SourceType.GoodMan1 + msg._from));
+					TempAudioList.Add (SourceType.GoodMan1 + msg._from);
 					TempAudioList.Add (SourceType.GetOut);
 				}
 				if (msg._from == SeatID) {
@@ -1158,12 +1158,12 @@ namespace Game.Client.Mono.Game
 		/// <param name="msg">Message.</param>
 		private void ActionFire(GameActionMessage msg){
 			Debug.LogFormat ("{0}号玩家枪杀了{1}号玩家", msg._from, msg._to0);
-			TempAudioList.Add ((SourceType)(SourceType.GoodMan1 + msg._from));
+			TempAudioList.Add (SourceType.GoodMan1 + msg._from);
 			TempAudioList.Add (SourceType.UseSkill);
-			TempAudioList.Add ((SourceType)(SourceType.GoodMan1 + msg._to0));
-			RoomManager.AddMessageToChatBox (AppConfig.JudgeAudioArray [(SourceType)(SourceType.GoodMan1 + msg._from)] + 
+			TempAudioList.Add (SourceType.GoodMan1 + msg._to0);
+			RoomManager.AddMessageToChatBox (AppConfig.JudgeAudioArray [SourceType.GoodMan1 + msg._from] + 
 				AppConfig.JudgeAudioArray [SourceType.UseSkill] + 
-				AppConfig.JudgeAudioArray [(SourceType)(SourceType.GoodMan1 + msg._to0)]);
+				AppConfig.JudgeAudioArray [SourceType.GoodMan1 + msg._to0]);
 			AudioManager.PlayOneShot (SourceType.HunterGun);
 		}
 
@@ -1246,7 +1246,7 @@ namespace Game.Client.Mono.Game
 			float stageIsDay = Mathf.Ceil (msg._stage / 100f) % 2;
 			if (currentIsDay != stageIsDay) {
 				RoomManager.AddMessageToChatBox (stageIsDay == 0 ? "天亮了" : "天黑了");
-				TempAudioList.Add ((SourceType)(stageIsDay == 0 ? 17 : 2));
+				TempAudioList.Add (stageIsDay == 0 ? SourceType.BeginDay : SourceType.BeginNight);
 			}
 			transform.Find("ClockNumber").gameObject.SetActive(false);
 			GameCountdownList.Remove("GameClock");
@@ -1277,12 +1277,12 @@ namespace Game.Client.Mono.Game
 			foreach (var child in AudioMap[(Stage)(msg._stage % 200)]) {
 				TempAudioList.Add (child);
 				if (TempAudioList [TempAudioList.Count - 1] == SourceType.Player1) {
-					TempAudioList [TempAudioList.Count - 1] = (SourceType)(SourceType.GoodMan1 + msg._from);
+					TempAudioList [TempAudioList.Count - 1] = SourceType.GoodMan1 + msg._from;
 				} else if (TempAudioList [TempAudioList.Count - 1] == SourceType.Speak) {
 					hasSpeak = true;
 				}
 			}
-			if (msg._stage != 140) {
+			if (msg._stage != (int)Stage.Result_N1) {
 				delay = RoomManager.PlayGameVoice (TempAudioList);
 			}
 			if (delay > 0) {
@@ -1311,7 +1311,7 @@ namespace Game.Client.Mono.Game
 		/// 发牌阶段.
 		/// </summary>
 		/// <param name="msg">Message.</param>
-		private IEnumerator StageSDeal(GameActionMessage msg, float delayTime){
+		private IEnumerator StageDeal(GameActionMessage msg, float delayTime){
 			Debug.LogFormat ("发牌阶段({0}) ---- Data({1} | {2} | {3})", msg._stage, msg._from, msg._to0, msg._to1);
 			yield return new WaitForSeconds (delayTime);
 		}
@@ -1774,7 +1774,7 @@ namespace Game.Client.Mono.Game
 		{
 			for (int i = 0; i < PlayerNumber; i++) 
 			{
-				GameObject headObject = (GameObject)Instantiate(HeadPre, transform);
+				GameObject headObject = Instantiate(HeadPre, transform);
 				headObject.transform.localScale = new Vector3(1, 1, 1);
 				HeadBoxCtrl headBoxCtrl = headObject.GetComponent<HeadBoxCtrl>();
 				headBoxCtrl.Init(i);
@@ -1790,7 +1790,7 @@ namespace Game.Client.Mono.Game
 				_list.Add (AppConfig.GetRoleAssetsName ((byte)RoomManager.RoomConfig.Roles[i]));
 			}
 			for (int i = 0; i < _list.Count; i++) {
-				GameObject card_object = (GameObject)Instantiate (RolePre, transform.Find ("RoleBox"));
+				GameObject card_object = Instantiate (RolePre, transform.Find ("RoleBox"));
 				card_object.transform.localScale = Vector3.one;
 				card_object.transform.localPosition = Vector3.zero;
 				LoadImage.LoadTexture (string.Format ("Card/Small/{0}.png", _list[i]), card_object);
@@ -1840,7 +1840,7 @@ namespace Game.Client.Mono.Game
 			RoomManager.RootCanvas = null;
 			RoomManager.RoomConfig = new WerewolfConfig (0);
 			RoomManager.GameCurrentStatus = GameStatus.Stand;
-			DoMicrophoneSequenceMessage_tmp = 255;
+			LastSpeakerSeat = 255;
 			SceneController.LoadScene (SceneType.Hall);
 		}
 
@@ -1872,8 +1872,8 @@ namespace Game.Client.Mono.Game
 		/// <summary>
 		/// Sends the quit room.
 		/// </summary>
-		/// <param name="t">Seat.</param>
-		void SendQuitRoom(byte t){
+		/// <param name="seat">Seat.</param>
+		void SendQuitRoom(byte seat){
 			DataRuntime.SendMessage(new JoinGameMessage(){ 
 				_chairId = SeatID,
 				_userId = DataRuntime.UserData._id,
@@ -2267,7 +2267,7 @@ namespace Game.Client.Mono.Game
 				Transform card = transform.Find ("BottomBox/Card");
 				card.GetComponent<SerialAnimation> ().Create (
 					new RotateTo (card, 0.5f, new Vector3(0, 90, 0)),
-					new FunctionCB<byte>(TurnRoleCard, (byte)role),
+					new FunctionCB<byte>(TurnRoleCard, role),
 					new RotateTo (card, 0.5f, new Vector3(0, 0, 0))
 				);
 				RoomManager.PlayerRole = AppConfig.GetRoleName (role);
@@ -2282,24 +2282,24 @@ namespace Game.Client.Mono.Game
 		/// </summary>
 		public void TurnRoleCard(byte role){
 			Transform card = transform.Find ("BottomBox/Card");
-			LoadImage.LoadTexture (string.Format ("Card/Large/{0}.png", AppConfig.GetRoleAssetsName ((byte)role)), card.gameObject);
+			LoadImage.LoadTexture (string.Format ("Card/Large/{0}.png", AppConfig.GetRoleAssetsName (role)), card.gameObject);
 		}
 
 		/// <summary>
 		/// 狼人键盘.
 		/// </summary>
 		void ShowWerewolfCtrlBox(int time){
-			RoomNumberBoxCtrl boxcrtl = transform.Find("RoomNumberBox").GetComponent<RoomNumberBoxCtrl>();
+			RoomNumberBoxCtrl boxCtrl = transform.Find("RoomNumberBox").GetComponent<RoomNumberBoxCtrl>();
 			GameTimer clock = new GameTimer (time, (float)(DateTime.Now - SystemDate).TotalSeconds,
-				boxcrtl.CountdownChange, boxcrtl.CountdownEnd);
+				boxCtrl.CountdownChange, boxCtrl.CountdownEnd);
 			SetCountdown ("WerewolfClock", clock);
 			IsChat = true;
-			boxcrtl.OpenBox (time);
+			boxCtrl.OpenBox (time);
 		}
 			
 		void HideWerewolfCtrlBox(){
-			RoomNumberBoxCtrl boxcrtl = transform.Find("RoomNumberBox").GetComponent<RoomNumberBoxCtrl>();
-			boxcrtl.CountdownEnd ();
+			RoomNumberBoxCtrl boxCtrl = transform.Find("RoomNumberBox").GetComponent<RoomNumberBoxCtrl>();
+			boxCtrl.CountdownEnd ();
 			IsChat = false;
 			GameCountdownList.Remove ("WerewolfClock");
 		}
@@ -2327,7 +2327,7 @@ namespace Game.Client.Mono.Game
 			if (VoteRecord.Count == 0) {
 				return;
 			}
-			VoteResult boxcrtl = RoomManager.RootCanvas.ShowVoteBox ().GetComponent<VoteResult> ();
+			VoteResult voteBox = RoomManager.RootCanvas.ShowVoteBox ().GetComponent<VoteResult> ();
 			RoomManager.AddMessageToChatBox ("投票结果:");
 			for (byte i = 0; i < PlayerNumber; i++) {
 				if (!VoteRecord.ContainsKey (i)) {
@@ -2342,7 +2342,7 @@ namespace Game.Client.Mono.Game
 						break;
 					}
 				}
-				boxcrtl.AddItem (string.Format("{0}号({1}票) :  {2}", i + 1, count, VoteRecord [i]));
+				voteBox.AddItem (string.Format("{0}号({1}票) :  {2}", i + 1, count, VoteRecord [i]));
 				if (count > max) {
 					max = count;
 					list = string.Format("{0}号", i + 1);
@@ -2424,15 +2424,15 @@ namespace Game.Client.Mono.Game
 		/// <param name="title_path">成就图片.</param>
 		public void ShowTitleCompleteNotifyBox(string title_path)
 		{
-			GameObject dialog = (GameObject)Instantiate (Resources.Load<GameObject> ("Game/TitleCompleteNotify"), 
+			GameObject dialog = Instantiate (Resources.Load<GameObject> ("Game/TitleCompleteNotify"), 
 				GameObject.Find("CanvasDialog").transform);
 			dialog.transform.localScale = Vector3.one;
 			dialog.transform.localPosition = Vector3.zero;
 			Destroy (dialog, 3f);
 			LoadImage.LoadTexture (title_path, dialog.transform.Find ("Title").gameObject);
 			dialog.transform.Find ("Title").localScale = new Vector3 (0.2f, 0.2f, 1);
-			SerialAnimation tract = dialog.transform.Find ("Title").GetComponent<SerialAnimation> ();
-			tract.Create (new ScaleTo (tract.transform, 0.3f, new Vector3 (2f, 2f, 1)));
+			SerialAnimation title = dialog.transform.Find ("Title").GetComponent<SerialAnimation> ();
+			title.Create (new ScaleTo (title.transform, 0.3f, new Vector3 (2f, 2f, 1)));
 			dialog.transform.Find ("Light").localScale = new Vector3 (0.2f, 0.2f, 1);
 			SerialAnimation light = dialog.transform.Find ("Light").GetComponent<SerialAnimation> ();
 			light.Create (

@@ -88,7 +88,7 @@ namespace Game.Client.Mono.Game
         /// <param name="index">Index.</param>
         public void Init(int index)
         {
-            Location = RoomManager.RootCanvas.Locatin[RoomManager.RootCanvas.PlayerNumber];
+            Location = RoomManager.RootCanvas.Locations[RoomManager.RootCanvas.PlayerNumber];
             LocationIndex = index;
             transform.localPosition = new Vector3(Location[LocationIndex].x, Location[LocationIndex].y, 0);
 
@@ -149,9 +149,9 @@ namespace Game.Client.Mono.Game
             SetAlpha(transform.Find("HeadBox"), 0.5f);
         }
 
-        public void SetPlayerStandUp(int useID)
+        public void SetPlayerStandUp(int userID)
         {
-            if (_UserData != null && _UserData._id != useID)
+            if (_UserData != null && _UserData._id != userID)
             {
                 return;
             }

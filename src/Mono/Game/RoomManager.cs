@@ -27,14 +27,14 @@ namespace Game.Client.Mono.Game
                 return Vector3.zero;
             }
             
-            return  RootCanvas.Locatin[RootCanvas.PlayerNumber][RootCanvas.IsOnlooker(SeatID)? chair_id:(chair_id + RootCanvas.PlayerNumber -SeatID)%RootCanvas.PlayerNumber];
+            return  RootCanvas.Locations[RootCanvas.PlayerNumber][RootCanvas.IsOnlooker(SeatID)? chair_id:(chair_id + RootCanvas.PlayerNumber -SeatID)%RootCanvas.PlayerNumber];
         }
 
-        static public void MoveHeadBoxs(int number)
+        static public void MoveHeadBoxes(int number)
         {
             if (!RootCanvas) return;
-            HeadBoxCtrl[] headboxs = RootCanvas.GetComponentsInChildren<HeadBoxCtrl>();
-            foreach (var i in headboxs)
+            HeadBoxCtrl[] headBoxes = RootCanvas.GetComponentsInChildren<HeadBoxCtrl>();
+            foreach (var i in headBoxes)
             {
                 i.MoveHeadBox(number);
             }

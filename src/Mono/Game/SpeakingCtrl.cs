@@ -22,9 +22,9 @@ namespace Game.Client.Mono.Game
         private void CreateHalo()
         {
             GameObject go = new GameObject("PrankAnimation");
-            Image image; image = go.AddComponent<Image>();
+            go.AddComponent<Image>();
             SerialAnimation action = go.AddComponent<SerialAnimation>();
-            Widget.LoadImage.LoadTexture("Game/ui_langren_piao20.png", go);
+            LoadImage.LoadTexture("Game/ui_langren_piao20.png", go);
             go.layer = gameObject.layer;
             RectTransform rect = go.transform as RectTransform;
             if (rect)
