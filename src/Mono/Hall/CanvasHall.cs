@@ -24,7 +24,7 @@ namespace Game.Client.Mono.Hall
         /// <summary>
         ///  每日一次登陆一次进网络返回前只显示一次该界面
         /// </summary>
-        static bool isShowAplphaTestGihtBag = false;
+        static bool isShowAlphaTestGiftBag = false;
 
         public GameObject ShopDialog;
         public PageView pageView;
@@ -69,7 +69,7 @@ namespace Game.Client.Mono.Hall
         private Dictionary<int, short> roomPageMap = new Dictionary<int, short>();
         private Dictionary<int, DateTime> lastRequestTimeMap = new Dictionary<int, DateTime>();
         private Dictionary<int, Dictionary<int, TableItem>> tableMap = new Dictionary<int, Dictionary<int, TableItem>>();
-        private Dictionary<int, TableItem> tableMap2 = new Dictionary<int, TableItem>();
+        private Dictionary<int, TableItem> allTableMap = new Dictionary<int, TableItem>();
 
         public static CanvasHall Instance = null;
 
@@ -104,9 +104,9 @@ namespace Game.Client.Mono.Hall
                 HandleShowCheckInDialog();
             }
 
-            if (!isShowAplphaTestGihtBag && DataRuntime.LoginCount == 1)
+            if (!isShowAlphaTestGiftBag && DataRuntime.LoginCount == 1)
             {
-                isShowAplphaTestGihtBag = true;
+                isShowAlphaTestGiftBag = true;
                 DialogManager.CreateDialog(Resources.Load<GameObject>("GiftBag/AlphaTestGift"));
             }
 
@@ -199,7 +199,7 @@ namespace Game.Client.Mono.Hall
                             Destroy(tables[id].gameObject);
                         }
                         tables.Remove(id);
-                        tableMap2.Remove(id);
+                        allTableMap.Remove(id);
                     }
                 }
 
@@ -211,13 +211,13 @@ namespace Game.Client.Mono.Hall
         {
             foreach (var pair in message._userCount)
             {
-                if (tableMap2.ContainsKey(pair.Key))
+                if (allTableMap.ContainsKey(pair.Key))
                 {
-                    tableMap2[pair.Key].SitCount = pair.Value;
+                    allTableMap[pair.Key].SitCount = pair.Value;
                 }
                 else
                 {
-                    Debug.LogWarning("tableMap2 didn't contain tableID: " + pair.Key);
+                    Debug.LogWarning("allTableMap didn't contain tableID: " + pair.Key);
                 }
             }
             
@@ -312,26 +312,26 @@ namespace Game.Client.Mono.Hall
                     placePrefab = UserDefineTableListPrefab;
                 }
 
-                GameObject room1 = (GameObject)Instantiate(placePrefab, PageContent);
+                GameObject roomPage = (GameObject)Instantiate(placePrefab, PageContent);
 
-                var rectTransform = room1.GetComponent<RectTransform>();
+                var rectTransform = roomPage.GetComponent<RectTransform>();
                 rectTransform.localPosition = Vector3.zero;
                 rectTransform.localScale = Vector3.one;
                 rectTransform.anchoredPosition = new Vector2(idx * 720, 0);
-                room1.name = "Room" + room._id;
+                roomPage.name = "Room" + room._id;
 
-                room1.GetComponent<PageScrollItem>().ParentView = pageView;
-                room1.GetComponent<DropRefresh>().TopCallback = TopRefresh;
-                room1.GetComponent<DropRefresh>().BottomCallback = BottomRefresh;
+                roomPage.GetComponent<PageScrollItem>().ParentView = pageView;
+                roomPage.GetComponent<DropRefresh>().TopCallback = TopRefresh;
+                roomPage.GetComponent<DropRefresh>().BottomCallback = BottomRefresh;
 
-                var button = room1.transform.Find("Viewport").Find("Content").Find("BtnCreate").GetComponent<ButtonCreateTable>();
+                var button = roomPage.transform.Find("Viewport").Find("Content").Find("BtnCreate").GetComponent<ButtonCreateTable>();
                 button.RoomID = room._id;
                 button.CreateTableDialogPrefab = CreateTableDialogPrefab;
                 button.UserDefineTableDialogPrefab = UserDefineTablePrefab;
 
                 tabMap[room._id] = toggle;
 
-                roomMap[room._id] = room1;
+                roomMap[room._id] = roomPage;
 
                 roomPageMap[room._id] = 1;
 
@@ -369,16 +369,16 @@ namespace Game.Client.Mono.Hall
                     continue;
                 }
 
-                if (tableMap2.ContainsKey(table._id))
+                if (allTableMap.ContainsKey(table._id))
                 {
-                    SetTableItem(tableMap2[table._id], table);
+                    SetTableItem(allTableMap[table._id], table);
                     continue;
                 }
 
                 var tableItem = CreateTableItem(table);
 
                 tableMap[tableItem.RoomID][tableItem.ID] = tableItem;
-                tableMap2[tableItem.ID] = tableItem;
+                allTableMap[tableItem.ID] = tableItem;
             }
         }
 
@@ -515,9 +515,9 @@ namespace Game.Client.Mono.Hall
 
         public static void ShowInviteGift(int inviteUid)
         {
-            var treasureMapDialog = DialogManager.CreateDialog(Instance.InviteGiftDialog);
+            var inviteGiftDialog = DialogManager.CreateDialog(Instance.InviteGiftDialog);
 
-            treasureMapDialog.SetFriendID(inviteUid.ToString());
+            inviteGiftDialog.SetFriendID(inviteUid.ToString());
         }
 
         public void HandleShowMenu()
