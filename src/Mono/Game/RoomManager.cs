@@ -120,7 +120,7 @@ namespace Game.Client.Mono.Game
             {
                 MusicManager.ToggleBackgroundMusic(MusicType.DarkNight);
             }
-            return AudioManager.PlayJudageAudio(list.ToArray());
+            return AudioManager.PlayJudgeAudio(list.ToArray());
         }
     }
 }

@@ -14,7 +14,7 @@ namespace Game.Client.Mono.Public
 
         private static Dictionary<SourceType, AudioClip> clipMap = new Dictionary<SourceType, AudioClip>();
 
-        private static AudioSource judageSource;
+        private static AudioSource judgeSource;
 
         private static AudioSource oneShotSource;
 
@@ -33,10 +33,10 @@ namespace Game.Client.Mono.Public
         {
             AudioSource[] sources = GetComponents<AudioSource>();
 
-            judageSource = sources[0];
+            judgeSource = sources[0];
             oneShotSource = sources[1];
-            judageSource.loop = false;
-            judageSource.playOnAwake = false;
+            judgeSource.loop = false;
+            judgeSource.playOnAwake = false;
 
             instance = this;
 
@@ -52,7 +52,7 @@ namespace Game.Client.Mono.Public
 
         public static void Mute(bool mute)
         {
-            judageSource.mute = mute;
+            judgeSource.mute = mute;
             oneShotSource.mute = mute;
         }
         /// <summary>
@@ -76,7 +76,7 @@ namespace Game.Client.Mono.Public
         /// 播放判断时间条状音乐
         /// </summary>
         /// <param name="type">音乐类型</param>
-        public static float PlayJudageAudio(SourceType type)
+        public static float PlayJudgeAudio(SourceType type)
         {
             if (!clipMap.ContainsKey(type))
             {
@@ -85,7 +85,7 @@ namespace Game.Client.Mono.Public
             }
             if (LocalStorage.IsAudioOpen)
             {
-                judageSource.PlayOneShot(clipMap[type]);
+                judgeSource.PlayOneShot(clipMap[type]);
             }
             if (clipMap[type] != null)
             {
@@ -98,16 +98,16 @@ namespace Game.Client.Mono.Public
             }
         }
 
-        public static void ClearJudageAudio()
+        public static void ClearJudgeAudio()
         {
             instance.StopAllCoroutines();
-            judageSource.Stop();
+            judgeSource.Stop();
         }
 
-        public static float PlayJudageAudio(SourceType[] types)
+        public static float PlayJudgeAudio(SourceType[] types)
         {
             //先清理播放
-            ClearJudageAudio();
+            ClearJudgeAudio();
 
             float audioTotaltime = 0;
             foreach (var type in types)
@@ -134,7 +134,7 @@ namespace Game.Client.Mono.Public
         IEnumerator PlayAudioCoroutine(SourceType type, float delayTime)
         {
             yield return new WaitForSeconds(delayTime);
-            PlayJudageAudio(type);
+            PlayJudgeAudio(type);
         }
     }
 }
