@@ -22,7 +22,7 @@ namespace Game.Client
             if (DataRuntime.OnSceneUpdate() == DataRuntime.NetStatus.ConnectError && !hasShowConnectDialog)
             {
                 hasShowConnectDialog = true;
-                MessageBoxManager.ShowConenctDialog();
+                MessageBoxManager.ShowConnectDialog();
             }
         }
 

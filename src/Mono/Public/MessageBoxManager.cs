@@ -43,7 +43,7 @@ namespace Game.Client.Mono.Public
             }
         }
 
-        public static void ShowConenctDialog()
+        public static void ShowConnectDialog()
         {
             DialogManager.CreateDialog(reconnectDialog);
         }
