@@ -7,23 +7,23 @@ namespace Game.Client.Mono.Public
     {
         private float BoxScale = 0.5f;
         private float Speed = 0.2f;
-        private RectTransform dialogRectTransfrom;
+        private RectTransform dialogRectTransform;
 
         public UnityAction CloseCallback;
 
         protected void Start()
         {
-            dialogRectTransfrom = transform.GetChild(transform.childCount - 1).GetComponent<RectTransform>();
-            dialogRectTransfrom.localScale = new Vector3(BoxScale, BoxScale, 1);
+            dialogRectTransform = transform.GetChild(transform.childCount - 1).GetComponent<RectTransform>();
+            dialogRectTransform.localScale = new Vector3(BoxScale, BoxScale, 1);
             BoxScale = 1f;
         }
 
         void Update()
         {
-            if (dialogRectTransfrom.localScale.y != BoxScale)
+            if (dialogRectTransform.localScale.y != BoxScale)
             {
-                dialogRectTransfrom.localScale = Vector3.MoveTowards(dialogRectTransfrom.localScale, new Vector3(BoxScale, BoxScale, 1), Time.deltaTime * 1 / Speed);
-                if (dialogRectTransfrom.localScale.y < 0.5f)
+                dialogRectTransform.localScale = Vector3.MoveTowards(dialogRectTransform.localScale, new Vector3(BoxScale, BoxScale, 1), Time.deltaTime * 1 / Speed);
+                if (dialogRectTransform.localScale.y < 0.5f)
                 {
                     Destroy(this.gameObject);
                 }

@@ -14,9 +14,9 @@ namespace Game.Client.Mono.Public
         public static bool Connecting = false;
         void Start()
         {
-            RectTransform rectTransfrom = GetComponent<RectTransform>();
-            rectTransfrom.localPosition = new Vector3(0, 0, 0);
-            rectTransfrom.localScale = new Vector3(1, 1, 1);
+            RectTransform rectTransform = GetComponent<RectTransform>();
+            rectTransform.localPosition = new Vector3(0, 0, 0);
+            rectTransform.localScale = new Vector3(1, 1, 1);
         }
 
         void Update()

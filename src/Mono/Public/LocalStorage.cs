@@ -237,8 +237,8 @@ namespace Game.Client.Mono.Public
 		{
 			List<Feedback> feedbacks = GetHistoryFeedback(false);
 			feedbacks.Add(new Feedback() { IsMine = isMine, Content = content, replyID = replyID, userID = DataRuntime.UserData._id, time = System.DateTime.Now, id = id });
-			string newHistroy = JsonHelper.ToJson(feedbacks.Skip(feedbacks.Count - 50).Take(50).ToList(), false);
-			PlayerPrefs.SetString("Feedback", newHistroy);
+			string newHistory = JsonHelper.ToJson(feedbacks.Skip(feedbacks.Count - 50).Take(50).ToList(), false);
+			PlayerPrefs.SetString("Feedback", newHistory);
 		}
 
 

@@ -24,9 +24,9 @@ namespace Game.Client.Mono.Public
             animator = GetComponent<Animator>();
             gameObject.SetActive(false);
 
-            RectTransform rectTransfrom = GetComponent<RectTransform>();
-            rectTransfrom.localScale = new Vector3(1, 1, 1);
-            rectTransfrom.anchoredPosition = new Vector3(0, 120, 0);
+            RectTransform rectTransform = GetComponent<RectTransform>();
+            rectTransform.localScale = new Vector3(1, 1, 1);
+            rectTransform.anchoredPosition = new Vector3(0, 120, 0);
 
             lock (lockToast)
             {
