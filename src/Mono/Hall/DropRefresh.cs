@@ -31,7 +31,7 @@ namespace Game.Client.Mono.Hall
         /// <summary>
         /// 开启禁止滑动事件
         /// </summary>
-        bool showDiableScroll;
+        bool showDisableScroll;
 
         /// <summary>
         /// 决定上拉时Content变化起始位置
@@ -88,7 +88,7 @@ namespace Game.Client.Mono.Hall
 
         void Update()
         {
-            if (showDiableScroll)
+            if (showDisableScroll)
             {
                 scrollRect.enabled = !(isInRegion(content.anchoredPosition.y, upStopRange.x, upStopRange.y)
                     || isInRegion(content.anchoredPosition.y, downStopRange.x, downStopRange.y));
@@ -107,7 +107,7 @@ namespace Game.Client.Mono.Hall
             if (isDropDown || isDropUp)
             {
                 //显示开启滑动块
-                showDiableScroll = true;
+                showDisableScroll = true;
                 Invoke("LoadingComplete", 3f);
 
                 if (isDropDown && TopCallback != null)
@@ -139,7 +139,7 @@ namespace Game.Client.Mono.Hall
                 //关闭自动计时
                 CancelInvoke("LoadingComplete");
                 scrollRect.enabled = true;
-                showDiableScroll = false;
+                showDisableScroll = false;
             }
         }
 
