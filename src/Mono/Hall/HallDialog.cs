@@ -359,9 +359,9 @@ namespace Game.Client.Mono.Hall
         {
             base.Start();
             ItemTemplate.gameObject.SetActive(false);
-            var itemCount = DataRuntime.RoomMap[RoomID]._tableTypes.Take(4).ToList();
-            Dialog.sizeDelta = new Vector2(Dialog.sizeDelta.x, height[Mathf.Clamp(itemCount.Count - 2, 0, 2)]);
-            InitItemList(itemCount);
+            var tableTypes = DataRuntime.RoomMap[RoomID]._tableTypes.Take(4).ToList();
+            Dialog.sizeDelta = new Vector2(Dialog.sizeDelta.x, height[Mathf.Clamp(tableTypes.Count - 2, 0, 2)]);
+            InitItemList(tableTypes);
         }
 
         private void InitItemList(List<TableTypeData> tableTypes)
