@@ -95,7 +95,7 @@ public class PageView : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
         if (this.IsScroll)
         {
             float x = -base.GetComponent<RectTransform>().rect.width * this.PageIndex;
-            float num2 = -base.GetComponent<RectTransform>().rect.width * this.CurrentPageIndex;
+            float currentX = -base.GetComponent<RectTransform>().rect.width * this.CurrentPageIndex;
             Vector3 localPosition = this.mContent.transform.localPosition;
             if (x == localPosition.x)
             {
@@ -107,7 +107,7 @@ public class PageView : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
             }
             else
             {
-                this.mContent.transform.localPosition = Vector3.MoveTowards(localPosition, new Vector3(x, localPosition.y, localPosition.z), ( ( Time.deltaTime / this.MoveTime) * Mathf.Abs ( ( x - num2))));
+                this.mContent.transform.localPosition = Vector3.MoveTowards(localPosition, new Vector3(x, localPosition.y, localPosition.z), ( ( Time.deltaTime / this.MoveTime) * Mathf.Abs ( ( x - currentX))));
             }
         }
     }
