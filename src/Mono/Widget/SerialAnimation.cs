@@ -30,9 +30,9 @@ namespace Game.Client.Mono.Widget
                         if (IsPool)
                         {
                             _index = 0;
-                            foreach (MyAnimation var in ActionList)
+                            foreach (MyAnimation animation in ActionList)
                             {
-                                var.InitAnimation();
+                                animation.InitAnimation();
                             }
                         }
                         else
@@ -62,10 +62,10 @@ namespace Game.Client.Mono.Widget
             IsDestroy = false;
             IsPool = false;
             _index = 0;
-            foreach (MyAnimation var in args)
+            foreach (MyAnimation animation in args)
             {
-                ActionList.Add(var);
-				mTime += var.mTime;
+                ActionList.Add(animation);
+				mTime += animation.mTime;
             }
         }
 
