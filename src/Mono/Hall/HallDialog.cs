@@ -32,7 +32,7 @@ namespace Game.Client.Mono.Hall
 
         public void HandleUse()
         {
-            if (PropID == 201)
+            if (PropID == AppConfig.CHANGE_NAME_CARD_PROP_ID)
             {   //改名卡
                 CanvasHall.ChangeName();
             }
@@ -137,16 +137,16 @@ namespace Game.Client.Mono.Hall
 
         private void ShowCardNum()
         {
-            if (DataRuntime.MyBagMap.ContainsKey(201))
+            if (DataRuntime.MyBagMap.ContainsKey(AppConfig.CHANGE_NAME_CARD_PROP_ID))
             {
-                CardNum.text = "X " + DataRuntime.MyBagMap[201];
+                CardNum.text = "X " + DataRuntime.MyBagMap[AppConfig.CHANGE_NAME_CARD_PROP_ID];
             }
         }
 
         public void HandleValueChange()
         {
             var currentCharNumber = Utilities.CalculateCharLength(NewName.text);
-            if (currentCharNumber > 14) //英文为单位 一个中文为2一个单位
+            if (currentCharNumber > AppConfig.MAX_NICKNAME_SIZE) //英文为单位 一个中文为2一个单位
             {
                 NewName.text = NewName.text.Substring(0, NewName.text.Length - 1);
             }
