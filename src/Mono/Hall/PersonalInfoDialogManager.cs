@@ -1,6 +1,7 @@
 using Game.Client.Mono.Hall;
 using Game.Client.Mono.Public;
 using Game.Client.Mono.Widget;
+using Game.Client.Mono.Welcome;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -145,7 +146,7 @@ namespace Game.Client.Mono.Hall
             }
             else
             {
-                isMyFansDialog = message._action == 1;
+                isMyFansDialog = message._action == (byte)UserFavoriteMessage.ACTION.ADD;
                 InitAttentionButton();
                 InitUserInfo(DataRuntime.UserDataMap[UserID]);
             }
@@ -171,7 +172,7 @@ namespace Game.Client.Mono.Hall
             GenderGroup.gameObject.SetActive(isMyDialog);
             DistanceObj.SetActive(!isMyDialog);
 
-            if (LocalStorage.LastLoginType == 2)
+            if (LocalStorage.LastLoginType == (int)LoginType.Apple)
             {
                 BtnExit.transform.Find("Text").GetComponent<Text>().text = "退出游戏";
             }
@@ -372,7 +373,7 @@ namespace Game.Client.Mono.Hall
         public void HandleAttention()
         {
             UserFavoriteMessage message = new UserFavoriteMessage();
-            message._action = (byte)(isMyFansDialog ? 2 : 1);
+            message._action = (byte)(isMyFansDialog ? UserFavoriteMessage.ACTION.REMOVE : UserFavoriteMessage.ACTION.ADD);
             message._toUserId = UserID;
             message._fromUserId = DataRuntime.UserData._id;
             Debug.LogFormat("Send UserFavoriteMessage. _action={0}, _toUserId={1},_fromUserId={2}", message._action, message._toUserId, message._fromUserId);
@@ -478,7 +479,7 @@ namespace Game.Client.Mono.Hall
                 return;
             }
 
-            if (LocalStorage.LastLoginType == 2)
+            if (LocalStorage.LastLoginType == (int)LoginType.Apple)
             {
                 Application.Quit();
             }
