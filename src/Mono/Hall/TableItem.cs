@@ -130,7 +130,7 @@ namespace Game.Client.Mono.Hall
             var assetsName = AppConfig.GetRoleAssetsName((byte)role);
 
             //判断该客户端有没有该角色
-            if ((byte)role >= 11)
+            if (role >= Role.End)
             {
                 //游戏地址为空即为发行版本 发行版本需要强行屏蔽新角色
                 if (string.IsNullOrEmpty(AppConfig.DownloadUrl))

@@ -138,7 +138,7 @@ namespace Game.Client.Mono.Hall
 
         void InitRoleList()
         {
-            for (byte roleIndex = 3; roleIndex < 11; roleIndex++)
+            for (byte roleIndex = (byte)Role.Witch; roleIndex < (byte)Role.End; roleIndex++)
             {
                 var assetsName = AppConfig.GetRoleAssetsName(roleIndex);
 
@@ -156,7 +156,7 @@ namespace Game.Client.Mono.Hall
                 var roleItem = go.AddComponent< UserDefineTableRoleItem>();
                 roleItem.RoleIndex = roleIndex;
                 roleItem.Manager = this;
-                roleItem.IsChecked = (roleIndex <= 2) ? true : false;
+                roleItem.IsChecked = (roleIndex <= (byte)Role.Werewolf) ? true : false;
 
                 roleCheckMap[roleIndex] = false;    //初始每个角色都未选中
             }
@@ -178,8 +178,8 @@ namespace Game.Client.Mono.Hall
                     return false;
                 }
             }
-            if (isChecked && roleCheckMap[7] && roleIndex == 10
-                || roleCheckMap[10] && roleIndex == 7)
+            if (isChecked && roleCheckMap[(byte)Role.Cupido] && roleIndex == (byte)Role.WildChild
+                || roleCheckMap[(byte)Role.WildChild] && roleIndex == (byte)Role.Cupido)
             {
                 MessageBoxManager.Toast("野孩子和丘比特不能同时出现");
                 return false;

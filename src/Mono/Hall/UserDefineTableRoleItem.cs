@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using Game.Client.Mono.Public;
+using Werewolf;
 
 namespace Game.Client.Mono.Hall
 {
@@ -42,7 +43,7 @@ namespace Game.Client.Mono.Hall
 
         public void OnPointerClick(PointerEventData eventData)
         {
-            if (RoleIndex > 2)
+            if (RoleIndex > (byte)Role.Werewolf)
             {
                 var result = Manager.OnRoleCheckChange(RoleIndex, !IsChecked);
                 if (result)
