@@ -78,7 +78,7 @@ namespace Game.Client.Mono.Hall
                 return;
             }
             UserData userData = DataRuntime.UserDataMap[userID];
-            var item = ((GameObject)Instantiate(AttentionItemTemplate, AttentionItemTemplate.transform.parent)).GetComponent<AttentionItem>();
+            var item = Instantiate(AttentionItemTemplate, AttentionItemTemplate.transform.parent).GetComponent<AttentionItem>();
             item.NickName.text = userData._nickname;
             item.Sign.text = "ID:" + userData._id;
             item.Distance.text = Public.Utilities.CalculateDistance(userData._longitude, userData._latitude);

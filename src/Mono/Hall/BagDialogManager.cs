@@ -66,7 +66,7 @@ namespace Game.Client.Mono.Hall
             }
             else
             {
-                item = (BagPropItem)Instantiate(ItemTemplate, ItemContent);
+                item = Instantiate(ItemTemplate, ItemContent);
             }
             item.gameObject.SetActive(true);
             item.Description.text = data._info;

@@ -312,7 +312,7 @@ namespace Game.Client.Mono.Hall
                     placePrefab = UserDefineTableListPrefab;
                 }
 
-                GameObject roomPage = (GameObject)Instantiate(placePrefab, PageContent);
+                GameObject roomPage = Instantiate(placePrefab, PageContent);
 
                 var rectTransform = roomPage.GetComponent<RectTransform>();
                 rectTransform.localPosition = Vector3.zero;
@@ -472,7 +472,7 @@ namespace Game.Client.Mono.Hall
                 prefab = UserDefineTableItemPrefab;
             }
 
-            TableItem tableItem = (TableItem)Instantiate(prefab, roomMap[tableData._roomId].transform.Find("Viewport").Find("Content"));
+            TableItem tableItem = Instantiate(prefab, roomMap[tableData._roomId].transform.Find("Viewport").Find("Content"));
             SetTableItem(tableItem, tableData);
 
             return tableItem;

@@ -285,7 +285,7 @@ namespace Game.Client.Mono.Hall
                 var propList = (from x in DataRuntime.PropMap where x.Value._id >= 300 && x.Value._id < 400 select x).Take(4).ToList();
                 foreach (var prop in propList)
                 {
-                    PersonnalInfoGiftListItem item = Instantiate(GiftItemTemplate, GiftList) as PersonnalInfoGiftListItem;
+                    PersonnalInfoGiftListItem item = Instantiate(GiftItemTemplate, GiftList);
                     item.PropID = prop.Key;
                     item.Manager = this;
                     item.gameObject.SetActive(true);
