@@ -81,7 +81,7 @@ namespace Game.Client.Mono.Hall
             var item = Instantiate(AttentionItemTemplate, AttentionItemTemplate.transform.parent).GetComponent<AttentionItem>();
             item.NickName.text = userData._nickname;
             item.Sign.text = "ID:" + userData._id;
-            item.Distance.text = Public.Utilities.CalculateDistance(userData._longitude, userData._latitude);
+            item.Distance.text = Utilities.CalculateDistance(userData._longitude, userData._latitude);
             item.gameObject.SetActive(true);
             item.UserID = userData._id;
             if (DataRuntime.PropMap.ContainsKey(userData._headImageIndex))

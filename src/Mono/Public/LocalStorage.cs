@@ -356,7 +356,7 @@ namespace Game.Client.Mono.Public
 			localStr.Append(SystemInfo.supportsImageEffects.ToString());
 			localStr.Append(",SupportedRenderTargetCount=");
 			localStr.Append(SystemInfo.supportedRenderTargetCount.ToString());
-			localStr.Append(",Version=" + UnityEngine.Application.version);
+			localStr.Append(",Version=" + Application.version);
 			localStr.Append(",ChannelID=" + AppConfig.ChannelID);
 
 			return localStr.ToString();

@@ -35,7 +35,7 @@ namespace Game.Client.Mono.Welcome
 
         void Start()
         {
-            Version.text = "Version:" + UnityEngine.Application.version;
+            Version.text = "Version:" + Application.version;
             InitBtn();
             //初始化状态
             DataRuntime.CanLogin = false;

@@ -7,17 +7,17 @@ namespace Game.Client.Mono.Widget
 {
     public class FunctionCB<T> : MyAnimation
     {
-        System.Action FuncCB1;
-        System.Action<T> FuncCB2;
+        Action FuncCB1;
+        Action<T> FuncCB2;
 
         List<T> arg = new List<T>();
 
-        public FunctionCB ( System.Action CB )
+        public FunctionCB ( Action CB )
         {
             FuncCB1 = CB;
         }
 
-        public FunctionCB ( System.Action<T> CB , T p )
+        public FunctionCB ( Action<T> CB , T p )
         {
             FuncCB2 = CB;
             arg.Add ( p );

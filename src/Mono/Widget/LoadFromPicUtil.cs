@@ -90,11 +90,11 @@ namespace Game.Client.Mono.Widget
                 {
                     case 1:
                         byte[] pngData = texture.EncodeToPNG();
-                        System.IO.File.WriteAllBytes(fullfilepath + filename, pngData);
+                        File.WriteAllBytes(fullfilepath + filename, pngData);
                         break;
                     case 2:
                         byte[] jpgData = texture.EncodeToJPG();
-                        System.IO.File.WriteAllBytes(fullfilepath + filename, jpgData);
+                        File.WriteAllBytes(fullfilepath + filename, jpgData);
                         break;
                 }
             }
