@@ -40,13 +40,13 @@ namespace Game.Client.Mono.Public
 
             instance = this;
 
-            for (int i = 1; i < 56; i++)
+            for (int i = (int)SourceType.JuddgeAudioBegin + 1; i < (int)SourceType.JuddgeAudioEnd; i++)
             {
                 clipMap[(SourceType)i] = Resources.Load<AudioClip>("Audios/Judge/" + i);
             }
-            for (int i = 101; i < 107; i++)
+            for (int i = (int)SourceType.OneShotBegin + 1; i < (int)SourceType.OneShotEnd; i++)
             {
-                clipMap[(SourceType)i] = Resources.Load<AudioClip>("Audios/OneShot/" + (i - 100));
+                clipMap[(SourceType)i] = Resources.Load<AudioClip>("Audios/OneShot/" + (i - (int)SourceType.OneShotBegin));
             }
         }
 
