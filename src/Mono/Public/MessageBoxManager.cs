@@ -5,13 +5,13 @@ namespace Game.Client.Mono.Public
 {
     public class MessageBoxManager : MonoBehaviour
     {
-        private static GameObject toast, toastWithButton, loading, messageDialog, inputDialogManager, messageDialogCopy, reconnectDialog;
+        private static GameObject toast, toastWithButton, loading, messageDialog, inputDialog, messageDialogCopy, reconnectDialog;
         static MessageBoxManager()
         {
             toast = Resources.Load<GameObject>("MessageBox/Toast");
             toastWithButton = Resources.Load<GameObject>("MessageBox/ToastWithButton");
             loading = Resources.Load<GameObject>("MessageBox/Loading");
-            inputDialogManager = Resources.Load<GameObject>("MessageBox/InputDialog");
+            inputDialog = Resources.Load<GameObject>("MessageBox/InputDialog");
             reconnectDialog = Resources.Load<GameObject>("MessageBox/ReconnectDialog");
             messageDialog = Resources.Load<GameObject>("MessageBox/MessageDialog");
         }
@@ -87,7 +87,7 @@ namespace Game.Client.Mono.Public
 
         public static void ShowInputDialog(string placeHolder, int maxSize, InputDialogManager.ConfirmHandler confirmCallBack)
         {
-            var script = DialogManager.CreateDialog<InputDialogManager>(inputDialogManager);
+            var script = DialogManager.CreateDialog<InputDialogManager>(inputDialog);
             script.PlaceHolder = placeHolder;
             script.maxSize = maxSize;
             script.ConfirmCallBack = confirmCallBack;
