@@ -237,8 +237,8 @@ namespace Game.Client.Mono.Public
 		{
 			List<Feedback> feedbacks = GetHistoryFeedback(false);
 			feedbacks.Add(new Feedback() { IsMine = isMine, Content = content, replyID = replyID, userID = DataRuntime.UserData._id, time = System.DateTime.Now, id = id });
-			string newHistroy = JsonHelper.ToJson(feedbacks.Skip(feedbacks.Count - 50).Take(50).ToList(), false);
-			PlayerPrefs.SetString("Feedback", newHistroy);
+			string newHistory = JsonHelper.ToJson(feedbacks.Skip(feedbacks.Count - 50).Take(50).ToList(), false);
+			PlayerPrefs.SetString("Feedback", newHistory);
 		}
 
 
@@ -356,7 +356,7 @@ namespace Game.Client.Mono.Public
 			localStr.Append(SystemInfo.supportsImageEffects.ToString());
 			localStr.Append(",SupportedRenderTargetCount=");
 			localStr.Append(SystemInfo.supportedRenderTargetCount.ToString());
-			localStr.Append(",Version=" + UnityEngine.Application.version);
+			localStr.Append(",Version=" + Application.version);
 			localStr.Append(",ChannelID=" + AppConfig.ChannelID);
 
 			return localStr.ToString();
