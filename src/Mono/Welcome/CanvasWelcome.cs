@@ -190,7 +190,7 @@ namespace Game.Client.Mono.Welcome
         }
         void DoMessage(ThirdPartyLoginMessage message)
         {
-            Debug.LogFormat("Get ThridPartyLoginMessage, _type={0}, _result={1}", message._type, message._result);
+            Debug.LogFormat("Get ThirdPartyLoginMessage, _type={0}, _result={1}", message._type, message._result);
 
             if(message._result == 0)
                 return;
@@ -359,7 +359,7 @@ namespace Game.Client.Mono.Welcome
             message._type = loginType;
 
             DataRuntime.SendMessage(message);
-            Debug.Log("Send ThridPartyLoginMessage");
+            Debug.Log("Send ThirdPartyLoginMessage");
         }
 
         void ThirdPartLogin_Apple(string gameCenterID)
@@ -370,7 +370,7 @@ namespace Game.Client.Mono.Welcome
             message._type = loginType;
 
             DataRuntime.SendMessage(message);
-            Debug.LogFormat("Send ThridPartyLoginMessage, code={0}", message._code);
+            Debug.LogFormat("Send ThirdPartyLoginMessage, code={0}", message._code);
         }
         #endregion
     }
