@@ -307,7 +307,7 @@ namespace Game.Client.Mono.Hall
             }
             else
             {
-                FavoriteCount.text = Utilities.FormateNum(DataRuntime.UserFavoriteList.Count);
+                FavoriteCount.text = Utilities.FormatNum(DataRuntime.UserFavoriteList.Count);
             }
         }
 

@@ -116,7 +116,7 @@ namespace Game.Client.Mono.Hall
             set
             {
                 price = value;
-                PriceText.text = string.Format("{0}元", Utilities.FormateNum(value)) ;
+                PriceText.text = string.Format("{0}元", Utilities.FormatNum(value)) ;
             }
             get
             {

@@ -121,8 +121,8 @@ namespace Game.Client.Mono.Hall
 
         void InitUserInfo()
         {
-            GoldNum.text = Utilities.FormateNum(DataRuntime.UserData._money);
-            DiamonNum.text = Utilities.FormateNum(DataRuntime.UserData._diamond);
+            GoldNum.text = Utilities.FormatNum(DataRuntime.UserData._money);
+            DiamonNum.text = Utilities.FormatNum(DataRuntime.UserData._diamond);
         }
 
         IEnumerator Init(List<GoodsData> goodsList)

@@ -37,7 +37,7 @@ namespace Game.Client.Mono.Hall
             set
             {
                 price = value;
-                PriceText.text = Utilities.FormateNum(value);
+                PriceText.text = Utilities.FormatNum(value);
             }
         }
 

@@ -13,7 +13,7 @@ namespace Game.Client.Mono.Public
 		/// <summary>
 		/// 数字显示：过万以“万”为单位，过亿以“亿”为单位
 		/// </summary>
-		public static string FormateNum(long num)
+		public static string FormatNum(long num)
 		{
 			if (num >= 100000000)
 			{
