@@ -88,7 +88,7 @@ public class WelcomeTests
         LocalStorage.WechatCode = "";                       // the server refuses the last run's blank code,
         LocalStorage.LastLoginType = (int)LoginType.Wechat; // WeChat then answers with a code: that login goes once
         string printed = Session.Printed(() => UntilHall(s));
-        Assert.Equal(2, printed.Split("Send ThridPartyLoginMessage").Length - 1);
+        Assert.Equal(2, printed.Split("Send ThirdPartyLoginMessage" + Environment.NewLine).Length - 1);
     }
 
     [Fact]
