@@ -42,12 +42,7 @@ public class AsyncSocket
                 {
                     //包头可能分几段到达，读满4个字节；0字节为对方已关闭
                     int got = socket.EndReceive(ar);
-                    while (got > 0 && got < HEAD_LENGTH)
-                    {
-                        int more = socket.Receive(_readBuffer.GetBuffer(), got, HEAD_LENGTH - got, SocketFlags.None);
-                        got = more > 0 ? got + more : 0;
-                    }
-                    if (got == 0)
+                    if (got == 0 || !ReceiveFull(got, HEAD_LENGTH - got))
                     {
                         Status = NetStatus.ConnectError;
                         return;
@@ -93,13 +88,10 @@ public class AsyncSocket
                 return;
             }
             //大的包体可能分几段到达，读满length个字节
-            for (int got = 0, more; got < length; got += more)
+            if (!ReceiveFull(HEAD_LENGTH, length))
             {
-                if ((more = socket.Receive(_readBuffer.GetBuffer(), HEAD_LENGTH + got, length - got, SocketFlags.None)) == 0)
-                {
-                    Status = NetStatus.ConnectError;
-                    return;
-                }
+                Status = NetStatus.ConnectError;
+                return;
             }
             _readBuffer.Seek(0);
             IMessage msg = MessageFactory.ParseMessage(_readBuffer);
@@ -115,6 +107,19 @@ public class AsyncSocket
             Debug.LogException(e);
             Status = NetStatus.ConnectError;
         }
+    }
+
+    //从offset起读满count个字节；对方已关闭时返回false
+    bool ReceiveFull(int offset, int count)
+    {
+        for (int got = 0, more; got < count; got += more)
+        {
+            if ((more = socket.Receive(_readBuffer.GetBuffer(), offset + got, count - got, SocketFlags.None)) == 0)
+            {
+                return false;
+            }
+        }
+        return true;
     }
 
     public bool IsConnect
